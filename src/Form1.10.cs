@@ -1,14 +1,6 @@
 using NLog;
 using System.Text.Json;
 using System.Windows.Forms;
-using Wallbox_Management_Tool.library;
-using Wallbox_Management_Tool.library.DLN;
-using Wallbox_Management_Tool.library.KNX;
-using Wallbox_Management_Tool.library.Modbus;
-using Wallbox_Management_Tool.library.OCPP;
-using Wallbox_Management_Tool.library.Rest;
-using Wallbox_Verwaltungs_Tool.library.Mail;
-using Wallbox_Verwaltungs_Tool.library.Models;
 
 namespace Wallbox_Verwaltungs_Tool
 {

@@ -143,7 +143,5 @@ namespace Wallbox_Verwaltungs_Tool
             catch (Exception ex) { LogHelper.Logger.Error(ex, "PanelUserComboBox_SelectedIndexChanged: Combobox SelectedIndexChanged event error"); }
         }
 
-        private Translator _translator;
-        private UserService _userService;
     }
 }

@@ -188,7 +188,7 @@ namespace Wallbox_Verwaltungs_Tool
                         flowLayoutPanelMain.Controls.Add(chargingItemPanel);
                         // The last tile of the row gets a flow break, so the separator and heading
                         // after it start on a new line.
-                        flowLayoutPanelMain.SetFlowBreak(chargingItemPanel, breakFlow: true);
+                        flowLayoutPanelMain.SetFlowBreak(chargingItemPanel, value: true);
                     }
                 }
                 else if (!(hasWallboxes | hasMeters))
@@ -261,7 +261,7 @@ namespace Wallbox_Verwaltungs_Tool
                         meterManuItemPanel.Controls.Add(meterManuItemLabel);
                         meterManuItemLabel.Click += meterManualToolStripMenuItem_Click;
                         flowLayoutPanelMain.Controls.Add(meterManuItemPanel);
-                        flowLayoutPanelMain.SetFlowBreak(meterManuItemPanel, breakFlow: true);
+                        flowLayoutPanelMain.SetFlowBreak(meterManuItemPanel, value: true);
                     }
                 }
                 else if (hasWallboxes && !hasMeters)
@@ -372,7 +372,7 @@ namespace Wallbox_Verwaltungs_Tool
                             Tag = "dummyItem"
                         };
                         flowLayoutPanelMain.Controls.Add(dummyPanel);
-                        flowLayoutPanelMain.SetFlowBreak(dummyPanel, breakFlow: true);
+                        flowLayoutPanelMain.SetFlowBreak(dummyPanel, value: true);
                     }
                 }
                 else if (!hasWallboxes && hasMeters)
@@ -422,7 +422,7 @@ namespace Wallbox_Verwaltungs_Tool
                         wallboxManuItemPanel.Controls.Add(wallboxManuItemLabel);
                         wallboxManuItemLabel.Click += wallboxManualToolStripMenuItem_Click;
                         flowLayoutPanelMain.Controls.Add(wallboxManuItemPanel);
-                        flowLayoutPanelMain.SetFlowBreak(wallboxManuItemPanel, breakFlow: true);
+                        flowLayoutPanelMain.SetFlowBreak(wallboxManuItemPanel, value: true);
                     }
                 }
                 // Separators and headings are 50 px narrower than the main panel, e.g. 950 px for

@@ -8,54 +8,6 @@ namespace Wallbox_Verwaltungs_Tool
 {
     public partial class Form1 : Form
     {
-        /// <summary>
-        /// The actual charging park configuration.
-        /// </summary>
-        private ChargingParkConfiguration _actualChargingParkConfiguration;
-
-        // Translation related.
-        /// <summary>
-        /// The translator.
-        /// </summary>
-        private Translator _translator;
-
-        // Internal states.
-        /// <summary>
-        /// The actual active user interface screen.
-        /// </summary>
-        private ActiveUI _activeUI;
-
-        // Constants.
-        /// <summary>
-        /// The offset for the y coordinate of the timer picture box.
-        /// </summary>
-        private const int pictureBoxTimerLocationOffsetY = 70;
-
-        /// <summary>
-        /// The main panel.
-        /// </summary>
-        private FlowLayoutPanel flowLayoutPanelMain;
-
-        /// <summary>
-        /// The control panel.
-        /// </summary>
-        private FlowLayoutPanel flowLayoutPanelControl;
-
-        /// <summary>
-        /// The control panel 2.
-        /// </summary>
-        private FlowLayoutPanel flowLayoutPanelControl2;
-
-        /// <summary>
-        /// The list with all the key value pairs to be send.
-        /// </summary>
-        private List<KeyValueItem> _keyValueItemsToSend;
-
-        /// <summary>
-        /// The saved wallbox.
-        /// </summary>
-        private Wallbox _savedWallbox;
-
         // Fonts.
         /// <summary>
         /// The capt1 font.

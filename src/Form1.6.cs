@@ -1,6 +1,4 @@
-using ChargingStationDataContainer;
 using System.Text.RegularExpressions;
-using Wallbox_Verwaltungs_Tool.WallboxCode;
 
 namespace Wallbox_Verwaltungs_Tool
 {

@@ -18,7 +18,6 @@ using static System.Net.Mime.MediaTypeNames;
 using System.Security.Cryptography;
 using NLog.Targets;
 using System.Linq.Expressions;
-using System.Runtime.InteropServices.JavaScript;
 using System.ComponentModel.Design.Serialization;
 using System.Security.Cryptography.X509Certificates;
 using RestSharp;
@@ -55,7 +54,7 @@ namespace Wallbox_Verwaltungs_Tool
         #endregion
 
         // Function to show open file dialog window and get the desired file from the user
-        private bool GetLoadFilePath(ref string filePath, FileFormat fileFormat, string fileName)
+        private bool GetLoadFilePath(ref string filePath, FileFormat fileFormat, string fileName = "")
         {
             bool result = false;
 

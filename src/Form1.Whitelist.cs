@@ -1,5 +1,5 @@
 using System.Data;
-using Wallbox;
+using static Wallbox_Verwaltungs_Tool.Wallbox;
 using static Wallbox_Verwaltungs_Tool.LogHelper;
 
 namespace Wallbox_Verwaltungs_Tool

@@ -92,6 +92,7 @@ namespace Wallbox_Verwaltungs_Tool
             // Global PdfSharp setting that lets PDF generation use installed Windows fonts. It is
             // set once here, before any PDF can be created.
             PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
 
             // Created stopped with a 5 s period. It is a Windows Forms timer, so its Tick handler
             // runs on the UI thread.

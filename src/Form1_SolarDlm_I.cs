@@ -1,5 +1,4 @@
 using System.Linq;
-using Wallbox_Verwaltungs_Tool.CustomControls;
 
 namespace Wallbox_Verwaltungs_Tool {
     public partial class Form1 : Form {
