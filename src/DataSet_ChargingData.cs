@@ -72,15 +72,15 @@ namespace Wallbox_Verwaltungs_Tool
 						// 12.5 gives "12,50" or "12.50".
 						if (language == "de")
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("de-DE"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("de-DE"));
 						}
 						else if (language == "en")
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("en-US"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("en-US"));
 						}
 						else
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("de-DE"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("de-DE"));
 						}
 						
 						// With no tag, TagId and TagName keep their empty-string defaults.
@@ -135,15 +135,15 @@ namespace Wallbox_Verwaltungs_Tool
 
 						if (language == "de")
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("de-DE"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("de-DE"));
 						}
 						else if (language == "en")
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("en-US"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("en-US"));
 						}
 						else
 						{
-							locChargingData.Energy = (locTransaction.consumption / 1000).ToString("F2", new CultureInfo("de-DE"));
+							locChargingData.Energy = (locTransaction.consumption / 1000.0).ToString("F2", new CultureInfo("de-DE"));
 						}
 
 						if (null != locTransaction.tagId)

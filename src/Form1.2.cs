@@ -253,7 +253,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 _savedActiveUI = _activeUI;
-                _activeUI = ActiveUI.Faq;
+                _activeUI = ActiveUI.Imprint;
                 int y = 0;
                 flowLayoutPanelMain.Controls.Clear();
                 flowLayoutPanelMain.AutoScroll = true;
@@ -316,7 +316,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 _savedActiveUI = _activeUI;
-                _activeUI = ActiveUI.Faq;
+                _activeUI = ActiveUI.Agb;
                 int y = 0;
                 flowLayoutPanelMain.Controls.Clear();
                 flowLayoutPanelMain.AutoScroll = true;

@@ -43,7 +43,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// <summary>
         /// The col4 color.
         /// </summary>
-        private static Color _col4;
+        private static Color _col4 = Color.White;
 
         /// <summary>
         /// Creates the form's fixed controls: the menu strip, the main and the two control panels,
