@@ -82,6 +82,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             this.flowLayoutPanelControl2.Name = "flowLayoutPanelControl2";
             this.flowLayoutPanelControl2.Size = new Size(360, 410);
+            this.flowLayoutPanelControl2.AutoScroll = true;
 
             this.pictureBoxLogo.Name = "pictureBoxLogo";
             this.pictureBoxLogo.Size = new Size(300, 60);

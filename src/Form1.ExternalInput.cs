@@ -616,7 +616,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        _dataSet_Dlm.SetToDefault();
+                                        _dataSet_ExternalInput.SetToDefault();
                                     }
 
                                     // The screen is rebuilt whether or not the file gave a data

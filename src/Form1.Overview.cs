@@ -222,7 +222,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Phase-4
-                                    if (btnOpenConfig != null && _actualUser.Userlevel == User.UserLevel.Super)
+                                    if (btnOpenConfig != null && _actualUser.Userlevel == User.UserLevel.Admin)
                                     {
                                         btnOpenConfig.Visible = true;
                                     }

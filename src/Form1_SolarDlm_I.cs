@@ -98,12 +98,12 @@ namespace Wallbox_Verwaltungs_Tool {
                     // " X". Controls.Find searches the whole form for it.
                     string HiddenComboBoxName = comboBox.Name.ToString() + " X";
                     if (Controls.Find(HiddenComboBoxName, true).FirstOrDefault() is ComboBox HiddenComboBox) {
+                        SetComboBoxSelectedItem(HiddenComboBox, comboBox.SelectedIndex);
                         if (HiddenComboBox.SelectedItem?.ToString() is string st) {
                             // The value recorded is read from the hidden "<name> X" box, not from
                             // the visible one, so the two boxes must list matching entries at the
                             // same index. If the hidden box has no selection, nothing is recorded
                             // and only an error is logged.
-                            SetComboBoxSelectedItem(HiddenComboBox, comboBox.SelectedIndex);
                             AddEntryToKeyValueList(comboBox.Name, st, "enum");
                         }
                         else {
@@ -274,8 +274,8 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(labelMdl);
                 w = 83;
                 TextBox textBoxMdl1 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxMdl1SolarDlm" }; 
-                TextBox textBoxMdl2 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit1.ToString(), Location = new Point(505 + w, y), Name = "textBoxMdl2SolarDlm" }; 
-                TextBox textBoxMdl3 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit1.ToString(), Location = new Point(505 + (2 * w), y), Name = "textBoxMdl3SolarDlm" };
+                TextBox textBoxMdl2 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit2.ToString(), Location = new Point(505 + w, y), Name = "textBoxMdl2SolarDlm" }; 
+                TextBox textBoxMdl3 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit3.ToString(), Location = new Point(505 + (2 * w), y), Name = "textBoxMdl3SolarDlm" };
                 textBoxMdl1.TextChanged += new EventHandler(PanelSolarDlmTextBoxTriple_TextChanged);
                 textBoxMdl2.TextChanged += new EventHandler(PanelSolarDlmTextBoxTriple_TextChanged);
                 textBoxMdl3.TextChanged += new EventHandler(PanelSolarDlmTextBoxTriple_TextChanged);

@@ -2468,7 +2468,7 @@ namespace Wallbox_Verwaltungs_Tool
                     var request = new RestRequest("/v1/map/wallbox_name?", Method.Put);
                     request.RequestFormat = DataFormat.Json;
                     request.AddHeader("Authorization", session_id);
-                    string command = "{\"wallbox_name\":\"" + value + "\"}";
+                    string command = "{\"wallbox_name\":" + JsonSerializer.Serialize(value) + "}";
                     request.AddStringBody(command, ContentType.Json);
                     var response = client.Execute(request);
                     if (response.Content != null && response.Content != string.Empty)

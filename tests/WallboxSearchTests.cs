@@ -19,8 +19,9 @@ namespace Wallbox_Verwaltungs_Tool.Tests
                 Task.Run(() => (Task)search.Invoke(form, null)).Wait();
 
                 var found = (List<MdnsDataStruct>)typeof(Form1).GetField("_dnsDataList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                // Stand-ins of other test classes may answer too; only this test's are compared.
                 Assert.Equal(new[] { "100000-041 127.0.40.2", "1000000x042 127.0.40.3" },
-                    found.Select(entry => entry.SerialNumber + " " + entry.Ip).OrderBy(entry => entry).ToArray());
+                    found.Where(entry => entry.Ip.StartsWith("127.0.40.")).Select(entry => entry.SerialNumber + " " + entry.Ip).OrderBy(entry => entry).ToArray());
             }
         }
     }
