@@ -649,7 +649,9 @@ namespace Wallbox_Verwaltungs_Tool
                 ApplyTranslations();
 
                 // Rebuilds the active view so its texts appear in the new language. Views not
-                // listed here keep their current texts until they are reopened.
+                // listed here keep their current texts until they are reopened. The Info and
+                // whitelist views overwrite _savedActiveUI when built, so it is kept for Back.
+                ActiveUI savedActiveUI = _savedActiveUI;
                 switch (_activeUI)
                 {
                     case ActiveUI.Faq:
@@ -696,6 +698,7 @@ namespace Wallbox_Verwaltungs_Tool
                         UI_Whitelist_whitelistModificationUI(_actualChargingParkConfiguration);
                         break;
                 }
+                _savedActiveUI = savedActiveUI;
             }
             catch (Exception exception)
             {
@@ -711,9 +714,23 @@ namespace Wallbox_Verwaltungs_Tool
                 ApplyTranslations();
 
                 // Rebuilds the active view so its texts appear in the new language. Views not
-                // listed here keep their current texts until they are reopened.
+                // listed here keep their current texts until they are reopened. The Info and
+                // whitelist views overwrite _savedActiveUI when built, so it is kept for Back.
+                ActiveUI savedActiveUI = _savedActiveUI;
                 switch (_activeUI)
                 {
+                    case ActiveUI.Faq:
+                        UpdateFaqUI();
+                        break;
+
+                    case ActiveUI.Imprint:
+                        UpdateImprintUI();
+                        break;
+
+                    case ActiveUI.Agb:
+                        UpdateAgbUI();
+                        break;
+
                     case ActiveUI.User:
                         UpdateUserUI();
                         break;
@@ -746,6 +763,7 @@ namespace Wallbox_Verwaltungs_Tool
                         UI_Whitelist_whitelistModificationUI(_actualChargingParkConfiguration);
                         break;
                 }
+                _savedActiveUI = savedActiveUI;
             }
             catch (Exception exception)
             {

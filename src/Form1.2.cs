@@ -593,11 +593,11 @@ namespace Wallbox_Verwaltungs_Tool
                                                                 if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem menu3) 
                                                                 { 
                                                                     menu3.Visible = true;
-                                                                    if (menuStripMainMenu.Items.Find("dlmItem", true).FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = true; }
-                                                                    if (menuStripMainMenu.Items.Find("solarDlmItem", true).FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = true; }
-                                                                    if (menuStripMainMenu.Items.Find("externalInputItem", true).FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = true; }
-                                                                    if (menuStripMainMenu.Items.Find("whiteListItem", true).FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
-                                                                    if (menuStripMainMenu.Items.Find("chargingItem", true).FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
+                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = true; }
+                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = true; }
+                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = true; }
+                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
+                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
                                                                 }
                                                                 break;
                                                             }
@@ -608,11 +608,11 @@ namespace Wallbox_Verwaltungs_Tool
                                                                 if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem menu3) 
                                                                 { 
                                                                     menu3.Visible = true;
-                                                                    if (menuStripMainMenu.Items.Find("dlmItem", true).FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = false; }
-                                                                    if (menuStripMainMenu.Items.Find("solarDlmItem", true).FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = false; }
-                                                                    if (menuStripMainMenu.Items.Find("externalInputItem", true).FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = false; }
-                                                                    if (menuStripMainMenu.Items.Find("whiteListItem", true).FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
-                                                                    if (menuStripMainMenu.Items.Find("chargingItem", true).FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
+                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = false; }
+                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = false; }
+                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = false; }
+                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
+                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
                                                                 }
                                                                 break;
                                                             }

@@ -423,35 +423,35 @@ namespace Wallbox_Verwaltungs_Tool
                             // configMenu.
                             item.Visible = true;
 
-                            var dlmMenuItems = this.menuStripMainMenu.Items.Find("dlmItem", true);
+                            var dlmMenuItems = FindMenuItems("dlmItem");
                             ToolStripMenuItem? subItem = dlmMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = true;
                             }
 
-                            var solarDlmMenuItems = this.menuStripMainMenu.Items.Find("solarDlmItem", true);
+                            var solarDlmMenuItems = FindMenuItems("solarDlmItem");
                             subItem = solarDlmMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = true;
                             }
 
-                            var externalInputMenuItems = this.menuStripMainMenu.Items.Find("externalInputItem", true);
+                            var externalInputMenuItems = FindMenuItems("externalInputItem");
                             subItem = externalInputMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = true;
                             }
 
-                            var whitelistMenuItems = this.menuStripMainMenu.Items.Find("whiteListItem", true);
+                            var whitelistMenuItems = FindMenuItems("whiteListItem");
                             subItem = whitelistMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = true;
                             }
 
-                            var chargingMenuItems = this.menuStripMainMenu.Items.Find("chargingItem", true);
+                            var chargingMenuItems = FindMenuItems("chargingItem");
                             subItem = chargingMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
@@ -484,35 +484,35 @@ namespace Wallbox_Verwaltungs_Tool
                         {
                             item.Visible = true;
 
-                            var dlmMenuItems = this.menuStripMainMenu.Items.Find("dlmItem", true);
+                            var dlmMenuItems = FindMenuItems("dlmItem");
                             ToolStripMenuItem? subItem = dlmMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = false;
                             }
 
-                            var solarDlmMenuItems = this.menuStripMainMenu.Items.Find("solarDlmItem", true);
+                            var solarDlmMenuItems = FindMenuItems("solarDlmItem");
                             subItem = solarDlmMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = false;
                             }
 
-                            var externalInputMenuItems = this.menuStripMainMenu.Items.Find("externalInputItem", true);
+                            var externalInputMenuItems = FindMenuItems("externalInputItem");
                             subItem = externalInputMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = false;
                             }
 
-                            var whitelistMenuItems = this.menuStripMainMenu.Items.Find("whiteListItem", true);
+                            var whitelistMenuItems = FindMenuItems("whiteListItem");
                             subItem = whitelistMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {
                                 subItem.Visible = true;
                             }
 
-                            var chargingMenuItems = this.menuStripMainMenu.Items.Find("chargingItem", true);
+                            var chargingMenuItems = FindMenuItems("chargingItem");
                             subItem = chargingMenuItems.FirstOrDefault() as ToolStripMenuItem;
                             if (subItem is not null)
                             {

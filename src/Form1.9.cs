@@ -302,10 +302,10 @@ namespace Wallbox_Verwaltungs_Tool
                 
                 foreach (var key in keysOne)
                 {
-                    // Find searches nested drop-down items too, because searchAllChildren is true.
+                    // FindMenuItems searches nested drop-down items too.
                     // The item's Name has to match its translation key. A key with no matching
                     // item is skipped without any message.
-                    var menuItem = menuStripMainMenu.Items.Find(key, true).FirstOrDefault();
+                    var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
                     {
                         menuItem.Text = _translator.Translate(key);
@@ -316,7 +316,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 foreach (var key in keysTwo)
                 {
-                    var menuItem = menuStripMainMenu.Items.Find(key, true).FirstOrDefault();
+                    var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
                     {
                         menuItem.Text = _translator.Translate(key);
@@ -327,7 +327,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 foreach (var key in keysThree)
                 {
-                    var menuItem = menuStripMainMenu.Items.Find(key, true).FirstOrDefault();
+                    var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
                     {
                         menuItem.Text = _translator.Translate(key);
@@ -338,7 +338,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 foreach (var key in keysFour)
                 {
-                    var menuItem = menuStripMainMenu.Items.Find(key, true).FirstOrDefault();
+                    var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
                     {
                         menuItem.Text = _translator.Translate(key);
@@ -349,7 +349,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 foreach (var key in keysFive)
                 {
-                    var menuItem = menuStripMainMenu.Items.Find(key, true).FirstOrDefault();
+                    var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
                     {
                         menuItem.Text = _translator.Translate(key);
@@ -374,6 +374,27 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 LogHelper.Logger.Error(ex, "ApplyTranslations: Error");
             }
+        }
+
+        /// <summary>
+        /// Finds the main menu items named key at any depth, as Items.Find(key, true) does under
+        /// Windows. Mono's Find ignores searchAllChildren and sees only the top-level menus.
+        /// </summary>
+        private ToolStripItem[] FindMenuItems(string key, ToolStripItemCollection? items = null)
+        {
+            var found = new List<ToolStripItem>();
+            foreach (ToolStripItem item in items ?? menuStripMainMenu.Items)
+            {
+                if (string.Equals(item.Name, key, StringComparison.OrdinalIgnoreCase))
+                {
+                    found.Add(item);
+                }
+                if (item is ToolStripDropDownItem dropDownItem)
+                {
+                    found.AddRange(FindMenuItems(key, dropDownItem.DropDownItems));
+                }
+            }
+            return found.ToArray();
         }
 
         #region Password encrypted json serialization and deserialization

@@ -29,7 +29,12 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         private static StandIn Box(int n)
         {
-            return new StandIn("127.0.50." + n, "500000-05" + n, "secret", DataFileWithoutReboot());
+            var standIn = new StandIn("127.0.50." + n, "500000-05" + n, "secret", DataFileWithoutReboot());
+            // A fresh stand-in's first answers can outlast the program's one-second timeout.
+            for (int i = 0; i < 5 && !WallboxOf(standIn).SynchronizeJsonData(); i++)
+            {
+            }
+            return standIn;
         }
 
         private static Wallbox WallboxOf(StandIn standIn)
