@@ -668,12 +668,13 @@ namespace Wallbox_Verwaltungs_Tool
                             }
                             else
                             {
-                                // Both bounds are taken from the Date part. The start is midnight
-                                // of the start day and the stop is 23:59:59.000 of the stop day,
-                                // so a range of one day covers that whole day. A stop day before
-                                // the start day is passed on unchanged.
-                                string startTime = dateTimePickerStartTime.Value.Date.ToString("yyyy-MM-ddTHH:mm:ss.fff");
-                                string stopTime = dateTimePickerStopTime.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59).ToString("yyyy-MM-ddTHH:mm:ss.fff");
+                                // Both bounds are taken from the Date part. The start is local
+                                // midnight of the start day and the stop is 23:59:59.000 local of
+                                // the stop day, both sent in UTC (Wallbox appends "Z"), so a range
+                                // of one day covers that whole local day. A stop day before the
+                                // start day is passed on unchanged.
+                                string startTime = dateTimePickerStartTime.Value.Date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
+                                string stopTime = dateTimePickerStopTime.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
 
                                 if (!_dataSet_ChargingData.GetChargingData(wallBox, startTime, stopTime, _translator.Language) && textBox != null)
                                 {
@@ -687,20 +688,20 @@ namespace Wallbox_Verwaltungs_Tool
                             // These keys must match the grid's column names. An unknown key makes
                             // Columns[...] null and the access throws. The outer catch then logs
                             // it, and the remaining headers and the status text stay as they were.
-                            dataGridViewChargingData.Columns["sessionId"].HeaderText = _translator.Translate("transactionIdLoadChargingData");
-                            dataGridViewChargingData.Columns["sessionId"].Width = 60;
-                            dataGridViewChargingData.Columns["startDate"].HeaderText = _translator.Translate("startDateTransactionLoadChargingData");
-                            dataGridViewChargingData.Columns["startDate"].Width = flowLayoutPanelMainHeightOffset;
-                            dataGridViewChargingData.Columns["startTime"].HeaderText = _translator.Translate("startTimeTransactionLoadChargingData");
-                            dataGridViewChargingData.Columns["startTime"].Width = flowLayoutPanelMainHeightOffset;
-                            dataGridViewChargingData.Columns["duration"].HeaderText = _translator.Translate("durationLoadChargingData");
-                            dataGridViewChargingData.Columns["duration"].Width = flowLayoutPanelMainHeightOffset;
-                            dataGridViewChargingData.Columns["energy"].HeaderText = _translator.Translate("energyLoadChargingData");
-                            dataGridViewChargingData.Columns["energy"].Width = flowLayoutPanelMainHeightOffset;
-                            dataGridViewChargingData.Columns["tagId"].HeaderText = _translator.Translate("tagIdLoadChargingData");
-                            dataGridViewChargingData.Columns["tagId"].Width = flowLayoutPanelMainHeightOffset;
-                            dataGridViewChargingData.Columns["tagName"].HeaderText = _translator.Translate("tagNameLoadChargingData");
-                            dataGridViewChargingData.Columns["tagName"].Width = textBoxInfoLocationOffsetY;
+                            dataGridViewChargingData.Columns["SessionId"].HeaderText = _translator.Translate("transactionIdLoadChargingData");
+                            dataGridViewChargingData.Columns["SessionId"].Width = 60;
+                            dataGridViewChargingData.Columns["StartDate"].HeaderText = _translator.Translate("startDateTransactionLoadChargingData");
+                            dataGridViewChargingData.Columns["StartDate"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["StartTime"].HeaderText = _translator.Translate("startTimeTransactionLoadChargingData");
+                            dataGridViewChargingData.Columns["StartTime"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["Duration"].HeaderText = _translator.Translate("durationLoadChargingData");
+                            dataGridViewChargingData.Columns["Duration"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["Energy"].HeaderText = _translator.Translate("energyLoadChargingData");
+                            dataGridViewChargingData.Columns["Energy"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["TagId"].HeaderText = _translator.Translate("tagIdLoadChargingData");
+                            dataGridViewChargingData.Columns["TagId"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["TagName"].HeaderText = _translator.Translate("tagNameLoadChargingData");
+                            dataGridViewChargingData.Columns["TagName"].Width = textBoxInfoLocationOffsetY;
 
                             if (textBox != null) { textBox.Text = _translator.Translate("infoMessage1LoadChargingData"); }
                         }

@@ -380,7 +380,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// Finds the main menu items named key at any depth, as Items.Find(key, true) does under
         /// Windows. Mono's Find ignores searchAllChildren and sees only the top-level menus.
         /// </summary>
-        private ToolStripItem[] FindMenuItems(string key, ToolStripItemCollection? items = null)
+        private ToolStripItem[] FindMenuItems(string key, ToolStripItemCollection items = null)
         {
             var found = new List<ToolStripItem>();
             foreach (ToolStripItem item in items ?? menuStripMainMenu.Items)

@@ -175,7 +175,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     LogHelper.Logger.Error("UI_Whitelist_ButtonDeleteWhitelists_Click: Wallbox " + _actualChargingParkConfiguration.Wallboxes[i].SerialNumber + " not synchronized.");
 
-                                    UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info6UI_Whitelist_ButtonDeleteWhitelists") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info7UI_Whitelist_ButtonDeleteWhitelists"), true, false);
+                                    UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info6UI_Whitelist_ButtonDeleteWhitelists") + _actualChargingParkConfiguration.Wallboxes[i].SerialNumber + _translator.Translate("info7UI_Whitelist_ButtonDeleteWhitelists"), true, false);
                                 }
                             }
                         }
@@ -269,7 +269,7 @@ namespace Wallbox_Verwaltungs_Tool
                                                         {
                                                             LogHelper.Logger.Error("UI_Whitelist_PanelWhitelistControlButtons_Click: Wallbox " + _actualChargingParkConfiguration.Wallboxes[i].Name + " not synchronized.");
 
-                                                            UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info4UI_Whitelist_PanelWhitelistControlButtons") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info5UI_Whitelist_PanelWhitelistControlButtons"), true, false);
+                                                            UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info4UI_Whitelist_PanelWhitelistControlButtons") + _actualChargingParkConfiguration.Wallboxes[i].SerialNumber + _translator.Translate("info5UI_Whitelist_PanelWhitelistControlButtons"), true, false);
                                                         }
                                                     }
                                                 }

@@ -218,7 +218,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new Point(505, y),
                     Name = "checkBoxSelectAllTargets"
                 };
-                checkBoxSelectAllTargets.CheckedChanged += UI_Whitelist_TargetSelectAllCheckBox_CheckedChanged;
+                // Click, not CheckedChanged: the ItemCheck handler sets Checked itself, and unticking
+                // one target would otherwise untick them all.
+                checkBoxSelectAllTargets.Click += UI_Whitelist_TargetSelectAllCheckBox_CheckedChanged;
                 panelWhitelist.Controls.Add(checkBoxSelectAllTargets);
 
                 y += 35;

@@ -1755,8 +1755,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             try
             {
-                RestWhitelistSetNewList();
-                returnValue = true;
+                returnValue = RestWhitelistSetNewList();
             }
             catch (Exception ex)
             {
@@ -1771,11 +1770,11 @@ namespace Wallbox_Verwaltungs_Tool
 
             try
             {
-                RestWhitelistPostClearList();
+                returnValue = RestWhitelistPostClearList();
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "SetWhitelist: Error");
+                LogHelper.Logger.Error(ex, "ClearWhitelist: Error");
             }
             return returnValue;
         }

@@ -18,11 +18,12 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         /// <summary>
         /// The keys the program asks for: every literal Translate("...") key, the menu keys of
-        /// ApplyTranslations and the meter locations.
+        /// ApplyTranslations, the meter locations and the charging states a wallbox reports (the
+        /// stand-in's A1, B1 and C2), which the overview translates as they come.
         /// </summary>
         private static IEnumerable<string> KeysOfTheProgram()
         {
-            var keys = new HashSet<string>(new Meter().GetAllLocations());
+            var keys = new HashSet<string>(new Meter().GetAllLocations()) { "A1", "B1", "C2" };
             foreach (string file in Directory.GetFiles(SourceFolder(), "*.cs"))
             {
                 string code = File.ReadAllText(file);
