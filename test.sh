@@ -8,7 +8,8 @@ dotnet build tests/Wallbox_Verwaltungs_Tool.Tests.csproj
 if [ "$(id -u)" = 0 ] && command -v ip >/dev/null; then
     ns="wvt-test-$$"
     ip netns add "$ns"
-    trap 'ip netns del "$ns"' EXIT
+    # Stand-ins left behind by a test host that died are ended with the namespace.
+    trap 'ip netns pids "$ns" | xargs -r kill 2>/dev/null; ip netns del "$ns"' EXIT
     ip netns exec "$ns" ip link set lo up
     ip netns exec "$ns" ip link set lo multicast on
     ip netns exec "$ns" ip route add 224.0.0.0/4 dev lo
