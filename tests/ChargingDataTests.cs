@@ -3,6 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -13,18 +15,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class ChargingDataTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        private static object Call(Form1 form, string method, params object[] args)
-        {
-            return typeof(Form1).GetMethod(method, Private).Invoke(form, args);
-        }
-
-        private static T Field<T>(Form1 form, string name)
-        {
-            return (T)typeof(Form1).GetField(name, Private).GetValue(form);
-        }
-
         /// <summary>
         /// The charging data view of a park that holds one wallbox with its password.
         /// </summary>

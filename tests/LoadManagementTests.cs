@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -12,8 +14,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class LoadManagementTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
         /// <summary>
         /// The stand-in's data with no reboot keys: a write that asks for a reboot makes
         /// RestSetMultipleParameter show a modal message box, which no test can close.
@@ -61,7 +61,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
         private static Form1 FormWith(Meter meter, params StandIn[] standIns)
         {
             var form = new Form1();
-            var park = (ChargingParkConfiguration)typeof(Form1).GetField("_actualChargingParkConfiguration", Private).GetValue(form);
+            var park = Field<ChargingParkConfiguration>(form, "_actualChargingParkConfiguration");
             foreach (StandIn standIn in standIns)
                 park.AddWallboxToList(WallboxOf(standIn));
             if (meter != null)
@@ -83,7 +83,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         private static T Find<T>(Form1 form, string panel, string name) where T : Control
         {
-            var main = (FlowLayoutPanel)typeof(Form1).GetField("flowLayoutPanelMain", Private).GetValue(form);
+            var main = Field<FlowLayoutPanel>(form, "flowLayoutPanelMain");
             return (T)main.Controls[panel].Controls[name];
         }
 
@@ -92,15 +92,15 @@ namespace Wallbox_Verwaltungs_Tool.Tests
         /// </summary>
         private static string Press(Form1 form, string handler, string button, string messageBox)
         {
-            var buttons = (FlowLayoutPanel)typeof(Form1).GetField("flowLayoutPanelControl2", Private).GetValue(form);
+            var buttons = Field<FlowLayoutPanel>(form, "flowLayoutPanelControl2");
             Call(form, handler, buttons.Controls[button]);
-            var messages = (FlowLayoutPanel)typeof(Form1).GetField("flowLayoutPanelControl", Private).GetValue(form);
+            var messages = Field<FlowLayoutPanel>(form, "flowLayoutPanelControl");
             return messages.Controls[messageBox].Text;
         }
 
         private static string Translate(Form1 form, string key)
         {
-            return ((Translator)typeof(Form1).GetField("_translator", Private).GetValue(form)).Translate(key);
+            return Field<Translator>(form, "_translator").Translate(key);
         }
 
         private static void Write(StandIn standIn, string keyValues)

@@ -1,6 +1,8 @@
 using System.Reflection;
 using System.Text.Json;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -10,8 +12,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class ParkFileTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
         /// <summary>
         /// The options every File handler of Form1.10.cs gives JsonSerializer.
         /// </summary>
@@ -23,7 +23,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         private static ChargingParkConfiguration Park(Form1 form)
         {
-            return (ChargingParkConfiguration)typeof(Form1).GetField("_actualChargingParkConfiguration", Private).GetValue(form);
+            return Field<ChargingParkConfiguration>(form, "_actualChargingParkConfiguration");
         }
 
         private static object Call(Form1 form, string method, object argument)
@@ -97,7 +97,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
             // A User-limited import sets the menus of the User level.
             Call(form, "UpdateMenuStrip", User.UserLevel.User);
-            var menus = (MenuStrip)typeof(Form1).GetField("menuStripMainMenu", Private).GetValue(form);
+            var menus = Field<MenuStrip>(form, "menuStripMainMenu");
             var configMenu = menus.Items.Cast<ToolStripItem>().OfType<ToolStripMenuItem>().Single(item => item.Name == "configMenu");
             Assert.Equal(new[] { "whiteListItem", "chargingItem" },
                 configMenu.DropDownItems.Cast<ToolStripItem>().Where(item => item.Available).Select(item => item.Name).ToArray());

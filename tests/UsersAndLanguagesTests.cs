@@ -2,6 +2,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -10,13 +12,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class UsersAndLanguagesTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        private static T Field<T>(Form1 form, string name)
-        {
-            return (T)typeof(Form1).GetField(name, Private).GetValue(form);
-        }
-
         private static void Call(Form1 form, string method, object sender = null)
         {
             typeof(Form1).GetMethod(method, Private).Invoke(form, new[] { sender, EventArgs.Empty });

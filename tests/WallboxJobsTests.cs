@@ -2,6 +2,8 @@ using System.Drawing;
 using System.Reflection;
 using System.Text.Json;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -12,18 +14,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class WallboxJobsTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        private static object Call(Form1 form, string method, params object[] args)
-        {
-            return typeof(Form1).GetMethod(method, Private).Invoke(form, args);
-        }
-
-        private static T Field<T>(Form1 form, string name)
-        {
-            return (T)typeof(Form1).GetField(name, Private).GetValue(form);
-        }
-
         /// <summary>
         /// The form of a logged-in Admin with these wallboxes, shown so that the visibility of the
         /// card buttons can be read.

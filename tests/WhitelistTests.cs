@@ -1,6 +1,8 @@
 using System.IO;
 using System.Reflection;
 
+using static Wallbox_Verwaltungs_Tool.Tests.FormAccess;
+
 namespace Wallbox_Verwaltungs_Tool.Tests
 {
     /// <summary>
@@ -11,13 +13,6 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     /// </summary>
     public class WhitelistTests
     {
-        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        private static T Field<T>(Form1 form, string name)
-        {
-            return (T)typeof(Form1).GetField(name, Private).GetValue(form);
-        }
-
         /// <summary>
         /// The whitelist view of a park holding the given wallboxes, on a shown form.
         /// </summary>
