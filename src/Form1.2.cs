@@ -189,10 +189,10 @@ namespace Wallbox_Verwaltungs_Tool
                 _savedActiveUI = _activeUI;
                 _activeUI = ActiveUI.Faq;
                 int y = 0;
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = true;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 var buttonBack = new Button
                 {
@@ -255,10 +255,10 @@ namespace Wallbox_Verwaltungs_Tool
                 _savedActiveUI = _activeUI;
                 _activeUI = ActiveUI.Imprint;
                 int y = 0;
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = true;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 var buttonBack = new Button
                 {
@@ -318,10 +318,10 @@ namespace Wallbox_Verwaltungs_Tool
                 _savedActiveUI = _activeUI;
                 _activeUI = ActiveUI.Agb;
                 int y = 0;
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = true;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 var buttonBack = new Button
                 {
@@ -388,10 +388,10 @@ namespace Wallbox_Verwaltungs_Tool
                 _actualChargingParkConfiguration.ClearAll();
                 _activeUI = ActiveUI.User;
                 int y = 0;
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = true;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 y = 20;
                 //Create new panel

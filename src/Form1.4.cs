@@ -9,6 +9,21 @@ namespace Wallbox_Verwaltungs_Tool
     public partial class Form1 : Form
     {
         /// <summary>
+        /// Empties the panel and disposes the controls it held. Every view is built anew on each
+        /// call, so the controls of the view it replaces would otherwise stay alive with their
+        /// window handles and handlers.
+        /// </summary>
+        private static void ClearAndDisposeControls(Control panel)
+        {
+            List<Control> removed = panel.Controls.Cast<Control>().ToList();
+            panel.Controls.Clear();
+            foreach (Control control in removed)
+            {
+                control.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Rebuilds the whole overview: first the action tiles, chosen by the user's rights and by
         /// what is configured, then one card per wallbox with its live values and actions, then one
         /// card per meter. The sync state of each wallbox may be changed while its card is built.
@@ -49,10 +64,10 @@ namespace Wallbox_Verwaltungs_Tool
                 int yPosition = 0;
                 // The panels are emptied and everything is rebuilt on every call. Nothing from a
                 // previous overview is reused.
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = true;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
                 base.ActiveControl = flowLayoutPanelMain;
                 if (_actualChargingParkConfiguration.Wallboxes.Count > 0)
                 {

@@ -120,11 +120,11 @@ namespace Wallbox_Verwaltungs_Tool
                 // 35.
                 long nextControlStartHeight = 5;
 
-                this.flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 this.flowLayoutPanelMain.AutoScroll = true;
 
-                this.flowLayoutPanelControl.Controls.Clear();
-                this.flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 // Rebuilding discards every queued, unsaved change, so Reload also drops edits
                 // that were not yet saved.

@@ -94,11 +94,11 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // Removes whatever screen was shown before, so only the DLM controls remain in the
                 // three panels.
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = false;
 
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 // Control buttons:
                 Button backButton = new()

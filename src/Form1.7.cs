@@ -322,10 +322,10 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // Because the areas are cleared first, an exception further down leaves the main
                 // area empty; the outer catch only logs.
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = false;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 #region Control Elemente
 
@@ -659,9 +659,11 @@ namespace Wallbox_Verwaltungs_Tool
                             && panelChargingData.Controls["dateTimePickerStopTime"] is DateTimePicker dateTimePickerStopTime)
                         {
                             // Loading everything ignores both date pickers.
+                            bool loaded;
                             if (loadAllData)
                             {
-                                if (!_dataSet_ChargingData.GetChargingData(wallBox, _translator.Language) && textBox != null)
+                                loaded = _dataSet_ChargingData.GetChargingData(wallBox, _translator.Language);
+                                if (!loaded && textBox != null)
                                 {
                                     textBox.Text = _translator.Translate("infoMessage2LoadChargingData");
                                 }
@@ -676,7 +678,8 @@ namespace Wallbox_Verwaltungs_Tool
                                 string startTime = dateTimePickerStartTime.Value.Date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
                                 string stopTime = dateTimePickerStopTime.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
 
-                                if (!_dataSet_ChargingData.GetChargingData(wallBox, startTime, stopTime, _translator.Language) && textBox != null)
+                                loaded = _dataSet_ChargingData.GetChargingData(wallBox, startTime, stopTime, _translator.Language);
+                                if (!loaded && textBox != null)
                                 {
                                     textBox.Text = _translator.Translate("infoMessage2LoadChargingData");
                                 }
@@ -703,7 +706,9 @@ namespace Wallbox_Verwaltungs_Tool
                             dataGridViewChargingData.Columns["TagName"].HeaderText = _translator.Translate("tagNameLoadChargingData");
                             dataGridViewChargingData.Columns["TagName"].Width = textBoxInfoLocationOffsetY;
 
-                            if (textBox != null) { textBox.Text = _translator.Translate("infoMessage1LoadChargingData"); }
+                            // The success message only follows a fetch that succeeded, so a failure
+                            // message written above stays.
+                            if (loaded && textBox != null) { textBox.Text = _translator.Translate("infoMessage1LoadChargingData"); }
                         }
                         else if (textBox != null) { textBox.Text = _translator.Translate("infoMessage2LoadChargingData"); }
                     }

@@ -577,9 +577,9 @@ namespace Wallbox_Verwaltungs_Tool
                 return false;
             }
 
-            // The accepted range is 0 through 1023 inclusive. "80" passes, while "8080" and "-1"
-            // fail, and non-numeric text is rejected above.
-            if (port < 0 || port > 1023)
+            // The accepted range is 0 through 65535 inclusive. "80" and "8080" pass, while
+            // "70000" and "-1" fail, and non-numeric text is rejected above.
+            if (port < 0 || port > 65535)
             {
                 return false;
             }

@@ -16,11 +16,11 @@ namespace Wallbox_Verwaltungs_Tool
                 // operation, so this prefix must not contain a space.
                 string iden = "xxxxxx-xxx";
 
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = false;
 
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 // The Name is the key that the lock and unlock methods look up. The Tag carries
                 // the operation that the click handler reads.

@@ -235,7 +235,11 @@ namespace Wallbox_Verwaltungs_Tool
                                         // table are what gets written.
                                         targetWhitelist = UI_Whitelist_GetWhitelistFromDataGridView();
 
-                                        if (targetWhitelist != null)
+                                        // The blank row that an empty grid shows is no entry, so a
+                                        // grid holding only that row counts as an empty list.
+                                        targetWhitelist.RemoveAll(entry => entry.id == "" && entry.number == "" && entry.name == "" && entry.tagType == "");
+
+                                        if (targetWhitelist.Count > 0)
                                         {
                                             if (panelWhitelist.Controls["targetSelectListBoxWallboxWhitelist"] is CheckedListBox targetWallboxesCheckedList)
                                             {

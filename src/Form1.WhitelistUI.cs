@@ -43,11 +43,11 @@ namespace Wallbox_Verwaltungs_Tool
                 // operation, so this prefix must not contain a space.
                 string uiTag = "xxxxxx-xxx";
 
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = false;
 
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
 
                 #region Control Elemente
 

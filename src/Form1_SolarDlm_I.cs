@@ -127,12 +127,12 @@ namespace Wallbox_Verwaltungs_Tool {
                 _activeUI = ActiveUI.SolarDlm;
                 int y = 5;
                 string tag = "xxxxxx-xxx";
-                flowLayoutPanelMain.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelMain);
                 // Scrolling is turned off here because panelMain's height is fitted to its rows
                 // below.
                 flowLayoutPanelMain.AutoScroll = false;
-                flowLayoutPanelControl.Controls.Clear();
-                flowLayoutPanelControl2.Controls.Clear();
+                ClearAndDisposeControls(flowLayoutPanelControl);
+                ClearAndDisposeControls(flowLayoutPanelControl2);
                 // Each button's Name is the key that LockButtonsSolarDlmUI and
                 // UnlockButtonsSolarDlmUI look up, so renaming a button breaks locking. The Tag
                 // keeps the same two-part, space-separated shape as the wallbox panel buttons.

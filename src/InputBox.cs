@@ -126,8 +126,9 @@ namespace Wallbox_Verwaltungs_Tool
                 btnOk.Click += (sender, e) =>
                 {
                     // Reads the item selected when OK is clicked, not the one preselected at
-                    // construction.
-                    InputText = cbInput.SelectedItem.ToString() ?? string.Empty;
+                    // construction. Text typed that matches no item leaves no selection, and the
+                    // typed text is returned.
+                    InputText = cbInput.SelectedItem?.ToString() ?? cbInput.Text;
                     Close();
                 };
             }
@@ -178,7 +179,7 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 btnOk.Click += (sender, e) =>
                 {
-                    InputText = cbInput.SelectedItem.ToString() ?? string.Empty;
+                    InputText = cbInput.SelectedItem?.ToString() ?? cbInput.Text;
                     Close();
                 };
             }
@@ -187,7 +188,7 @@ namespace Wallbox_Verwaltungs_Tool
         // Staticmethode für einfachen Aufruf
         public static String Show(String message, String title, Point location)
         {
-            var inputBox = new InputBox(message, title, "", location, false);
+            using var inputBox = new InputBox(message, title, "", location, false);
             // Any result other than OK gives an empty string, so callers cannot tell an aborted
             // dialog from an empty entry.
             return inputBox.ShowDialog() == DialogResult.OK ? inputBox.InputText : string.Empty;
@@ -195,25 +196,25 @@ namespace Wallbox_Verwaltungs_Tool
 
         public static String Show(String message, String title, String prefilled, Point location)
         {
-            var inputBox = new InputBox(message, title, prefilled, location, false);
+            using var inputBox = new InputBox(message, title, prefilled, location, false);
             return inputBox.ShowDialog() == DialogResult.OK ? inputBox.InputText : string.Empty;
         }
 
         public static String Show(String message, String title, String prefilled, Point location, Boolean passwordInput)
         {
-            var inputBox = new InputBox(message, title, prefilled, location, passwordInput);
+            using var inputBox = new InputBox(message, title, prefilled, location, passwordInput);
             return inputBox.ShowDialog() == DialogResult.OK ? inputBox.InputText : string.Empty;
         }
 
         public static String Show(String message, String title, String[] comboBoxContent, Point location)
         {
-            var inputBox = new InputBox(message, title, comboBoxContent, location);
+            using var inputBox = new InputBox(message, title, comboBoxContent, location);
             return inputBox.ShowDialog() == DialogResult.OK ? inputBox.InputText : string.Empty;
         }
 
         public static String Show(String message, String title, List<String> comboBoxContent, Point location)
         {
-            var inputBox = new InputBox(message, title, comboBoxContent, location);
+            using var inputBox = new InputBox(message, title, comboBoxContent, location);
             return inputBox.ShowDialog() == DialogResult.OK ? inputBox.InputText : string.Empty;
         }
 

@@ -113,7 +113,18 @@ namespace Wallbox_Verwaltungs_Tool.Tests
         {
             Assert.False(Form1.IsValidIpAddress("999.1.1"));
             Assert.False(Form1.IsValidPortNumber("70000"));
-            Assert.True(Form1.IsValidIpAddress("127.0.50.20") && Form1.IsValidPortNumber("502"));
+            Assert.True(Form1.IsValidIpAddress("127.0.50.20") && Form1.IsValidPortNumber("502") && Form1.IsValidPortNumber("5020"));
+
+            // A model or location typed in that matches no listed one is returned as typed.
+            foreach (var box in new[] { new InputBox("", "", new Meter().GetAllModels(), Point.Empty), new InputBox("", "", new Meter().GetAllLocations(), Point.Empty) })
+            {
+                var list = (ComboBox)typeof(InputBox).GetField("cbInput", Private).GetValue(box);
+                list.SelectedIndex = -1;
+                list.Text = "Hall meter";
+                typeof(Control).GetMethod("OnClick", Private).Invoke(typeof(InputBox).GetField("btnOk", Private).GetValue(box), new object[] { EventArgs.Empty });
+                Assert.Equal("Hall meter", box.InputText);
+                box.Dispose();
+            }
 
             var park = new ChargingParkConfiguration();
             park.AddMeterToList(MeterOf("Modbus TCP meter", "Grid"));

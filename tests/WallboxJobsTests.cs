@@ -100,6 +100,10 @@ namespace Wallbox_Verwaltungs_Tool.Tests
                 Assert.NotEqual("0 s", Tagged<Label>(card, "duration2Label").Text);
                 Assert.Equal(Field<Translator>(form, "_translator").Translate("C2"), Tagged<Label>(card, "evState2Label").Text);
                 Assert.Equal(new[] { "16 A", "16 A", "16 A" }, new[] { "currentL1Label", "currentL2Label", "currentL3Label" }.Select(tag => Tagged<Label>(card, tag).Text));
+
+                // A rebuilt overview disposes the cards it replaces.
+                Call(form, "UpdateOverviewUI");
+                Assert.True(card.IsDisposed);
             }
         }
 

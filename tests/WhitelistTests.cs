@@ -121,6 +121,14 @@ namespace Wallbox_Verwaltungs_Tool.Tests
                     Assert.Equal(new[] { "04BB Bernd Meyer" }, Tags("100000-601", "127.0.60.2"));
                     Assert.Equal(new[] { "04BB Bernd Meier" }, Tags("100000-602", "127.0.60.3"));
                     Assert.Contains("100000-603", Info(form));
+
+                    // A source with no tags leaves the grid its blank row only, and Save writes nothing.
+                    Assert.True(source.ClearWhitelist());
+                    Find<ComboBox>(form, "comboBoxWallboxWhitelist").SelectedIndex = 1;
+                    Find<ComboBox>(form, "comboBoxWallboxWhitelist").SelectedIndex = 2;
+                    Assert.Equal(new[] { "" }, GridIds(form));
+                    ((Button)Field<FlowLayoutPanel>(form, "flowLayoutPanelControl2").Controls["Save"]).PerformClick();
+                    Assert.Equal(new[] { "04BB Bernd Meyer" }, Tags("100000-601", "127.0.60.2"));
                 }
             }
         }
