@@ -174,8 +174,9 @@ namespace Wallbox_Verwaltungs_Tool
 
                                         LoadChargingData(false);
 
-                                        // Show status
-                                        if (tbox != null)
+                                        // Show status, unless the load ended in its failure
+                                        // message
+                                        if (tbox != null && tbox.Text != _translator.Translate("infoMessage2LoadChargingData"))
                                         {
                                             tbox.Text = _translator.Translate("Info1PanelChargingDataControlButtons");
                                         }
@@ -192,8 +193,9 @@ namespace Wallbox_Verwaltungs_Tool
                                         // Load and LoadAll differ only in this flag.
                                         LoadChargingData(true);
 
-                                        // Show status
-                                        if (tbox != null)
+                                        // Show status, unless the load ended in its failure
+                                        // message
+                                        if (tbox != null && tbox.Text != _translator.Translate("infoMessage2LoadChargingData"))
                                         {
                                             tbox.Text = _translator.Translate("Info1PanelChargingDataControlButtons");
                                         }

@@ -125,13 +125,9 @@ namespace Wallbox_Verwaltungs_Tool.Tests
             Call(form, "PanelChargingDataControlButtons_Click", load, EventArgs.Empty);
 
             Assert.Empty(Rows(form));
-            Control message = Field<FlowLayoutPanel>(form, "flowLayoutPanelControl").Controls["textBoxChargingData"];
-            Assert.Equal(Field<Translator>(form, "_translator").Translate("Info1PanelChargingDataControlButtons"), message.Text);
+            Assert.Equal(Field<Translator>(form, "_translator").Translate("infoMessage2LoadChargingData"),
+                Field<FlowLayoutPanel>(form, "flowLayoutPanelControl").Controls["textBoxChargingData"].Text);
             Assert.True(load.Enabled);
-
-            // The load itself ends in its failure message, not in the one of a load that worked.
-            Call(form, "LoadChargingData", true);
-            Assert.Equal(Field<Translator>(form, "_translator").Translate("infoMessage2LoadChargingData"), message.Text);
         }
 
         private static string PdfText(string pdf)
