@@ -653,9 +653,9 @@ namespace Wallbox_Verwaltungs_Tool
                             // Example: "-5" is rewritten to "0".
                             id = 0;
                         }
-                        else if (id > flowLayoutPanelMainHeightOffset)
+                        else if (id > 100)
                         {
-                            id = flowLayoutPanelMainHeightOffset;
+                            id = 100;
                         }
                         // Assigning Text can raise TextChanged again. The value is already
                         // clamped, so the second pass writes the same text.

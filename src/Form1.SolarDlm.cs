@@ -797,7 +797,7 @@ public partial class Form1 : Form
                         catch
                         {
                             textBox.Text = "100";
-                            _dataSet_SolarDlm.MainDistributionLimit1 = flowLayoutPanelMainHeightOffset;
+                            _dataSet_SolarDlm.MainDistributionLimit1 = 100;
                         }
 
                         break;
@@ -854,7 +854,7 @@ public partial class Form1 : Form
                         catch
                         {
                             textBox.Text = "100";
-                            _dataSet_SolarDlm.MainDistributionLimit2 = flowLayoutPanelMainHeightOffset;
+                            _dataSet_SolarDlm.MainDistributionLimit2 = 100;
                         }
 
                         break;
@@ -911,7 +911,7 @@ public partial class Form1 : Form
                         catch
                         {
                             textBox.Text = "100";
-                            _dataSet_SolarDlm.MainDistributionLimit3 = flowLayoutPanelMainHeightOffset;
+                            _dataSet_SolarDlm.MainDistributionLimit3 = 100;
                         }
 
                         break;

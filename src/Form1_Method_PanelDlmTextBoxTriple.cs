@@ -606,7 +606,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                                     //..........................
                                     // Update data set (corrected).
-                                    _dataSet_Dlm.MainDistributionLimit1 = flowLayoutPanelMainHeightOffset;
+                                    _dataSet_Dlm.MainDistributionLimit1 = 100;
 
                                 } // catch
 
@@ -685,7 +685,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                                     //..........................
                                     // Update data set (corrected).
-                                    _dataSet_Dlm.MainDistributionLimit2 = flowLayoutPanelMainHeightOffset;
+                                    _dataSet_Dlm.MainDistributionLimit2 = 100;
 
                                 } // catch
 
@@ -764,7 +764,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                                     //..........................
                                     // Update data set (corrected).
-                                    _dataSet_Dlm.MainDistributionLimit3 = flowLayoutPanelMainHeightOffset;
+                                    _dataSet_Dlm.MainDistributionLimit3 = 100;
 
                                 } // catch
 
