@@ -262,7 +262,7 @@ namespace Wallbox_Verwaltungs_Tool
                         combobox10.SelectedIndex = 0;
                     }
                 }
-                else
+                if (combobox10.SelectedIndex < 0 && combobox10.Items.Count > 0)
                     combobox10.SelectedIndex = 0;
 
                 // Set use variable:

@@ -170,7 +170,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 // anything, and SelectedItem below is then null.
                 if (_dataSet_SolarDlm.Wallbox != string.Empty) {
                     try { comboBoxWallbox.SelectedItem = _dataSet_SolarDlm.Wallbox; } catch { comboBoxWallbox.SelectedIndex = 0; }
-                } else { comboBoxWallbox.SelectedIndex = 0; }
+                } else if (comboBoxWallbox.Items.Count > 0) { comboBoxWallbox.SelectedIndex = 0; }
                 // The selection is written back to _dataSet_SolarDlm, so the data set matches what
                 // is shown even after a fallback to index 0.
                 if (comboBoxWallbox.SelectedItem?.ToString() is string stringWallbox) {
@@ -190,7 +190,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 }
                 if (_dataSet_SolarDlm.Meter != string.Empty) {
                     try { comboBoxMeter.SelectedItem = _dataSet_SolarDlm.Meter; } catch { comboBoxMeter.SelectedIndex = 0; }
-                } else { comboBoxMeter.SelectedIndex = 0; }
+                } else if (comboBoxMeter.Items.Count > 0) { comboBoxMeter.SelectedIndex = 0; }
                 if (comboBoxMeter.SelectedItem?.ToString() is string stringMeter) {
                     _dataSet_SolarDlm.Meter = stringMeter;
                 }
