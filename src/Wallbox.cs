@@ -638,6 +638,7 @@ namespace Wallbox_Verwaltungs_Tool
                     valueArray[0] = jsonElement[0].GetInt32();
                     valueArray[1] = jsonElement[1].GetInt32();
                     valueArray[2] = jsonElement[2].GetInt32();
+                    returnValue = true;
                 }
             }
             catch (Exception ex)
@@ -974,7 +975,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     {
                                         _firmwareVersion = string.Empty;
                                     }
-
+                                    returnValue = true;
                                 }
                             }
                         }

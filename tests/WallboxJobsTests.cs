@@ -117,6 +117,18 @@ namespace Wallbox_Verwaltungs_Tool.Tests
         }
 
         [Fact]
+        public void FirmwareVersionIsReadFromTheStandIn()
+        {
+            using (var standIn = new StandIn("127.0.30.10", "100000-031", "secret"))
+            {
+                Wallbox wallbox = WithPassword(standIn, "Synchronized");
+
+                Assert.True(wallbox.SynchronizeFirmwareVersionData());
+                Assert.Equal("1.12.3", wallbox.FirmwareVersion);
+            }
+        }
+
+        [Fact]
         public void SetIpMovesTheWallboxToItsNewAddress()
         {
             using (var standIn = new StandIn("127.0.30.4", "100000-031", "secret"))
