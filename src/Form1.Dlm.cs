@@ -397,14 +397,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // The whole data set is replaced by the values read back from
                                     // the master. If no configured wallbox matches the master
-                                    // serial, the current values stay unchanged.
+                                    // serial, or the master gives no values, the current values
+                                    // stay unchanged.
                                     if (_dataSet_Dlm.MasterWallbox == wallbox.SerialNumber)
                                     {
                                         DataSet_Dlm? dataSet = new DataSet_Dlm();
 
-                                        wallbox.GetDataSetDlm(ref dataSet);
-
-                                        _dataSet_Dlm = dataSet;
+                                        if (wallbox.GetDataSetDlm(ref dataSet))
+                                        {
+                                            _dataSet_Dlm = dataSet;
+                                        }
 
                                         UpdateDlmUI();
                                     }

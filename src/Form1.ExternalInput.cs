@@ -583,9 +583,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     {
                                         DataSet_ExternalInput dataset_ExternalInput = new DataSet_ExternalInput();
                                         // The read fills the fresh instance. The screen's data set
-                                        // is replaced only if this call returns without throwing.
-                                        wallbox.GetDataSetExternalInput(ref dataset_ExternalInput);
-                                        _dataSet_ExternalInput = dataset_ExternalInput;
+                                        // is replaced only if this call reports values.
+                                        if (wallbox.GetDataSetExternalInput(ref dataset_ExternalInput))
+                                        {
+                                            _dataSet_ExternalInput = dataset_ExternalInput;
+                                        }
                                         UpdateExternalInputUI();
                                     }
                                 }

@@ -300,12 +300,14 @@ public partial class Form1 : Form
                                 {
                                     if (_dataSet_SolarDlm.Wallbox == wallbox.SerialNumber)
                                     {
-                                        // The fresh data set replaces the current one only after
-                                        // GetDataSetSolarDlm returns. An exception therefore
-                                        // leaves the previous values and the UI unchanged.
+                                        // The fresh data set replaces the current one only when
+                                        // GetDataSetSolarDlm reports values. A failed read
+                                        // therefore leaves the previous values unchanged.
                                         DataSet_SolarDlm newSolarDlm = new DataSet_SolarDlm();
-                                        wallbox.GetDataSetSolarDlm(ref newSolarDlm);
-                                        _dataSet_SolarDlm = newSolarDlm;
+                                        if (wallbox.GetDataSetSolarDlm(ref newSolarDlm))
+                                        {
+                                            _dataSet_SolarDlm = newSolarDlm;
+                                        }
                                         UpdateSolarDlmUI();
                                     }
                                 }

@@ -1283,8 +1283,8 @@ namespace Wallbox_Verwaltungs_Tool
         public bool GetDataSetSolarDlm(ref DataSet_SolarDlm dataSet_SolarDlm)
         {
             // Reads eight settings in one request. RestGetMultipleParameter returns an empty
-            // string rather than null on failure. An empty reply makes every lookup log a parse
-            // error and miss, so the data set receives all defaults and true is returned.
+            // string rather than null on failure; the data set is then left untouched and false
+            // is returned.
             var returnValue = false;
             string jsonResponse = string.Empty;
             string keyList = string.Empty;
@@ -1297,7 +1297,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_SolarDlm.Wallbox = _serialNumber;
                     // Meter is not among the requested keys and is always reset to empty here.
@@ -1448,7 +1448,7 @@ namespace Wallbox_Verwaltungs_Tool
         {
             // Same shape and defaults as the solar data set, without phase switching or solar
             // mode, and with DlmDiscoveryNetworkId_dlm as GroupId (0 when missing). An empty reply
-            // likewise gives all defaults and true.
+            // likewise leaves the data set untouched and gives false.
             var returnValue = false;
             string jsonResponse = string.Empty;
             string keyList = string.Empty;
@@ -1459,7 +1459,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_Dlm.MasterWallbox = _serialNumber;
                     dataSet_Dlm.Meter = string.Empty;
@@ -1556,7 +1556,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_ExternalInput.Wallbox = _serialNumber;
                     if (JsonFindValueByKey(jsonResponse, "DlmInput1CurrOffsetConfig_dlm", ref returnJsonElement))

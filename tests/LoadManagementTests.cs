@@ -234,6 +234,26 @@ namespace Wallbox_Verwaltungs_Tool.Tests
         }
 
         /// <summary>
+        /// Load values from a wallbox that does not answer leaves the values of each view as they
+        /// were.
+        /// </summary>
+        [Fact]
+        public void LoadingFromAWallboxThatDoesNotAnswerKeepsTheViewsValues()
+        {
+            using (Form1 form = FormWith(MeterOf("Modbus TCP meter bidirectional", "Renewable production")))
+            {
+                Field<ChargingParkConfiguration>(form, "_actualChargingParkConfiguration").AddWallboxToList(new Wallbox("500000-059", "127.0.50.9") { Password = "secret" });
+                foreach (var (view, handler) in new[] { ("Dlm", "PanelDlmControlButtons_Click"), ("SolarDlm", "PanelSolarDlmControlButtons_Click"), ("ExternalInput", "PanelExternInputControlButtons_Click") })
+                {
+                    Call(form, char.ToLowerInvariant(view[0]) + view.Substring(1) + "ToolStripMenuItem_Click");
+                    Find<TextBox>(form, "panel" + view, "textBoxSd1" + view).Text = "20";
+                    Press(form, handler, "LoadWallboxValues", "textBox" + view);
+                    Assert.Equal("20", Find<TextBox>(form, "panel" + view, "textBoxSd1" + view).Text);
+                }
+            }
+        }
+
+        /// <summary>
         /// Save preset and Load preset write and read the view's data set with JsonSerializer's
         /// defaults (.dlm, .sdlm, .ext). Every value set before saving must come back.
         /// </summary>
