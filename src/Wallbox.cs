@@ -26,7 +26,8 @@ namespace Wallbox_Verwaltungs_Tool
         /// <summary>
         /// One authorised card. GetWhitelist fills it by hand, but RestWhitelistSetNewList
         /// serializes it as is. The property names here are therefore the names sent to the
-        /// station, and renaming one changes the request body.
+        /// station, and renaming one changes the request body; userID goes out as the station's
+        /// "userid".
         /// </summary>
         public struct WhitelistEntry
         {
@@ -34,6 +35,7 @@ namespace Wallbox_Verwaltungs_Tool
             public string number { get; set; }
             public string name { get; set; }
             public string tagType { get; set; }
+            [System.Text.Json.Serialization.JsonPropertyName("userid")]
             public string userID { get; set; }
             public string priority { get; set; }
         }
@@ -1680,9 +1682,8 @@ namespace Wallbox_Verwaltungs_Tool
                                         whitelistEntry.name = string.Empty;
                                     }
                                 }
-                                // The station's key is read in lowercase ("userid"). Serialization
-                                // in RestWhitelistSetNewList uses the property name userID as
-                                // declared.
+                                // The station's key is lowercase ("userid"), and
+                                // RestWhitelistSetNewList writes it back under the same name.
                                 if (element.TryGetProperty("userid", out value))
                                 {
                                     if (value.GetString() != null)
@@ -1840,7 +1841,7 @@ namespace Wallbox_Verwaltungs_Tool
                     request.RequestFormat = DataFormat.Json;
                     request.AddHeader("Authorization", session_id);
                     // Default serializer options: property names as declared (id, number, name,
-                    // tagType, userID, priority), and null strings written as null.
+                    // tagType, priority) and userID as "userid", and null strings written as null.
                     string jsontags = JsonSerializer.Serialize(_whitelist);
                     // Body shape: {"type":"local","command":"add","tags":[{...},...]}. An empty
                     // Whitelist sends "tags":[].

@@ -140,6 +140,24 @@ namespace Wallbox_Verwaltungs_Tool.Tests
             Assert.False(new Wallbox("100000-601", "127.0.60.2") { Password = "secret" }.SetWhitelist());
         }
 
+        /// <summary>
+        /// A whitelist read from a wallbox and written back keeps each tag's user id.
+        /// </summary>
+        [Fact]
+        public void AWhitelistReadAndWrittenBackKeepsItsUserIds()
+        {
+            using (new StandIn("127.0.60.2", "100000-601", "secret"))
+            {
+                var wallbox = new Wallbox("100000-601", "127.0.60.2") { Password = "secret" };
+                Assert.True(wallbox.GetWhitelist());
+                Assert.True(wallbox.ClearWhitelist());
+                Assert.True(wallbox.SetWhitelist());
+
+                wallbox.GetWhitelist();
+                Assert.Equal("u-0815", wallbox.Whitelist.Single().userID);
+            }
+        }
+
         [Fact]
         public void SwitchingTheLanguageRebuildsTheViewAndBackReturnsToTheOverview()
         {

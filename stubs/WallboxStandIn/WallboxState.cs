@@ -14,8 +14,8 @@ namespace WallboxStandIn
     internal class WallboxState
     {
         /// <summary>
-        /// The keys of a whitelist entry as the wallbox answers them; an added entry may also spell
-        /// them in another case (the tool sends "userID").
+        /// The keys of a whitelist entry as the wallbox answers and takes them; a key of an added
+        /// entry spelt in another case is not taken.
         /// </summary>
         private static readonly string[] TagKeys = { "id", "number", "name", "tagType", "userid", "priority" };
 
@@ -501,7 +501,7 @@ namespace WallboxStandIn
             var tag = new JsonObject();
             foreach (string key in TagKeys)
             {
-                JsonNode value = source.FirstOrDefault(property => string.Equals(property.Key, key, StringComparison.OrdinalIgnoreCase)).Value;
+                JsonNode value = source.FirstOrDefault(property => property.Key == key).Value;
                 tag[key] = value == null ? string.Empty : value.GetValueKind() == JsonValueKind.String ? (string)value : value.ToJsonString();
             }
             return tag;
