@@ -26,7 +26,8 @@ namespace Wallbox_Verwaltungs_Tool
         /// <summary>
         /// One authorised card. GetWhitelist fills it by hand, but RestWhitelistSetNewList
         /// serializes it as is. The property names here are therefore the names sent to the
-        /// station, and renaming one changes the request body.
+        /// station, and renaming one changes the request body; userID goes out as the station's
+        /// "userid".
         /// </summary>
         public struct WhitelistEntry
         {
@@ -34,6 +35,7 @@ namespace Wallbox_Verwaltungs_Tool
             public string number { get; set; }
             public string name { get; set; }
             public string tagType { get; set; }
+            [System.Text.Json.Serialization.JsonPropertyName("userid")]
             public string userID { get; set; }
             public string priority { get; set; }
         }
@@ -638,6 +640,7 @@ namespace Wallbox_Verwaltungs_Tool
                     valueArray[0] = jsonElement[0].GetInt32();
                     valueArray[1] = jsonElement[1].GetInt32();
                     valueArray[2] = jsonElement[2].GetInt32();
+                    returnValue = true;
                 }
             }
             catch (Exception ex)
@@ -974,7 +977,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     {
                                         _firmwareVersion = string.Empty;
                                     }
-
+                                    returnValue = true;
                                 }
                             }
                         }
@@ -1282,8 +1285,8 @@ namespace Wallbox_Verwaltungs_Tool
         public bool GetDataSetSolarDlm(ref DataSet_SolarDlm dataSet_SolarDlm)
         {
             // Reads eight settings in one request. RestGetMultipleParameter returns an empty
-            // string rather than null on failure. An empty reply makes every lookup log a parse
-            // error and miss, so the data set receives all defaults and true is returned.
+            // string rather than null on failure; the data set is then left untouched and false
+            // is returned.
             var returnValue = false;
             string jsonResponse = string.Empty;
             string keyList = string.Empty;
@@ -1296,7 +1299,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_SolarDlm.Wallbox = _serialNumber;
                     // Meter is not among the requested keys and is always reset to empty here.
@@ -1447,7 +1450,7 @@ namespace Wallbox_Verwaltungs_Tool
         {
             // Same shape and defaults as the solar data set, without phase switching or solar
             // mode, and with DlmDiscoveryNetworkId_dlm as GroupId (0 when missing). An empty reply
-            // likewise gives all defaults and true.
+            // likewise leaves the data set untouched and gives false.
             var returnValue = false;
             string jsonResponse = string.Empty;
             string keyList = string.Empty;
@@ -1458,7 +1461,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_Dlm.MasterWallbox = _serialNumber;
                     dataSet_Dlm.Meter = string.Empty;
@@ -1555,7 +1558,7 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 jsonResponse = RestGetMultipleParameter(keyList);
-                if (jsonResponse != null)
+                if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_ExternalInput.Wallbox = _serialNumber;
                     if (JsonFindValueByKey(jsonResponse, "DlmInput1CurrOffsetConfig_dlm", ref returnJsonElement))
@@ -1679,9 +1682,8 @@ namespace Wallbox_Verwaltungs_Tool
                                         whitelistEntry.name = string.Empty;
                                     }
                                 }
-                                // The station's key is read in lowercase ("userid"). Serialization
-                                // in RestWhitelistSetNewList uses the property name userID as
-                                // declared.
+                                // The station's key is lowercase ("userid"), and
+                                // RestWhitelistSetNewList writes it back under the same name.
                                 if (element.TryGetProperty("userid", out value))
                                 {
                                     if (value.GetString() != null)
@@ -1839,7 +1841,7 @@ namespace Wallbox_Verwaltungs_Tool
                     request.RequestFormat = DataFormat.Json;
                     request.AddHeader("Authorization", session_id);
                     // Default serializer options: property names as declared (id, number, name,
-                    // tagType, userID, priority), and null strings written as null.
+                    // tagType, priority) and userID as "userid", and null strings written as null.
                     string jsontags = JsonSerializer.Serialize(_whitelist);
                     // Body shape: {"type":"local","command":"add","tags":[{...},...]}. An empty
                     // Whitelist sends "tags":[].
