@@ -166,10 +166,11 @@ namespace Wallbox_Verwaltungs_Tool
                                 // on with the next checked item.
                                 if (@"Synchronized" == _actualChargingParkConfiguration.Wallboxes[i].SynchronizeState)
                                 {
-                                    // Reset the wallbox's whitelist and delete all users.
-                                    _actualChargingParkConfiguration.Wallboxes[i].ClearWhitelist();
+                                    // Reset the wallbox's whitelist and delete all users. A wallbox
+                                    // that does not take it is named as not deleted.
+                                    bool deleted = _actualChargingParkConfiguration.Wallboxes[i].ClearWhitelist();
 
-                                    UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info4UI_Whitelist_ButtonDeleteWhitelists") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info5UI_Whitelist_ButtonDeleteWhitelists"), true, false);
+                                    UI_Whitelist_WriteUserInformationToTextBox(deleted ? _translator.Translate("info4UI_Whitelist_ButtonDeleteWhitelists") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info5UI_Whitelist_ButtonDeleteWhitelists") : _translator.Translate("info6UI_Whitelist_ButtonDeleteWhitelists") + _actualChargingParkConfiguration.Wallboxes[i].SerialNumber + _translator.Translate("info7UI_Whitelist_ButtonDeleteWhitelists"), true, false);
                                 }
                                 else
                                 {
@@ -262,12 +263,13 @@ namespace Wallbox_Verwaltungs_Tool
                                                             _actualChargingParkConfiguration.Wallboxes[i].Whitelist = targetWhitelist;
 
                                                             // Reset the wallbox's whitelist and delete all users.
-                                                            _actualChargingParkConfiguration.Wallboxes[i].ClearWhitelist();
+                                                            bool written = _actualChargingParkConfiguration.Wallboxes[i].ClearWhitelist();
 
-                                                            // Set the new whitelist.
-                                                            _actualChargingParkConfiguration.Wallboxes[i].SetWhitelist();
+                                                            // Set the new whitelist. A wallbox that does not
+                                                            // take both is named as not written.
+                                                            written = _actualChargingParkConfiguration.Wallboxes[i].SetWhitelist() && written;
 
-                                                            UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info2UI_Whitelist_PanelWhitelistControlButtons") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info3UI_Whitelist_PanelWhitelistControlButtons"), true, false);
+                                                            UI_Whitelist_WriteUserInformationToTextBox(written ? _translator.Translate("info2UI_Whitelist_PanelWhitelistControlButtons") + _actualChargingParkConfiguration.Wallboxes[i].Name + _translator.Translate("info3UI_Whitelist_PanelWhitelistControlButtons") : _translator.Translate("info4UI_Whitelist_PanelWhitelistControlButtons") + _actualChargingParkConfiguration.Wallboxes[i].SerialNumber + _translator.Translate("info5UI_Whitelist_PanelWhitelistControlButtons"), true, false);
                                                         }
                                                         else
                                                         {

@@ -91,7 +91,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         /// <summary>
         /// The grid is loaded from one stand-in and edited; Select all ticks every target, one is
-        /// unticked again, and Save writes the grid to the ticked synchronized ones only.
+        /// unticked again, and Save writes the grid to the ticked synchronized ones that answer.
         /// </summary>
         [Fact]
         public void SaveWritesTheEditedGridToTheTickedSynchronizedWallboxesAndNamesTheOthers()
@@ -105,22 +105,25 @@ namespace Wallbox_Verwaltungs_Tool.Tests
                 Assert.True(source.SetWhitelist());
 
                 using (Form1 form = View(new Wallbox("100000-601", "127.0.60.2", "Synchronized") { Password = "secret" },
-                    new Wallbox("100000-602", "127.0.60.3", "Synchronized") { Password = "secret" }, new Wallbox("100000-603", "127.0.60.4")))
+                    new Wallbox("100000-602", "127.0.60.3", "Synchronized") { Password = "secret" }, new Wallbox("100000-603", "127.0.60.4"),
+                    new Wallbox("100000-609", "127.0.60.9", "Synchronized") { Password = "secret" }))
                 {
                     Find<ComboBox>(form, "comboBoxWallboxWhitelist").SelectedIndex = 2;
                     Find<DataGridView>(form, "dgvWallboxWhitelist").Rows[0].Cells[2].Value = "Bernd Meyer";
 
                     var targets = Find<CheckedListBox>(form, "targetSelectListBoxWallboxWhitelist");
                     UserClick(Find<CheckBox>(form, "checkBoxSelectAllTargets"));
-                    Assert.Equal(3, targets.CheckedItems.Count);
+                    Assert.Equal(4, targets.CheckedItems.Count);
                     targets.SetItemChecked(1, false);
-                    Assert.Equal(new object[] { "100000-601", "100000-603" }, targets.CheckedItems.Cast<object>().ToArray());
+                    Assert.Equal(new object[] { "100000-601", "100000-603", "100000-609" }, targets.CheckedItems.Cast<object>().ToArray());
 
                     ((Button)Field<FlowLayoutPanel>(form, "flowLayoutPanelControl2").Controls["Save"]).PerformClick();
 
                     Assert.Equal(new[] { "04BB Bernd Meyer" }, Tags("100000-601", "127.0.60.2"));
                     Assert.Equal(new[] { "04BB Bernd Meier" }, Tags("100000-602", "127.0.60.3"));
                     Assert.Contains("100000-603", Info(form));
+                    // Nothing listens on 127.0.60.9, so that wallbox is named as not written.
+                    Assert.Contains("100000-609" + Field<Translator>(form, "_translator").Translate("info5UI_Whitelist_PanelWhitelistControlButtons"), Info(form));
 
                     // A source with no tags leaves the grid its blank row only, and Save writes nothing.
                     Assert.True(source.ClearWhitelist());
