@@ -6,7 +6,7 @@ namespace Wallbox_Verwaltungs_Tool
 {
     public partial class Form1 : Form
     {
-        // Thread-safe helper delegates (Form1.cs, Form1.2.cs).
+        // Thread-safe helper delegates (Form1.cs, Form1.SearchInfoAndLogin.cs).
         delegate void SetTextBoxCallback(TextBox name, string text);
         delegate void ClearTextBoxCallback(TextBox name);
         delegate void EnableComboBoxCallback(ComboBox name, bool state);

@@ -2,7 +2,7 @@ namespace Wallbox_Verwaltungs_Tool
 {
     /// <summary>
     /// One user of the program: name, password hash and the level that decides which menus are
-    /// shown. The level names are shown to the user and parsed back (Form1.3.cs).
+    /// shown. The level names are shown to the user and parsed back (Form1.Users.cs).
     /// </summary>
     public class User
     {

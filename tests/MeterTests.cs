@@ -31,12 +31,12 @@ namespace Wallbox_Verwaltungs_Tool.Tests
 
         /// <summary>
         /// The manual search offers the translated locations, maps the chosen text back with the
-        /// pairs written in Form1.10.cs and stores that; DLM and solar DLM send its code.
+        /// pairs written in Form1.MenuHandlers.cs and stores that; DLM and solar DLM send its code.
         /// </summary>
         [Fact]
         public void EachOfferedLocationMapsBackToItsWallboxCodeInBothLanguages()
         {
-            string handler = File.ReadAllText(Path.Combine(StandIn.RepositoryFolder(), "src", "Form1.10.cs"));
+            string handler = File.ReadAllText(Path.Combine(StandIn.RepositoryFolder(), "src", "Form1.MenuHandlers.cs"));
             var storedByShownText = new Dictionary<string, string>();
             foreach (Match pair in Regex.Matches(handler, "\\(inputLocation == \"([^\"]+)\"\\) \\|\\| \\(inputLocation == \"([^\"]+)\"\\)\\)\\s*inputLocation = \"([^\"]+)\""))
             {

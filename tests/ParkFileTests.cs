@@ -13,7 +13,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
     public class ParkFileTests
     {
         /// <summary>
-        /// The options every File handler of Form1.10.cs gives JsonSerializer.
+        /// The options every File handler of Form1.MenuHandlers.cs gives JsonSerializer.
         /// </summary>
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions
         {
