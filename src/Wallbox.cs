@@ -515,11 +515,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         /// <summary>
         /// Expects the shape {"params":[{"Name":value},...]}, with one object per requested
-        /// setting. The first element that carries searchKey wins. On a miss, returnValue is left
+        /// setting. The first element that carries searchKey wins. On a miss, keyValue is left
         /// untouched. Each call parses the whole response again, so the GetDataSet methods parse
         /// the same string once per key.
         /// </summary>
-        bool JsonFindValueByKey(string jsonString, string searchKey, ref JsonElement returnValue)
+        bool JsonFindValueByKey(string jsonString, string searchKey, ref JsonElement keyValue)
         {
             bool returnFlag = false;
 
@@ -531,9 +531,9 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     foreach (var element in paramList.EnumerateArray())
                     {
-                        if (element.TryGetProperty(searchKey, out var key))
+                        if (element.TryGetProperty(searchKey, out var value))
                         {
-                            returnValue = key;
+                            keyValue = value;
                             returnFlag = true;
                             break;
                         }
@@ -551,7 +551,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// Looks only at the top level, for example {"wallbox_name":"..."}. Nested keys are not
         /// searched.
         /// </summary>
-        bool JsonFindKeyValueByKey(string jsonString, string searchKey, ref JsonElement returnValue)
+        bool JsonFindKeyValueByKey(string jsonString, string searchKey, ref JsonElement keyValue)
         {
             bool returnFlag = false;
 
@@ -559,9 +559,9 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 var jsonDoc = JsonDocument.Parse(jsonString);
                 var root = jsonDoc.RootElement;
-                if (root.TryGetProperty(searchKey, out var key))
+                if (root.TryGetProperty(searchKey, out var value))
                 {
-                    returnValue = key;
+                    keyValue = value;
                     returnFlag = true;
                 }
             }
@@ -584,9 +584,9 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 var jsonDoc = JsonDocument.Parse(jsonString);
                 var root = jsonDoc.RootElement;
-                if (root.TryGetProperty(searchKey, out var key))
+                if (root.TryGetProperty(searchKey, out var value))
                 {
-                    keyValue = key;
+                    keyValue = value;
                     returnValue = true;
                 }
                 else
@@ -596,18 +596,18 @@ namespace Wallbox_Verwaltungs_Tool
                     // counts as not found, so the caller falls back to its default.
                     if (root.TryGetProperty("transaction", out var trans))
                     {
-                        if (trans.TryGetProperty(searchKey, out var transKey))
+                        if (trans.TryGetProperty(searchKey, out var transValue))
                         {
-                            keyValue = transKey;
+                            keyValue = transValue;
                             returnValue = true;
                         }
                         else
                         {
-                            if (trans.TryGetProperty("OCPPMeterCurrent", out var currKey))
+                            if (trans.TryGetProperty("OCPPMeterCurrent", out var meterCurrent))
                             {
-                                if (currKey.TryGetProperty(searchKey, out var meterKey))
+                                if (meterCurrent.TryGetProperty(searchKey, out var meterValue))
                                 {
-                                    keyValue = meterKey;
+                                    keyValue = meterValue;
                                     returnValue = true;
                                 }
                             }
@@ -628,7 +628,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// the slots after it. An array with fewer than three entries makes the indexer throw, and
         /// the exception is logged.
         /// </summary>
-        bool JsonGetTrippleValue(JsonElement jsonElement, ref int[] valueArray)
+        bool JsonGetTripleValue(JsonElement jsonElement, ref int[] valueArray)
         {
             bool returnValue = false;
             valueArray = new int[3];
@@ -645,7 +645,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "JsonGetTrippleValue: JSON Error while trying to get a tripple value.");
+                LogHelper.Logger.Error(ex, "JsonGetTripleValue: JSON Error while trying to get a triple value.");
             }
             return returnValue;
         }
@@ -884,44 +884,44 @@ namespace Wallbox_Verwaltungs_Tool
                             foreach (var element in messagesList.EnumerateArray())
                             {
                                 message = new Message();
-                                if (element.TryGetProperty("severity", out var key))
+                                if (element.TryGetProperty("severity", out var value))
                                 {
-                                    if (key.GetString() != null)
+                                    if (value.GetString() != null)
                                     {
-                                        message.severity = key.GetString()!;
+                                        message.severity = value.GetString()!;
                                     }
                                     else
                                     {
                                         message.severity = string.Empty;
                                     }
                                 }
-                                if (element.TryGetProperty("errorCode", out key))
+                                if (element.TryGetProperty("errorCode", out value))
                                 {
-                                    if (key.GetString() != null)
+                                    if (value.GetString() != null)
                                     {
-                                        message.errorCode = key.GetString()!;
+                                        message.errorCode = value.GetString()!;
                                     }
                                     else
                                     {
                                         message.errorCode = string.Empty;
                                     }
                                 }
-                                if (element.TryGetProperty("message", out key))
+                                if (element.TryGetProperty("message", out value))
                                 {
-                                    if (key.GetString() != null)
+                                    if (value.GetString() != null)
                                     {
-                                        message.message = key.GetString()!;
+                                        message.message = value.GetString()!;
                                     }
                                     else
                                     {
                                         message.message = string.Empty;
                                     }
                                 }
-                                if (element.TryGetProperty("correctiveActions", out key))
+                                if (element.TryGetProperty("correctiveActions", out value))
                                 {
-                                    if (key.GetString() != null)
+                                    if (value.GetString() != null)
                                     {
-                                        message.correctiveActions = key.GetString()!;
+                                        message.correctiveActions = value.GetString()!;
                                     }
                                     else
                                     {
@@ -967,11 +967,11 @@ namespace Wallbox_Verwaltungs_Tool
                         {
                             foreach (var element in paramList.EnumerateArray())
                             {
-                                if (element.TryGetProperty("AppVersion_mon", out var key))
+                                if (element.TryGetProperty("AppVersion_mon", out var value))
                                 {
-                                    if (key.GetString() != null)
+                                    if (value.GetString() != null)
                                     {
-                                        _firmwareVersion = key.GetString()!;
+                                        _firmwareVersion = value.GetString()!;
                                     }
                                     else
                                     {
@@ -2068,7 +2068,7 @@ namespace Wallbox_Verwaltungs_Tool
         private string RestGetSessionId()
         {
             string session_id = string.Empty;
-            string uuid = string.Empty;
+            string token = string.Empty;
             string res = string.Empty;
 
             try
@@ -2089,15 +2089,15 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         using (var document = JsonDocument.Parse(res))
                         {
-                            if (document.RootElement.TryGetProperty("token", out var uuidList))
+                            if (document.RootElement.TryGetProperty("token", out var tokenElement))
                             {
-                                if (uuidList.GetString() != null)
+                                if (tokenElement.GetString() != null)
                                 {
-                                    uuid = uuidList.GetString()!;
+                                    token = tokenElement.GetString()!;
                                 }
                                 else
                                 {
-                                    uuid = string.Empty;
+                                    token = string.Empty;
                                 }
                             }
                         }
@@ -2106,12 +2106,12 @@ namespace Wallbox_Verwaltungs_Tool
                 // Without a token (failed GET, non-JSON body, missing or null "token") the second
                 // request is skipped and the empty session id makes the calling helper skip its
                 // request too.
-                if (uuid != null && uuid != string.Empty)
+                if (token != null && token != string.Empty)
                 {
                     // The credential is SHA-256 over the UTF-8 bytes of the password followed
                     // directly by the token, with no separator. An empty password still yields a
                     // hash, namely of the token alone.
-                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(_password + uuid);
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(_password + token);
                     string hash = string.Empty;
                     using (System.Security.Cryptography.SHA256 sha256 = System.Security.Cryptography.SHA256.Create())
                     {
@@ -2138,13 +2138,13 @@ namespace Wallbox_Verwaltungs_Tool
                         password = hash
                     };
 
-                    string wbCred = System.Text.Json.JsonSerializer.Serialize(cred);
+                    string credJson = System.Text.Json.JsonSerializer.Serialize(cred);
 
                     request = new RestRequest("json/login/", Method.Post)
                     {
                         RequestFormat = DataFormat.Json
                     };
-                    request.AddBody(wbCred, ContentType.Json);
+                    request.AddBody(credJson, ContentType.Json);
 
                     response = client.Execute(request);
                     res = response.Content!;
@@ -2724,9 +2724,9 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         var root = JsonDocument.Parse(response.Content).RootElement;
                         returnValue = true;
-                        if (root.TryGetProperty("rebooting", out var recStatus))
+                        if (root.TryGetProperty("rebooting", out var rebooting))
                         {
-                            if (recStatus.ValueKind == JsonValueKind.True)
+                            if (rebooting.ValueKind == JsonValueKind.True)
                             {
                                 isRebooting = true;
                             }
@@ -2753,8 +2753,8 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                string returnValue = RestGetSystemState();
-                if (returnValue != string.Empty && returnValue != null)
+                string jsonResponse = RestGetSystemState();
+                if (jsonResponse != string.Empty && jsonResponse != null)
                 {
                     return true;
                 }
