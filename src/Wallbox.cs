@@ -656,11 +656,10 @@ namespace Wallbox_Verwaltungs_Tool
             // On an empty reply or a parse failure, _wallboxJsonDoc keeps the previous document.
             // WallboxJsonDoc can therefore hold older settings after a failed refresh.
             var returnValue = false;
-            string jsonResponse = string.Empty;
 
             try
             {
-                jsonResponse = RestGetAllSettings();
+                string jsonResponse = RestGetAllSettings();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     _wallboxJsonDoc = JsonDocument.Parse(jsonResponse);
@@ -684,15 +683,13 @@ namespace Wallbox_Verwaltungs_Tool
         public bool SynchronizeStateData()
         {
             var returnValue = false;
-            string jsonResponse = string.Empty;
-            string valueString = string.Empty;
             // This element is shared by all lookups, and a miss leaves the previous field's
             // element in it. Each branch therefore reads value only after a true return.
             JsonElement value = new();
 
             try
             {
-                jsonResponse = RestGetSystemState();
+                string jsonResponse = RestGetSystemState();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     try
@@ -866,11 +863,10 @@ namespace Wallbox_Verwaltungs_Tool
             // true only if at least one message was added, so an empty "messages" array gives
             // false with an empty list.
             var returnValue = false;
-            string jsonResponse = string.Empty;
 
             try
             {
-                jsonResponse = RestGetMessages();
+                string jsonResponse = RestGetMessages();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     _messages.Clear();
@@ -952,11 +948,10 @@ namespace Wallbox_Verwaltungs_Tool
             // params entries carry the key, the last one wins. Parse errors are swallowed without
             // logging, and _firmwareVersion then keeps its previous value.
             var returnValue = false;
-            string jsonResponse = string.Empty;
 
             try
             {
-                jsonResponse = RestGetParameterValue("AppVersion_mon");
+                string jsonResponse = RestGetParameterValue("AppVersion_mon");
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     try
@@ -999,13 +994,11 @@ namespace Wallbox_Verwaltungs_Tool
             // Reads the display name from /v1/map/wallbox_name. Returns true for any non-empty
             // reply, even when "wallbox_name" is missing and _name keeps its old value.
             var returnValue = false;
-            string jsonResponse = string.Empty;
-            string valueString = string.Empty;
             JsonElement value = new();
 
             try
             {
-                jsonResponse = RestGetWallboxName();
+                string jsonResponse = RestGetWallboxName();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     try
@@ -1038,7 +1031,6 @@ namespace Wallbox_Verwaltungs_Tool
             // Transactions, not a copy. The next GetTransactions call clears and refills what the
             // caller holds.
             var returnValue = false;
-            string jsonResponse = string.Empty;
             Transaction transaction = new Transaction();
             JsonElement value = new();
 
@@ -1046,7 +1038,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             try
             {
-                jsonResponse = RestGetTransactions();
+                string jsonResponse = RestGetTransactions();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     // JSON parser
@@ -1140,7 +1132,6 @@ namespace Wallbox_Verwaltungs_Tool
             // Same parsing and list ownership as the overload without dates. The dates are handed
             // unchanged to RestGetTransactions.
             var returnValue = false;
-            string jsonResponse = string.Empty;
             Transaction transaction = new Transaction();
             JsonElement value = new();
 
@@ -1148,7 +1139,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             try
             {
-                jsonResponse = RestGetTransactions(startDate, stopDate);
+                string jsonResponse = RestGetTransactions(startDate, stopDate);
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     // JSON parser
@@ -1288,17 +1279,15 @@ namespace Wallbox_Verwaltungs_Tool
             // string rather than null on failure; the data set is then left untouched and false
             // is returned.
             var returnValue = false;
-            string jsonResponse = string.Empty;
-            string keyList = string.Empty;
             JsonElement returnJsonElement = new();
 
             // Comma-separated, already-quoted names spliced verbatim into {"params":[...]}. Every
             // key read below must be listed here, or its lookup misses and the default is used.
-            keyList = @"""DlmCurrImbalanceLimitEnabled_dlm"",""DlmITNetworkEnabled_dlm"",""DlmPhaseLimit_dlm"",""DlmOperatorLimit_dlm"",""DlmExternalMeterMainDistLimit_dlm"",""DlmMinCurrentRating_dlm"",""PhaseSwitchingModule_vehicleif"",""DlmSolarMode_dlm""";
+            string keyList = @"""DlmCurrImbalanceLimitEnabled_dlm"",""DlmITNetworkEnabled_dlm"",""DlmPhaseLimit_dlm"",""DlmOperatorLimit_dlm"",""DlmExternalMeterMainDistLimit_dlm"",""DlmMinCurrentRating_dlm"",""PhaseSwitchingModule_vehicleif"",""DlmSolarMode_dlm""";
 
             try
             {
-                jsonResponse = RestGetMultipleParameter(keyList);
+                string jsonResponse = RestGetMultipleParameter(keyList);
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_SolarDlm.Wallbox = _serialNumber;
@@ -1452,15 +1441,13 @@ namespace Wallbox_Verwaltungs_Tool
             // mode, and with DlmDiscoveryNetworkId_dlm as GroupId (0 when missing). An empty reply
             // likewise leaves the data set untouched and gives false.
             var returnValue = false;
-            string jsonResponse = string.Empty;
-            string keyList = string.Empty;
             JsonElement returnJsonElement = new();
 
-            keyList = @"""DlmDiscoveryNetworkId_dlm"",""DlmCurrImbalanceLimitEnabled_dlm"",""DlmITNetworkEnabled_dlm"",""DlmPhaseLimit_dlm"",""DlmOperatorLimit_dlm"",""DlmExternalMeterMainDistLimit_dlm"",""DlmMinCurrentRating_dlm""";
+            string keyList = @"""DlmDiscoveryNetworkId_dlm"",""DlmCurrImbalanceLimitEnabled_dlm"",""DlmITNetworkEnabled_dlm"",""DlmPhaseLimit_dlm"",""DlmOperatorLimit_dlm"",""DlmExternalMeterMainDistLimit_dlm"",""DlmMinCurrentRating_dlm""";
 
             try
             {
-                jsonResponse = RestGetMultipleParameter(keyList);
+                string jsonResponse = RestGetMultipleParameter(keyList);
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_Dlm.MasterWallbox = _serialNumber;
@@ -1549,15 +1536,13 @@ namespace Wallbox_Verwaltungs_Tool
             // External input data set. It uses the same empty-reply behaviour and the same
             // per-phase defaults as the other data sets.
             var returnValue = false;
-            string jsonResponse = string.Empty;
-            string keyList = string.Empty;
             JsonElement returnJsonElement = new();
 
-            keyList = @"""DlmInput1CurrOffsetConfig_dlm"",""DlmInput1Polarity_dlm"",""DlmPhaseLimit_dlm"",""DlmInput1OffsetPhase_dlm"",""DlmOperatorLimit_dlm"",""DlmMinCurrentRating_dlm""";
+            string keyList = @"""DlmInput1CurrOffsetConfig_dlm"",""DlmInput1Polarity_dlm"",""DlmPhaseLimit_dlm"",""DlmInput1OffsetPhase_dlm"",""DlmOperatorLimit_dlm"",""DlmMinCurrentRating_dlm""";
 
             try
             {
-                jsonResponse = RestGetMultipleParameter(keyList);
+                string jsonResponse = RestGetMultipleParameter(keyList);
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     dataSet_ExternalInput.Wallbox = _serialNumber;
@@ -1639,7 +1624,6 @@ namespace Wallbox_Verwaltungs_Tool
             // Returns true once at least one tag has been added, and an empty "tags" array gives
             // false.
             var returnValue = false;
-            string jsonResponse = string.Empty;
             WhitelistEntry whitelistEntry = new();
             JsonElement value = new();
 
@@ -1647,7 +1631,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             try
             {
-                jsonResponse = RestWhitelistGetAllEntries();
+                string jsonResponse = RestWhitelistGetAllEntries();
                 if (jsonResponse != null && jsonResponse != string.Empty)
                 {
                     // JSON parser
@@ -1789,12 +1773,11 @@ namespace Wallbox_Verwaltungs_Tool
             // and an empty string returned on a missing session, an exception or an empty body.
             // Callers detect failure only through that empty string. An HTTP error status whose
             // body is not empty is still returned as content.
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1824,12 +1807,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private bool RestWhitelistSetNewList()
         {
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1863,12 +1845,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private bool RestWhitelistPostClearList()
         {
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1898,12 +1879,11 @@ namespace Wallbox_Verwaltungs_Tool
         }
         private string RestGetActiveTransaction()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1930,12 +1910,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetTransactions()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1962,12 +1941,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetTransactions(string startDate, string stopDate)
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -1996,12 +1974,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetTransactionSummary(string startDate, string stopDate)
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2029,12 +2006,11 @@ namespace Wallbox_Verwaltungs_Tool
         }
         private string RestGetTransactionSummary()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2189,12 +2165,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetSystemState()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2221,12 +2196,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetUsers()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2253,12 +2227,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetMessages()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2285,12 +2258,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetMap()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2317,12 +2289,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetAllSettings()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2349,12 +2320,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetParameterValue(string parameter)
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2384,12 +2354,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetMultipleParameter(string parameterList)
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2420,12 +2389,11 @@ namespace Wallbox_Verwaltungs_Tool
 
         private string RestGetWallboxName()
         {
-            string session_id = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2453,12 +2421,11 @@ namespace Wallbox_Verwaltungs_Tool
         public bool RestSetWallboxName(string value)
         {
             // Success means only that the reply body is non-empty. Its content is not inspected.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2491,12 +2458,11 @@ namespace Wallbox_Verwaltungs_Tool
             // comma-separated objects in the form {"key":"X","value":1}. Returns true if at least
             // one parameter reports success, even when others failed. This method shows its own
             // dialogs, placed at location and text taken from translator.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2591,12 +2557,11 @@ namespace Wallbox_Verwaltungs_Tool
         {
             // Sends the value as a JSON string: {"params":[{"key":"K","value":"V"}]}. Success
             // means only a non-empty reply, and the per-key "success" flags are not checked.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2627,12 +2592,11 @@ namespace Wallbox_Verwaltungs_Tool
         {
             // Sends the value as an unquoted JSON number, for example "value":16. Success is
             // judged the same way as in the string overload.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2664,12 +2628,11 @@ namespace Wallbox_Verwaltungs_Tool
         {
             // The value is the string "true", not the JSON literal. Success means only a non-empty
             // reply.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
@@ -2701,12 +2664,11 @@ namespace Wallbox_Verwaltungs_Tool
             // Body shape: {"<command>":true,"params":[]}. Returns true once the reply parses as
             // JSON. isRebooting is written only when "rebooting" is present, so callers must
             // initialise it.
-            string session_id = string.Empty;
             bool returnValue = false;
 
             try
             {
-                session_id = RestGetSessionId();
+                string session_id = RestGetSessionId();
                 if (session_id != null && session_id != string.Empty)
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
