@@ -105,8 +105,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// </summary>
         private JsonDocument? _wallboxJsonDoc;
         /// <summary>
-        /// Used only by the date-range transaction and summary requests. The other requests
-        /// hard-code the same one second.
+        /// Timeout of every request to the station, the login requests included.
         /// </summary>
         private const int _timeOut = 1; // in seconds
 
@@ -1782,7 +1781,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/whitelist?type=local", Method.Get);
@@ -1816,7 +1815,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/whitelist", Method.Post);
@@ -1854,7 +1853,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/whitelist", Method.Post);
@@ -1888,7 +1887,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/transactions/active", Method.Get);
@@ -1919,7 +1918,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/transactions", Method.Get);
@@ -2015,7 +2014,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/transactions/summary", Method.Get);
@@ -2051,7 +2050,7 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 var options = new RestClientOptions("http://" + _ipAddress)
                 {
-                    Timeout = TimeSpan.FromSeconds(1)
+                    Timeout = TimeSpan.FromSeconds(_timeOut)
                 };
                 var client = new RestClient(options);
                 // The token request carries no Authorization header. Its only use is the "token"
@@ -2174,7 +2173,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/system_state", Method.Get);
@@ -2205,7 +2204,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/users", Method.Get);
@@ -2236,7 +2235,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/messages", Method.Get);
@@ -2267,7 +2266,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/map", Method.Get);
@@ -2298,7 +2297,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Get);
@@ -2329,7 +2328,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Get);
@@ -2363,7 +2362,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Get);
@@ -2398,7 +2397,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/map/wallbox_name?", Method.Get);
@@ -2430,7 +2429,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/map/wallbox_name?", Method.Put);
@@ -2467,7 +2466,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Put);
@@ -2566,7 +2565,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Put);
@@ -2601,7 +2600,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Put);
@@ -2637,7 +2636,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Post);
@@ -2673,7 +2672,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     var options = new RestClientOptions("http://" + _ipAddress)
                     {
-                        Timeout = TimeSpan.FromSeconds(1)
+                        Timeout = TimeSpan.FromSeconds(_timeOut)
                     };
                     var client = new RestClient(options);
                     var request = new RestRequest("/v1/settings", Method.Post);
