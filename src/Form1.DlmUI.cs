@@ -208,7 +208,7 @@ namespace Wallbox_Verwaltungs_Tool
                 var allOnlineMeters = _actualChargingParkConfiguration.Meters;
 
                 // MASTER WALLBOX SECTION:
-                Label label6 = new()
+                Label labelMasterSection = new()
                 {
                     Text = _translator.Translate("cbMasterSectionUpdateDlmUI"),
                     Font = _capt1,
@@ -217,11 +217,11 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelMasterSectionDlm"
                 };
-                dlmPanel.Controls.Add(label6);
+                dlmPanel.Controls.Add(labelMasterSection);
 
                 // Master wallbox:
                 posY += 35;
-                Label label9 = new()
+                Label labelWallboxMaster = new()
                 {
                     Text = _translator.Translate("cbMasterWallboxUpdateDlmUI"),
                     Font = _capt2,
@@ -230,11 +230,11 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelWallboxMasterDlm"
                 };
-                dlmPanel.Controls.Add(label9);
+                dlmPanel.Controls.Add(labelWallboxMaster);
 
                 // DropDownList allows only listed serials to be picked, so no free text reaches
                 // the handler.
-                ComboBox combobox10 = new()
+                ComboBox comboBoxWallboxMaster = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -245,7 +245,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 foreach (var wallbox in allOnlineWallboxes)
                 {
-                    combobox10.Items.Add(wallbox.SerialNumber);
+                    comboBoxWallboxMaster.Items.Add(wallbox.SerialNumber);
                 }
 
                 // Set selected item:
@@ -253,36 +253,36 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     try
                     {
-                        combobox10.SelectedItem = _dataSet_Dlm.MasterWallbox;
+                        comboBoxWallboxMaster.SelectedItem = _dataSet_Dlm.MasterWallbox;
                     }
                     catch
                     {
                         // Index 0 exists only when at least one wallbox is configured. With none,
                         // this throws and the outer catch ends the build with a logged error.
-                        combobox10.SelectedIndex = 0;
+                        comboBoxWallboxMaster.SelectedIndex = 0;
                     }
                 }
-                if (combobox10.SelectedIndex < 0 && combobox10.Items.Count > 0)
-                    combobox10.SelectedIndex = 0;
+                if (comboBoxWallboxMaster.SelectedIndex < 0 && comboBoxWallboxMaster.Items.Count > 0)
+                    comboBoxWallboxMaster.SelectedIndex = 0;
 
                 // Set use variable:
-                if (combobox10.SelectedItem?.ToString() is string selectedItem10)
+                if (comboBoxWallboxMaster.SelectedItem?.ToString() is string selectedMaster)
                 {
                     // The change handler is attached only after this, so the initial selection
                     // raised no event. Copying it here keeps the stored master equal to what the
                     // box shows, e.g. the first serial when none was stored before.
-                    _dataSet_Dlm.MasterWallbox = selectedItem10;
+                    _dataSet_Dlm.MasterWallbox = selectedMaster;
                 }
 
                 // Add event handler for SelectedIndexChanged:
-                combobox10.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
+                comboBoxWallboxMaster.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(combobox10);
+                dlmPanel.Controls.Add(comboBoxWallboxMaster);
 
                 // Group identification number:
                 posY += 35;
-                Label label60 = new()
+                Label labelGroupId = new()
                 {
                     Text = _translator.Translate("cbGroupIdUpdateDlmUI"),
                     Font = _capt2,
@@ -291,9 +291,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelGroupIdDlm"
                 };
-                dlmPanel.Controls.Add(label60);
+                dlmPanel.Controls.Add(labelGroupId);
 
-                TextBox textBox60 = new()
+                TextBox textBoxGroupId = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -303,12 +303,12 @@ namespace Wallbox_Verwaltungs_Tool
                 };
                 // Text was set in the initializer before this handler exists, so filling in the
                 // stored value raises no TextChanged.
-                textBox60.TextChanged += new EventHandler(PanelDlmTextBox_TextChanged);
-                dlmPanel.Controls.Add(textBox60);
+                textBoxGroupId.TextChanged += new EventHandler(PanelDlmTextBox_TextChanged);
+                dlmPanel.Controls.Add(textBoxGroupId);
 
                 // Check imbalance:
                 posY += 35;
-                Label label11 = new()
+                Label labelCi = new()
                 {
                     Text = _translator.Translate("cbImbalanceProtectionUpdateDlmUI"),
                     Font = _capt2,
@@ -317,9 +317,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelCiDlm"
                 };
-                dlmPanel.Controls.Add(label11);
+                dlmPanel.Controls.Add(labelCi);
 
-                ComboBox combobox11 = new()
+                ComboBox comboBoxCi = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -329,24 +329,24 @@ namespace Wallbox_Verwaltungs_Tool
                 };
                 // These literals must match the "On"/"Off" comparisons in the change handlers. Off
                 // is listed first, at index 0.
-                combobox11.Items.Add("Off");
-                combobox11.Items.Add("On");
+                comboBoxCi.Items.Add("Off");
+                comboBoxCi.Items.Add("On");
 
                 // Set selected item:
                 if (_dataSet_Dlm.ImbalanceProtection)
-                    combobox11.SelectedItem = "On";
+                    comboBoxCi.SelectedItem = "On";
                 else
-                    combobox11.SelectedItem = "Off";
+                    comboBoxCi.SelectedItem = "Off";
 
                 // Add event handler (SelectedIndexChanged):
-                combobox11.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
+                comboBoxCi.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(combobox11);
+                dlmPanel.Controls.Add(comboBoxCi);
 
                 // IT network:
                 posY += 35;
-                Label label12 = new()
+                Label labelIn = new()
                 {
                     Text = _translator.Translate("cbItNetworkUpdateDlmUI"),
                     Font = _capt2,
@@ -355,9 +355,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelIn"
                 };
-                dlmPanel.Controls.Add(label12);
+                dlmPanel.Controls.Add(labelIn);
 
-                ComboBox combobox12 = new()
+                ComboBox comboBoxIn = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -365,24 +365,24 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(505, posY),
                     Name = "comboBoxInDlm"
                 };
-                combobox12.Items.Add("Off");
-                combobox12.Items.Add("On");
+                comboBoxIn.Items.Add("Off");
+                comboBoxIn.Items.Add("On");
 
                 // Set selected item:
                 if (_dataSet_Dlm.ItNetworkAvailable)
-                    combobox12.SelectedItem = "On";
+                    comboBoxIn.SelectedItem = "On";
                 else
-                    combobox12.SelectedItem = "Off";
+                    comboBoxIn.SelectedItem = "Off";
 
                 // Add event handler (SelectedIndexChanged):
-                combobox12.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
+                comboBoxIn.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(combobox12);
+                dlmPanel.Controls.Add(comboBoxIn);
 
                 // Sub distribution limit:
                 posY += 35;
-                Label label13 = new Label
+                Label labelSd = new Label
                 {
                     Text = _translator.Translate("cbSclUpdateDlmUI"),
                     Font = _capt2,
@@ -391,12 +391,12 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelSdDlm"
                 };
-                dlmPanel.Controls.Add(label13);
+                dlmPanel.Controls.Add(labelSd);
 
                 // The three 83-wide boxes at 505, 588 and 671 end at 754. This lines them up with
                 // the 250-wide combo boxes (505 to 755). All three share one handler, so their
                 // Names are what tells the three limit values apart.
-                TextBox textBox13 = new()
+                TextBox textBoxSd1 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -404,7 +404,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(505, posY),
                     Name = "textBoxSd1Dlm"
                 };
-                TextBox textBox14 = new()
+                TextBox textBoxSd2 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -412,7 +412,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(588, posY),
                     Name = "textBoxSd2Dlm"
                 };
-                TextBox textBox15 = new()
+                TextBox textBoxSd3 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -422,18 +422,18 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 // Add event handler (TextChanged):
-                textBox13.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox14.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox15.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxSd1.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxSd2.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxSd3.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(textBox13);
-                dlmPanel.Controls.Add(textBox14);
-                dlmPanel.Controls.Add(textBox15);
+                dlmPanel.Controls.Add(textBoxSd1);
+                dlmPanel.Controls.Add(textBoxSd2);
+                dlmPanel.Controls.Add(textBoxSd3);
 
                 // Operator sub distribution limit:
                 posY += 35;
-                Label label16 = new Label
+                Label labelOsd = new Label
                 {
                     Text = _translator.Translate("cbClUpdateDlmUI"),
                     Font = _capt2,
@@ -442,9 +442,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelOsdDlm"
                 };
-                dlmPanel.Controls.Add(label16);
+                dlmPanel.Controls.Add(labelOsd);
 
-                TextBox textBox16 = new()
+                TextBox textBoxOsd1 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -452,7 +452,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(505, posY),
                     Name = "textBoxOsd1Dlm"
                 };
-                TextBox textBox17 = new()
+                TextBox textBoxOsd2 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -460,7 +460,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(588, posY),
                     Name = "textBoxOsd2Dlm"
                 };
-                TextBox textBox18 = new()
+                TextBox textBoxOsd3 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -470,18 +470,18 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 // Add event handler (TextChanged):
-                textBox16.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox17.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox18.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxOsd1.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxOsd2.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxOsd3.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(textBox16);
-                dlmPanel.Controls.Add(textBox17);
-                dlmPanel.Controls.Add(textBox18);
+                dlmPanel.Controls.Add(textBoxOsd1);
+                dlmPanel.Controls.Add(textBoxOsd2);
+                dlmPanel.Controls.Add(textBoxOsd3);
 
                 // Minimum current control:
                 posY += 35;
-                Label label19 = new()
+                Label labelMc = new()
                 {
                     Text = _translator.Translate("cbMccUpdateDlmUI"),
                     Font = _capt2,
@@ -490,9 +490,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelMcDlm"
                 };
-                dlmPanel.Controls.Add(label19);
+                dlmPanel.Controls.Add(labelMc);
 
-                ComboBox combobox19 = new()
+                ComboBox comboBoxMc = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -504,7 +504,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // Eleven choices, 6 through 16, stored as text.
                 for (int i = 6; i <= 16; i++)
                 {
-                    combobox19.Items.Add(i.ToString());
+                    comboBoxMc.Items.Add(i.ToString());
                 }
 
                 // Set selected item:
@@ -512,22 +512,22 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     // Matched by text, so the stored minimum current must lie within 6..16 to
                     // appear selected.
-                    combobox19.SelectedItem = _dataSet_Dlm.MinimumCurrent.ToString();
+                    comboBoxMc.SelectedItem = _dataSet_Dlm.MinimumCurrent.ToString();
                 }
                 catch
                 {
-                    combobox19.SelectedIndex = 0;
+                    comboBoxMc.SelectedIndex = 0;
                 }
 
                 // Add event handler (SelectedIndexChanged):
-                combobox19.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
+                comboBoxMc.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(combobox19);
+                dlmPanel.Controls.Add(comboBoxMc);
 
                 // Meter control:
                 posY += 35;
-                Label label110 = new()
+                Label labelMeter = new()
                 {
                     Text = _translator.Translate("cbMeterUpdateDlmUI"),
                     Font = _capt2,
@@ -536,9 +536,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelMeterDlm"
                 };
-                dlmPanel.Controls.Add(label110);
+                dlmPanel.Controls.Add(labelMeter);
 
-                ComboBox combobox110 = new()
+                ComboBox comboBoxMeter = new()
                 {
                     Width = 250,
                     Height = 25,
@@ -549,11 +549,11 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // "No Meter" is always index 0, so the SelectedIndex = 0 fallbacks below select it
                 // rather than a real meter. It also keeps this list from being empty.
-                combobox110.Items.Add("No Meter");
+                comboBoxMeter.Items.Add("No Meter");
 
                 foreach (var meter in allOnlineMeters)
                 {
-                    combobox110.Items.Add(meter.Name);
+                    comboBoxMeter.Items.Add(meter.Name);
                 }
 
                 if (_dataSet_Dlm.Meter != string.Empty)
@@ -562,25 +562,25 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         // Selection matches by item text, so the stored meter has to equal a meter
                         // Name or "No Meter" to be shown.
-                        combobox110.SelectedItem = _dataSet_Dlm.Meter;
+                        comboBoxMeter.SelectedItem = _dataSet_Dlm.Meter;
                     }
                     catch
                     {
-                        combobox110.SelectedIndex = 0;
+                        comboBoxMeter.SelectedIndex = 0;
                     }
                 }
                 else
-                    combobox110.SelectedIndex = 0;
+                    comboBoxMeter.SelectedIndex = 0;
 
                 // Add event handler (SelectedIndexChanged):
-                combobox110.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
+                comboBoxMeter.SelectedIndexChanged += new EventHandler(PanelDlmComboBox_SelectedIndexChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(combobox110);
+                dlmPanel.Controls.Add(comboBoxMeter);
 
                 // Main distribution limit:
                 posY += 35;
-                Label label111 = new()
+                Label labelMdl = new()
                 {
                     Text = _translator.Translate("cbMclUpdateDlmUI"),
                     Font = _capt2,
@@ -589,9 +589,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelMdlDlm"
                 };
-                dlmPanel.Controls.Add(label111);
+                dlmPanel.Controls.Add(labelMdl);
 
-                TextBox textBox111 = new()
+                TextBox textBoxMdl1 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -599,7 +599,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(505, posY),
                     Name = "textBoxMdl1Dlm"
                 };
-                TextBox textBox112 = new()
+                TextBox textBoxMdl2 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -607,7 +607,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(588, posY),
                     Name = "textBoxMdl2Dlm"
                 };
-                TextBox textBox113 = new()
+                TextBox textBoxMdl3 = new()
                 {
                     Width = 83,
                     Height = 25,
@@ -617,18 +617,18 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 // Add event handler (TextChanged):
-                textBox111.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox112.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
-                textBox113.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxMdl1.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxMdl2.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
+                textBoxMdl3.TextChanged += new EventHandler(PanelDlmTextBoxTriple_TextChanged);
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(textBox111);
-                dlmPanel.Controls.Add(textBox112);
-                dlmPanel.Controls.Add(textBox113);
+                dlmPanel.Controls.Add(textBoxMdl1);
+                dlmPanel.Controls.Add(textBoxMdl2);
+                dlmPanel.Controls.Add(textBoxMdl3);
 
                 // SLAVE WALLBOX SECTION:
                 posY += 35;
-                Label label7 = new()
+                Label labelSlaveSection = new()
                 {
                     Text = _translator.Translate("cbSlaveSectionUpdateDlmUI"),
                     Font = _capt1,
@@ -637,11 +637,11 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelMasterSectionDlm"
                 };
-                dlmPanel.Controls.Add(label7);
+                dlmPanel.Controls.Add(labelSlaveSection);
 
                 // Slave wallbox:
                 posY += 35;
-                Label label14 = new()
+                Label labelWallboxSlave = new()
                 {
                     Text = _translator.Translate("cbSlaveWallboxSolarDlmUI"),
                     Font = _capt2,
@@ -651,9 +651,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Location = new(5, posY),
                     Name = "labelWallboxSlaveDlm"
                 };
-                dlmPanel.Controls.Add(label14);
+                dlmPanel.Controls.Add(labelWallboxSlave);
 
-                CheckedListBox checkedListBox14 = new()
+                CheckedListBox checkedListBoxWallboxSlave = new()
                 {
                     Width = 250,
                     ItemHeight = 20,
@@ -668,35 +668,35 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     // Don't add wallbox if already in master mode:
                     if (wallbox.SerialNumber != _dataSet_Dlm.MasterWallbox)
-                        checkedListBox14.Items.Add(wallbox.SerialNumber);
+                        checkedListBoxWallboxSlave.Items.Add(wallbox.SerialNumber);
                 }
 
                 // Fix size to items:
-                checkedListBox14.Height = 20 * checkedListBox14.Items.Count;
+                checkedListBoxWallboxSlave.Height = 20 * checkedListBoxWallboxSlave.Items.Count;
                 // With zero or one entry the height is forced to 30 so the box stays visible.
                 // Three entries give 20 × 3 = 60.
-                if (checkedListBox14.Height <= 20)
-                    checkedListBox14.Height = 30;
+                if (checkedListBoxWallboxSlave.Height <= 20)
+                    checkedListBoxWallboxSlave.Height = 30;
 
                 // Add to UI panel:
-                dlmPanel.Controls.Add(checkedListBox14);
+                dlmPanel.Controls.Add(checkedListBoxWallboxSlave);
 
                 // The slave list is the only row of variable height, so posY moves past its actual
                 // height rather than a fixed 35.
-                posY += 35 + checkedListBox14.Height;
+                posY += 35 + checkedListBoxWallboxSlave.Height;
 
                 // Checks are restored from the stored slave list before the handler is attached.
                 // Stored serials that are not listed here, such as the current master, stay
                 // unchecked.
-                for (int i = 0; i < checkedListBox14.Items.Count; i++)
+                for (int i = 0; i < checkedListBoxWallboxSlave.Items.Count; i++)
                 {
-                    string? alreadyMasterItem = checkedListBox14.Items[i].ToString();
+                    string? alreadyMasterItem = checkedListBoxWallboxSlave.Items[i].ToString();
                     if (alreadyMasterItem != null && _dataSet_Dlm.SlaveWallboxes.Contains(alreadyMasterItem))
-                        checkedListBox14.SetItemChecked(i, true);
+                        checkedListBoxWallboxSlave.SetItemChecked(i, true);
                 }
 
                 // Add event handler (SelectedIndexChanged):
-                checkedListBox14.SelectedIndexChanged += new EventHandler(PanelDlmCheckedListBox_SelectedIndexChanged);
+                checkedListBoxWallboxSlave.SelectedIndexChanged += new EventHandler(PanelDlmCheckedListBox_SelectedIndexChanged);
 
                 // Overrides the fixed 740. Rows start at 5 and step by 35, so the slave list sits
                 // at 390. With three slaves the list is 60 high, posY becomes 390 + 35 + 60 = 485,
