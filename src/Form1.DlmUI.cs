@@ -202,10 +202,10 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 // Collect all defined wallboxes:
-                var allOnlineWallboxes = _actualChargingParkConfiguration.Wallboxes;
+                var allWallboxes = _actualChargingParkConfiguration.Wallboxes;
 
                 // Collect all defined meters:
-                var allOnlineMeters = _actualChargingParkConfiguration.Meters;
+                var allMeters = _actualChargingParkConfiguration.Meters;
 
                 // MASTER WALLBOX SECTION:
                 Label labelMasterSection = new()
@@ -243,7 +243,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Name = "comboBoxWallboxMasterDlm"
                 };
 
-                foreach (var wallbox in allOnlineWallboxes)
+                foreach (var wallbox in allWallboxes)
                 {
                     comboBoxWallboxMaster.Items.Add(wallbox.SerialNumber);
                 }
@@ -551,7 +551,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // rather than a real meter. It also keeps this list from being empty.
                 comboBoxMeter.Items.Add("No Meter");
 
-                foreach (var meter in allOnlineMeters)
+                foreach (var meter in allMeters)
                 {
                     comboBoxMeter.Items.Add(meter.Name);
                 }
@@ -664,7 +664,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // This reads the master chosen just above. The master section must therefore be
                 // built before this list, or the master could show up as its own slave.
-                foreach (var wallbox in allOnlineWallboxes)
+                foreach (var wallbox in allWallboxes)
                 {
                     // Don't add wallbox if already in master mode:
                     if (wallbox.SerialNumber != _dataSet_Dlm.MasterWallbox)
@@ -690,8 +690,8 @@ namespace Wallbox_Verwaltungs_Tool
                 // unchecked.
                 for (int i = 0; i < checkedListBoxWallboxSlave.Items.Count; i++)
                 {
-                    string? alreadyMasterItem = checkedListBoxWallboxSlave.Items[i].ToString();
-                    if (alreadyMasterItem != null && _dataSet_Dlm.SlaveWallboxes.Contains(alreadyMasterItem))
+                    string? slaveSerial = checkedListBoxWallboxSlave.Items[i].ToString();
+                    if (slaveSerial != null && _dataSet_Dlm.SlaveWallboxes.Contains(slaveSerial))
                         checkedListBoxWallboxSlave.SetItemChecked(i, true);
                 }
 
