@@ -24,11 +24,11 @@ namespace Wallbox_Verwaltungs_Tool
             string value = string.Empty;
             Wallbox wallbox = new Wallbox();
             Meter meter = new Meter();
-            int tmpInt = 0;
-            string tmpString = string.Empty;
-            string tmpString1 = string.Empty;
-            string tmpString2 = string.Empty;
-            string tmpString3 = string.Empty;
+            int intValue = 0;
+            string flagValue = string.Empty;
+            string limit1 = string.Empty;
+            string limit2 = string.Empty;
+            string limit3 = string.Empty;
 
             try
             {
@@ -60,20 +60,20 @@ namespace Wallbox_Verwaltungs_Tool
                 value += "{\"key\":\"DlmSolarMode_dlm\",\"value\":0},";
                 value += "{\"key\":\"PhaseSwitchingModule_vehicleif\",\"value\":0},";
                 value += "{\"key\":\"DlmMode_dlm\",\"value\":1},";
-                tmpInt = _dataSet_Dlm.GroupId;
-                value += "{\"key\":\"DlmDiscoveryNetworkId_dlm\",\"value\":" + tmpInt.ToString() + "},";
+                intValue = _dataSet_Dlm.GroupId;
+                value += "{\"key\":\"DlmDiscoveryNetworkId_dlm\",\"value\":" + intValue.ToString() + "},";
                 value += "{\"key\":\"DlmDiscoveryDisableBroadcast_dlm\",\"value\":0},";
 
                 // The flag is sent as 1 or 0, not as true or false.
                 if (_dataSet_Dlm.ImbalanceProtection == true)
                 {
-                    tmpString = "1";
+                    flagValue = "1";
                 }
                 else
                 {
-                    tmpString = "0";
+                    flagValue = "0";
                 }
-                value += "{\"key\":\"DlmCurrImbalanceLimitEnabled_dlm\",\"value\":" + tmpString + "},";
+                value += "{\"key\":\"DlmCurrImbalanceLimitEnabled_dlm\",\"value\":" + flagValue + "},";
 
                 // The imbalance limit and the disconnected limit below are fixed values and do not
                 // depend on the UI.
@@ -82,30 +82,30 @@ namespace Wallbox_Verwaltungs_Tool
                 // Sent as 1 or 0 in the same way as the imbalance flag.
                 if (_dataSet_Dlm.ItNetworkAvailable == true)
                 {
-                    tmpString = "1";
+                    flagValue = "1";
                 }
                 else
                 {
-                    tmpString = "0";
+                    flagValue = "0";
                 }
 
-                value += "{\"key\":\"DlmITNetworkEnabled_dlm\",\"value\":" + tmpString + "},";
+                value += "{\"key\":\"DlmITNetworkEnabled_dlm\",\"value\":" + flagValue + "},";
 
 
-                tmpString1 = _dataSet_Dlm.SubDistributionLimit1.ToString();
-                tmpString2 = _dataSet_Dlm.SubDistributionLimit2.ToString();
-                tmpString3 = _dataSet_Dlm.SubDistributionLimit3.ToString();
+                limit1 = _dataSet_Dlm.SubDistributionLimit1.ToString();
+                limit2 = _dataSet_Dlm.SubDistributionLimit2.ToString();
+                limit3 = _dataSet_Dlm.SubDistributionLimit3.ToString();
 
-                value += "{\"key\":\"DlmPhaseLimit_dlm\",\"value\":[" + tmpString1 + "," + tmpString2 + "," + tmpString3 + "]},";
+                value += "{\"key\":\"DlmPhaseLimit_dlm\",\"value\":[" + limit1 + "," + limit2 + "," + limit3 + "]},";
 
-                tmpString1 = _dataSet_Dlm.OperatorSubDistributionLimit1.ToString();
-                tmpString2 = _dataSet_Dlm.OperatorSubDistributionLimit2.ToString();
-                tmpString3 = _dataSet_Dlm.OperatorSubDistributionLimit3.ToString();
+                limit1 = _dataSet_Dlm.OperatorSubDistributionLimit1.ToString();
+                limit2 = _dataSet_Dlm.OperatorSubDistributionLimit2.ToString();
+                limit3 = _dataSet_Dlm.OperatorSubDistributionLimit3.ToString();
 
-                value += "{\"key\":\"DlmOperatorLimit_dlm\",\"value\":[" + tmpString1 + "," + tmpString2 + "," + tmpString3 + "]},";
+                value += "{\"key\":\"DlmOperatorLimit_dlm\",\"value\":[" + limit1 + "," + limit2 + "," + limit3 + "]},";
 
-                tmpInt = _dataSet_Dlm.MinimumCurrent;
-                value += "{\"key\":\"DlmMinCurrentRating_dlm\",\"value\":" + tmpInt.ToString() + "},";
+                intValue = _dataSet_Dlm.MinimumCurrent;
+                value += "{\"key\":\"DlmMinCurrentRating_dlm\",\"value\":" + intValue.ToString() + "},";
                 value += "{\"key\":\"DlmDisconnectedLimit_dlm\",\"value\":6},";
 
                 // With a meter, its location, model, address and port are sent. Without one, only
@@ -114,15 +114,15 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     value += "{\"key\":\"DlmExternalMeterEnabled_dlm\",\"value\":1},";
 
-                    // tmpInt is reused here, and its value before these calls is the
+                    // intValue is reused here, and its value before these calls is the
                     // MinimumCurrent written above.
-                    meter.GetLocationValue(meter.Location, ref tmpInt);
+                    meter.GetLocationValue(meter.Location, ref intValue);
 
-                    value += "{\"key\":\"DlmExternalMeterLocation_dlm\",\"value\":" + tmpInt.ToString() + "},";
+                    value += "{\"key\":\"DlmExternalMeterLocation_dlm\",\"value\":" + intValue.ToString() + "},";
 
-                    meter.GetModelValue(meter.Model, ref tmpInt);
+                    meter.GetModelValue(meter.Model, ref intValue);
 
-                    value += "{\"key\":\"ConfigSecond_meter\",\"value\":" + tmpInt.ToString() + "},";
+                    value += "{\"key\":\"ConfigSecond_meter\",\"value\":" + intValue.ToString() + "},";
 
                     // The IP address is written as a quoted JSON string. The port is written
                     // unquoted, as a number.
@@ -136,15 +136,15 @@ namespace Wallbox_Verwaltungs_Tool
                     value += "{\"key\":\"ConfigSecond_meter\",\"value\":3},";
                 }
 
-                tmpString1 = _dataSet_Dlm.MainDistributionLimit1.ToString();
-                tmpString2 = _dataSet_Dlm.MainDistributionLimit2.ToString();
-                tmpString3 = _dataSet_Dlm.MainDistributionLimit3.ToString();
+                limit1 = _dataSet_Dlm.MainDistributionLimit1.ToString();
+                limit2 = _dataSet_Dlm.MainDistributionLimit2.ToString();
+                limit3 = _dataSet_Dlm.MainDistributionLimit3.ToString();
 
                 // This is the only entry written without a trailing comma, so the payload stays a
                 // comma-separated run of objects with no surrounding brackets. Any entry added
                 // after it must put a comma before itself. Example: limits 40, 40, 35 become
                 // "value":[40,40,35].
-                value += "{\"key\":\"DlmExternalMeterMainDistLimit_dlm\",\"value\":[" + tmpString1 + "," + tmpString2 + "," + tmpString3 + "]}";
+                value += "{\"key\":\"DlmExternalMeterMainDistLimit_dlm\",\"value\":[" + limit1 + "," + limit2 + "," + limit3 + "]}";
 
                 // send rest api command
                 if (wallbox.RestSetMultipleParameter(value, MessageBoxPosition(), _translator) == true)
@@ -177,11 +177,11 @@ namespace Wallbox_Verwaltungs_Tool
                             // The master is written with mode 1 and each slave with mode 3. Both
                             // share the same discovery network id taken from GroupId.
                             value += "{\"key\":\"DlmMode_dlm\",\"value\":3},";
-                            tmpInt = _dataSet_Dlm.GroupId;
-                            value += "{\"key\":\"DlmDiscoveryNetworkId_dlm\",\"value\":" + tmpInt.ToString() + "},";
+                            intValue = _dataSet_Dlm.GroupId;
+                            value += "{\"key\":\"DlmDiscoveryNetworkId_dlm\",\"value\":" + intValue.ToString() + "},";
 
-                            tmpInt = _dataSet_Dlm.MinimumCurrent;
-                            value += "{\"key\":\"DlmMinCurrentRating_dlm\",\"value\":" + tmpInt.ToString() + "},";
+                            intValue = _dataSet_Dlm.MinimumCurrent;
+                            value += "{\"key\":\"DlmMinCurrentRating_dlm\",\"value\":" + intValue.ToString() + "},";
                             value += "{\"key\":\"DlmDisconnectedLimit_dlm\",\"value\":6}";
 
                             // send rest api command
@@ -282,10 +282,10 @@ namespace Wallbox_Verwaltungs_Tool
                         // word selects the action. A tag without a space throws here, and the
                         // outer catch logs it. A button without a string tag leaves tag1 empty and
                         // ends in the default branch.
-                        string[] temp = tag.Split(' ');
+                        string[] tagParts = tag.Split(' ');
 
-                        tag0 = temp[0];
-                        tag1 = temp[1];
+                        tag0 = tagParts[0];
+                        tag1 = tagParts[1];
                     }
 
                     switch (tag1)
