@@ -274,7 +274,7 @@ namespace Wallbox_Verwaltungs_Tool
                     string tag0 = string.Empty; ;
                     string tag1 = string.Empty;
 
-                    string? tag = ((button as Control)?.Tag) as string;
+                    string? tag = button.Tag as string;
 
                     if (tag != null)
                     {
