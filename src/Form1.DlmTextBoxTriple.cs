@@ -41,23 +41,23 @@ namespace Wallbox_Verwaltungs_Tool
                                     // Int32 range, throws here and goes to the catch, which stores
                                     // 16 instead of clamping. For example, "99999999999" ends up
                                     // as 16, while "1500" is clamped to 1000.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
                                         // A corrected value is written back after the colour
                                         // check. Because the text changes, this handler runs once
                                         // more, and the second pass finds a value inside 0..1000
                                         // that is written back unchanged.
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
                                         // Clamping happens before the neighbours are compared, so
                                         // the colour always matches the value that gets stored.
                                         // For example, 1500 is compared as 1000.
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -73,18 +73,18 @@ namespace Wallbox_Verwaltungs_Tool
                                             // well. The current box then falls back to 16 even
                                             // when its own text was valid, and its colour is left
                                             // unchanged.
-                                            int osdvalue = Convert.ToInt32(textBoxOsd1Dlm.Text);
-                                            int mdlvalue = Convert.ToInt32(textBoxMdl1Dlm.Text);
+                                            int osdValue = Convert.ToInt32(textBoxOsd1Dlm.Text);
+                                            int mdlValue = Convert.ToInt32(textBoxMdl1Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < osdvalue)
+                                            if (enteredValue < osdValue)
                                             {
                                                 // The subdistribution limit is below the operator
                                                 // limit. For example, Osd1 = 20 and Sd1 = 10 turns
                                                 // this box red.
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
-                                            else if (valueOne > mdlvalue)
+                                            else if (enteredValue > mdlValue)
                                             {
                                                 // The subdistribution limit is above the main limit.
                                                 // For example, Sd1 = 120 with Mdl1 = 100 turns this
@@ -103,11 +103,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.SubDistributionLimit1 = valueOne;
+                                    _dataSet_Dlm.SubDistributionLimit1 = enteredValue;
 
                                 } // try
 
@@ -136,16 +136,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // Same rules as Sd1, compared against Osd2 and Mdl2, and
                                     // stored as SubDistributionLimit2.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -154,15 +154,15 @@ namespace Wallbox_Verwaltungs_Tool
                                         if (panelDlm.Controls["textBoxOsd2Dlm"] is TextBox textBoxOsd2Dlm &&
                                             panelDlm.Controls["textBoxMdl2Dlm"] is TextBox textBoxMdl2Dlm)
                                         {
-                                            int osdvalue = Convert.ToInt32(textBoxOsd2Dlm.Text);
-                                            int mdlvalue = Convert.ToInt32(textBoxMdl2Dlm.Text);
+                                            int osdValue = Convert.ToInt32(textBoxOsd2Dlm.Text);
+                                            int mdlValue = Convert.ToInt32(textBoxMdl2Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < osdvalue)
+                                            if (enteredValue < osdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
-                                            else if (valueOne > mdlvalue)
+                                            else if (enteredValue > mdlValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -174,11 +174,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.SubDistributionLimit2 = valueOne;
+                                    _dataSet_Dlm.SubDistributionLimit2 = enteredValue;
 
                                 } // try
 
@@ -208,16 +208,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // Same rules as Sd1, compared against Osd3 and Mdl3, and
                                     // stored as SubDistributionLimit3.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -226,15 +226,15 @@ namespace Wallbox_Verwaltungs_Tool
                                         if (panelDlm.Controls["textBoxOsd3Dlm"] is TextBox textBoxOsd3Dlm &&
                                             panelDlm.Controls["textBoxMdl3Dlm"] is TextBox textBoxMdl3Dlm)
                                         {
-                                            int osdvalue = Convert.ToInt32(textBoxOsd3Dlm.Text);
-                                            int mdlvalue = Convert.ToInt32(textBoxMdl3Dlm.Text);
+                                            int osdValue = Convert.ToInt32(textBoxOsd3Dlm.Text);
+                                            int mdlValue = Convert.ToInt32(textBoxMdl3Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < osdvalue)
+                                            if (enteredValue < osdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
-                                            else if (valueOne > mdlvalue)
+                                            else if (enteredValue > mdlValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -246,11 +246,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.SubDistributionLimit3 = valueOne;
+                                    _dataSet_Dlm.SubDistributionLimit3 = enteredValue;
 
                                 } // try
 
@@ -280,16 +280,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // Same parsing, clamping and fallback to 16 as the
                                     // subdistribution limits. Only the colour rule differs.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -305,7 +305,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int mdlValue = Convert.ToInt32(textBoxMdl1Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne > sdValue)
+                                            if (enteredValue > sdValue)
                                             {
                                                 // The operator limit is above the subdistribution
                                                 // limit. For example, Osd1 = 20 with Sd1 = 16 turns
@@ -342,11 +342,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.OperatorSubDistributionLimit1 = valueOne;
+                                    _dataSet_Dlm.OperatorSubDistributionLimit1 = enteredValue;
 
                                 } // try
 
@@ -374,16 +374,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 try
                                 {
                                     // Same rules as Osd1, applied to triple 2.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -396,7 +396,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int mdlValue = Convert.ToInt32(textBoxMdl2Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne > sdValue)
+                                            if (enteredValue > sdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -419,11 +419,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.OperatorSubDistributionLimit2 = valueOne;
+                                    _dataSet_Dlm.OperatorSubDistributionLimit2 = enteredValue;
 
                                 } // try
 
@@ -451,16 +451,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 try
                                 {
                                     // Same rules as Osd1, applied to triple 3.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -473,7 +473,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int mdlValue = Convert.ToInt32(textBoxMdl3Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne > sdValue)
+                                            if (enteredValue > sdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -496,11 +496,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.OperatorSubDistributionLimit3 = valueOne;
+                                    _dataSet_Dlm.OperatorSubDistributionLimit3 = enteredValue;
 
                                 } // try
 
@@ -530,16 +530,16 @@ namespace Wallbox_Verwaltungs_Tool
                                     // A main limit that does not parse shows 100 in the box, not
                                     // the 16 used by the subdistribution and operator limits.
                                     // Out-of-range numbers are clamped in the same way.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -554,7 +554,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int osdValue = Convert.ToInt32(textBoxOsd1Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < sdValue)
+                                            if (enteredValue < sdValue)
                                             {
                                                 // The main limit is below the subdistribution limit.
                                                 // For example, Mdl1 = 10 with Sd1 = 16 turns this
@@ -589,11 +589,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.MainDistributionLimit1 = valueOne;
+                                    _dataSet_Dlm.MainDistributionLimit1 = enteredValue;
 
                                 } // try
 
@@ -622,16 +622,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // Same rules as Mdl1, applied to triple 2, with the same box
                                     // fallback of 100.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -644,7 +644,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int osdValue = Convert.ToInt32(textBoxOsd2Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < sdValue)
+                                            if (enteredValue < sdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -668,11 +668,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.MainDistributionLimit2 = valueOne;
+                                    _dataSet_Dlm.MainDistributionLimit2 = enteredValue;
 
                                 } // try
 
@@ -701,16 +701,16 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     // Same rules as Mdl1, applied to triple 3, with the same box
                                     // fallback of 100.
-                                    int valueOne = Convert.ToInt32(currentTextBox.Text);
+                                    int enteredValue = Convert.ToInt32(currentTextBox.Text);
 
                                     // Validate input.
-                                    if (valueOne < 0)
+                                    if (enteredValue < 0)
                                     {
-                                        valueOne = 0; // Correction.
+                                        enteredValue = 0; // Correction.
                                     }
-                                    else if (valueOne > 1000)
+                                    else if (enteredValue > 1000)
                                     {
-                                        valueOne = 1000; // Correction.
+                                        enteredValue = 1000; // Correction.
                                     }
 
                                     // Get values from neighbour textBoxes
@@ -723,7 +723,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             int osdValue = Convert.ToInt32(textBoxOsd3Dlm.Text);
 
                                             // Attention indicator.
-                                            if (valueOne < sdValue)
+                                            if (enteredValue < sdValue)
                                             {
                                                 currentTextBox.ForeColor = Color.Red;
                                             }
@@ -747,11 +747,11 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
 
                                     // Write back (maybe corrected).
-                                    currentTextBox.Text = valueOne.ToString();
+                                    currentTextBox.Text = enteredValue.ToString();
 
                                     //..........................
                                     // Update data set (maybe corrected).
-                                    _dataSet_Dlm.MainDistributionLimit3 = valueOne;
+                                    _dataSet_Dlm.MainDistributionLimit3 = enteredValue;
 
                                 } // try
 
