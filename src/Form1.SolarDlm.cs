@@ -203,9 +203,9 @@ public partial class Form1 : Form
                     // only the second word selects the case. A string tag without a space throws
                     // at tagArray[1], which the inner catch logs. A non-string tag leaves action
                     // empty and reaches default.
-                    if (senderButton?.Tag is string ButtonTag)
+                    if (senderButton?.Tag is string buttonTag)
                     {
-                        var tagArray = ButtonTag.Split(' ');
+                        var tagArray = buttonTag.Split(' ');
                         panel = tagArray[0];
                         action = tagArray[1];
                     }
@@ -231,7 +231,7 @@ public partial class Form1 : Form
                                 {
                                     foreach (Control control in panelSolarDlm.Controls)
                                     {
-                                        if (control is ComboBox cB && cB.SelectedIndex < 0)
+                                        if (control is ComboBox comboBox && comboBox.SelectedIndex < 0)
                                         {
                                             clickable = false;
                                         }
@@ -336,11 +336,11 @@ public partial class Form1 : Form
                                     // and resets the data set to defaults. Malformed JSON throws a
                                     // JsonException instead, which lands in the catch with the
                                     // current values kept.
-                                    var table = JsonSerializer.Deserialize<DataSet_SolarDlm>(File.ReadAllText(fileName));
+                                    var dataSet = JsonSerializer.Deserialize<DataSet_SolarDlm>(File.ReadAllText(fileName));
 
-                                    if (table != null)
+                                    if (dataSet != null)
                                     {
-                                        _dataSet_SolarDlm = table;
+                                        _dataSet_SolarDlm = dataSet;
                                     }
                                     else
                                     {
@@ -367,9 +367,9 @@ public partial class Form1 : Form
                                 var fileName = string.Empty;
                                 if (GetSaveFilePath(ref fileName, FileFormat.PresetDataSolarDlm, "SolarDlm"))
                                 {
-                                    var temp = JsonSerializer.Serialize<DataSet_SolarDlm>(_dataSet_SolarDlm);
+                                    var jsonString = JsonSerializer.Serialize<DataSet_SolarDlm>(_dataSet_SolarDlm);
                                     // WriteAllText replaces any existing file of that name.
-                                    File.WriteAllText(fileName, temp);
+                                    File.WriteAllText(fileName, jsonString);
                                 }
                             }
                             catch (Exception ex)
