@@ -76,8 +76,8 @@ namespace Wallbox_Verwaltungs_Tool
         private const int flowLayoutPanelMainLocationY = 27;
         private const int flowLayoutPanelMainWidthOffset = 400;
         private const int flowLayoutPanelMainHeightOffset = 100;
-        private const int flowLayoutPanelMainSeparatorWidhtOffset = 50;
-        private const int flowLayoutPanelMainHLWidhtOffset = 50;
+        private const int flowLayoutPanelMainSeparatorWidthOffset = 50;
+        private const int flowLayoutPanelMainHLWidthOffset = 50;
 
         /// <summary>
         /// Builds the whole UI and prepares the data folders. The order matters: the translator
@@ -110,10 +110,8 @@ namespace Wallbox_Verwaltungs_Tool
             flowLayoutPanelMain.AutoScroll = true;                       // Enable internal scrolling
             flowLayoutPanelMain.WrapContents = true;                      // Ensure controls wrap
 
-            string version = string.Empty;
-
             // Read the FileVersion
-            version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+            string version = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
             // FileVersion can be null when the assembly has no file version resource, so a
             // fallback keeps the title readable.
@@ -506,18 +504,18 @@ namespace Wallbox_Verwaltungs_Tool
             }
 
             // Set user service
-            string _userDataFolderPath = string.Empty;
+            string userDataFolderPath = string.Empty;
 
             // Prepare user folder
             try
             {
                 // UserData is checked again on its own because the block above may have stopped
                 // before reaching it.
-                _userDataFolderPath = Path.Combine(_targetFilePath, "Prirenia", "UserData");
+                userDataFolderPath = Path.Combine(_targetFilePath, "Prirenia", "UserData");
 
-                if (!Directory.Exists(_userDataFolderPath))
+                if (!Directory.Exists(userDataFolderPath))
                 {
-                    Directory.CreateDirectory(_userDataFolderPath);
+                    Directory.CreateDirectory(userDataFolderPath);
                 }
             }
             catch (Exception ex)
@@ -528,7 +526,7 @@ namespace Wallbox_Verwaltungs_Tool
 
             // The service is created even if folder creation failed. Its path is whatever Combine
             // produced before the failure.
-            _userService = new UserService(_userDataFolderPath);
+            _userService = new UserService(userDataFolderPath);
 
             _actualUser = new User();
 
