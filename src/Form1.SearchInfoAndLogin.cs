@@ -94,52 +94,52 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                var tmpWallboxList = new List<Wallbox>();
-                bool foundnew = false;
-                bool foundnewadded = false;
+                var discoveredWallboxes = new List<Wallbox>();
+                bool foundNew = false;
+                bool foundNewAdded = false;
 
                 //Erstelle eine liste mit den gefundenen Wallboxen
                 if (_dnsDataList.Count != 0)
                 {
                     foreach (var d in _dnsDataList)
                     {
-                        tmpWallboxList.Add(new Wallbox(d.SerialNumber, d.Ip));
+                        discoveredWallboxes.Add(new Wallbox(d.SerialNumber, d.Ip));
                     }
                 }
 
-                foreach (var tmpitem in tmpWallboxList)
+                foreach (var discoveredWallbox in discoveredWallboxes)
                 {
                     // Boxes already in the configuration are skipped without asking. A rescan adds
                     // no duplicates as long as IsWallboxOnList recognises them.
-                    if (!_actualChargingParkConfiguration.IsWallboxOnList(tmpitem))
+                    if (!_actualChargingParkConfiguration.IsWallboxOnList(discoveredWallbox))
                     {
                         //Neue Box erkannt
-                        foundnew = true;
+                        foundNew = true;
                         //Einzeln Bestätigen
-                        var result = CustomMessageBox.Show(_translator.Translate("infoMessage1ReturnDiscoveredWallboxes"), tmpitem.SerialNumber + "/" + tmpitem.IpAddress, CustomMessageBox.CustomMessageBoxButtons.YesNo, CustomMessageBox.CustomMessageBoxIcon.Question, MessageBoxPosition(), _translator);
+                        var result = CustomMessageBox.Show(_translator.Translate("infoMessage1ReturnDiscoveredWallboxes"), discoveredWallbox.SerialNumber + "/" + discoveredWallbox.IpAddress, CustomMessageBox.CustomMessageBoxButtons.YesNo, CustomMessageBox.CustomMessageBoxIcon.Question, MessageBoxPosition(), _translator);
                         // Declining skips only this box. The user is still asked about the
                         // remaining new boxes.
                         if (result == DialogResult.Yes)
                         {
-                            _actualChargingParkConfiguration.AddWallboxToList(tmpitem);
-                            foundnewadded = true;
+                            _actualChargingParkConfiguration.AddWallboxToList(discoveredWallbox);
+                            foundNewAdded = true;
                         }
                     }
                 }
                 // The three conditions exclude each other, so only one message appears. Example:
-                // two new boxes, one accepted, one declined gives foundnew and foundnewadded both
+                // two new boxes, one accepted, one declined gives foundNew and foundNewAdded both
                 // true, so only the "added" message shows.
-                if (foundnew & foundnewadded)
+                if (foundNew & foundNewAdded)
                 {
                     //Neue Box hinzugefügt
                     CustomMessageBox.Show(_translator.Translate("infoMessage2ReturnDiscoveredWallboxes"), "", CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Information, MessageBoxPosition(), _translator);
                 }
-                if (foundnew & !foundnewadded)
+                if (foundNew & !foundNewAdded)
                 {
                     //neue box gefunden nicht hinzugefügt
                     CustomMessageBox.Show(_translator.Translate("infoMessage3ReturnDiscoveredWallboxes"), "", CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Information, MessageBoxPosition(), _translator);
                 }
-                if (!foundnew)
+                if (!foundNew)
                 {
                     //Keine neue Box gefunden
                     CustomMessageBox.Show(_translator.Translate("infoMessage4ReturnDiscoveredWallboxes"), "", CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Information, MessageBoxPosition(), _translator);
