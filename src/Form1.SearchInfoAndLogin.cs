@@ -221,17 +221,17 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 //Open file
-                string language = string.Empty;
+                string faqFilePath = string.Empty;
                 // Only "de" selects the German file. Every other language falls back to English.
                 if (_translator.Language == "de")
-                    language = Path.Combine(Application.StartupPath, "FAQ_de.rtf");
+                    faqFilePath = Path.Combine(Application.StartupPath, "FAQ_de.rtf");
                 else
-                    language = Path.Combine(Application.StartupPath, "FAQ_en.rtf");
+                    faqFilePath = Path.Combine(Application.StartupPath, "FAQ_en.rtf");
                 // A missing file is not treated as an error: the box is shown empty. An unreadable
                 // RTF file makes LoadFile throw, which ends in the error message below.
-                if (File.Exists(language))
+                if (File.Exists(faqFilePath))
                 {
-                    richTextBoxFaq.LoadFile(language, RichTextBoxStreamType.RichText);
+                    richTextBoxFaq.LoadFile(faqFilePath, RichTextBoxStreamType.RichText);
                 }
                 //Add richtextbox to the menu
                 flowLayoutPanelMain.Controls.Add(richTextBoxFaq);
@@ -287,15 +287,15 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 //Open file
-                string language = string.Empty;
+                string imprintFilePath = string.Empty;
                 // Only "de" selects the German imprint. Any other language gets the English one.
                 if (_translator.Language == "de")
-                    language = Path.Combine(Application.StartupPath, "Imprint_de.rtf");
+                    imprintFilePath = Path.Combine(Application.StartupPath, "Imprint_de.rtf");
                 else
-                    language = Path.Combine(Application.StartupPath, "Imprint_en.rtf");
-                if (File.Exists(language))
+                    imprintFilePath = Path.Combine(Application.StartupPath, "Imprint_en.rtf");
+                if (File.Exists(imprintFilePath))
                 {
-                    richTextBoxImprint.LoadFile(language, RichTextBoxStreamType.RichText);
+                    richTextBoxImprint.LoadFile(imprintFilePath, RichTextBoxStreamType.RichText);
                 }
                 //Add richtextbox to the menu
                 flowLayoutPanelMain.Controls.Add(richTextBoxImprint);
@@ -350,15 +350,15 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 //Open file
-                string language = string.Empty;
+                string agbFilePath = string.Empty;
                 // Only "de" selects the German terms. Any other language gets the English ones.
                 if (_translator.Language == "de")
-                    language = Path.Combine(Application.StartupPath, "AGB_de.rtf");
+                    agbFilePath = Path.Combine(Application.StartupPath, "AGB_de.rtf");
                 else
-                    language = Path.Combine(Application.StartupPath, "AGB_en.rtf");
-                if (File.Exists(language))
+                    agbFilePath = Path.Combine(Application.StartupPath, "AGB_en.rtf");
+                if (File.Exists(agbFilePath))
                 {
-                    richTextBoxAgb.LoadFile(language, RichTextBoxStreamType.RichText);
+                    richTextBoxAgb.LoadFile(agbFilePath, RichTextBoxStreamType.RichText);
                 }
                 //Add richtextbox to the menu
                 flowLayoutPanelMain.Controls.Add(richTextBoxAgb);
@@ -382,9 +382,9 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 // The menus are hidden before anything else. An exception later in this method
                 // still leaves them hidden.
-                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem menu) { menu.Visible = false; }
-                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem menu2) { menu2.Visible = false; }
-                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem menu3) { menu3.Visible = false; }
+                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem fileMenu) { fileMenu.Visible = false; }
+                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem devicesMenu) { devicesMenu.Visible = false; }
+                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem configMenu) { configMenu.Visible = false; }
                 _actualChargingParkConfiguration.ClearAll();
                 _activeUI = ActiveUI.User;
                 int y = 0;
@@ -586,33 +586,33 @@ namespace Wallbox_Verwaltungs_Tool
                                                     {
                                                         case User.UserLevel.Admin:
                                                             {
-                                                                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem menu) { menu.Visible = true; }
-                                                                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem menu2) { menu2.Visible = true; }
+                                                                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem fileMenu) { fileMenu.Visible = true; }
+                                                                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem devicesMenu) { devicesMenu.Visible = true; }
                                                                 // The sub-items are only changed when configMenu
                                                                 // itself is found.
-                                                                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem menu3) 
+                                                                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem configMenu) 
                                                                 { 
-                                                                    menu3.Visible = true;
-                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = true; }
-                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = true; }
-                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = true; }
-                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
-                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
+                                                                    configMenu.Visible = true;
+                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem dlmItem) { dlmItem.Visible = true; }
+                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem solarDlmItem) { solarDlmItem.Visible = true; }
+                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem externalInputItem) { externalInputItem.Visible = true; }
+                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem whiteListItem) { whiteListItem.Visible = true; }
+                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem chargingItem) { chargingItem.Visible = true; }
                                                                 }
                                                                 break;
                                                             }
                                                         case User.UserLevel.User:
                                                             {
-                                                                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem menu) { menu.Visible = true; }
-                                                                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem menu2) { menu2.Visible = true; }
-                                                                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem menu3) 
+                                                                if (menuStripMainMenu.Items.Find("fileMenu", true).FirstOrDefault() is ToolStripMenuItem fileMenu) { fileMenu.Visible = true; }
+                                                                if (menuStripMainMenu.Items.Find("devicesMenu", true).FirstOrDefault() is ToolStripMenuItem devicesMenu) { devicesMenu.Visible = true; }
+                                                                if (menuStripMainMenu.Items.Find("configMenu", true).FirstOrDefault() is ToolStripMenuItem configMenu) 
                                                                 { 
-                                                                    menu3.Visible = true;
-                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem menu4) { menu4.Visible = false; }
-                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem menu5) { menu5.Visible = false; }
-                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem menu10) { menu10.Visible = false; }
-                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem menu6) { menu6.Visible = true; }
-                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem menu7) { menu7.Visible = true; }
+                                                                    configMenu.Visible = true;
+                                                                    if (FindMenuItems("dlmItem").FirstOrDefault() is ToolStripMenuItem dlmItem) { dlmItem.Visible = false; }
+                                                                    if (FindMenuItems("solarDlmItem").FirstOrDefault() is ToolStripMenuItem solarDlmItem) { solarDlmItem.Visible = false; }
+                                                                    if (FindMenuItems("externalInputItem").FirstOrDefault() is ToolStripMenuItem externalInputItem) { externalInputItem.Visible = false; }
+                                                                    if (FindMenuItems("whiteListItem").FirstOrDefault() is ToolStripMenuItem whiteListItem) { whiteListItem.Visible = true; }
+                                                                    if (FindMenuItems("chargingItem").FirstOrDefault() is ToolStripMenuItem chargingItem) { chargingItem.Visible = true; }
                                                                 }
                                                                 break;
                                                             }
