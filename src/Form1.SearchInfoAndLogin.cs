@@ -203,7 +203,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 buttonBack.Click += PanelBackButton_Click;
                 flowLayoutPanelControl2.Controls.Add(buttonBack);
@@ -269,7 +269,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 buttonBack.Click += PanelBackButton_Click;
                 flowLayoutPanelControl2.Controls.Add(buttonBack);
@@ -332,7 +332,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 buttonBack.Click += PanelBackButton_Click;
                 flowLayoutPanelControl2.Controls.Add(buttonBack);
