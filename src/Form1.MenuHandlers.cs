@@ -14,12 +14,12 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                List<Meter> list = new List<Meter>();
+                List<Meter> newMeters = new List<Meter>();
                 bool continueReadEnergyMeter = true;
-                // Despite its name, this becomes true as soon as at least one meter is actually
-                // added. The message at the end is shown only when every collected meter was
-                // already on the list, or none was collected.
-                bool noNewEnergyMeterSaved = false;
+                // Becomes true as soon as at least one meter is actually added. The message at
+                // the end is shown only when every collected meter was already on the list, or
+                // none was collected.
+                bool newEnergyMeterSaved = false;
                 string inputIpAddress = string.Empty;
                 string inputMeterModel = string.Empty;
                 string inputPortNumber = string.Empty;
@@ -39,8 +39,8 @@ namespace Wallbox_Verwaltungs_Tool
                             // A Meter object is created first because it supplies the lists of
                             // models and locations offered in the next prompts.
                             Meter newMeter = new Meter();
-                            var meterMdelList = newMeter.GetAllModels();
-                            inputMeterModel = InputBox.Show(_translator.Translate("model1MeterManual"), _translator.Translate("model2MeterManual"), meterMdelList, MessageBoxPosition());
+                            var meterModelList = newMeter.GetAllModels();
+                            inputMeterModel = InputBox.Show(_translator.Translate("model1MeterManual"), _translator.Translate("model2MeterManual"), meterModelList, MessageBoxPosition());
                             // An empty result means no model was chosen. The user is then offered
                             // a retry.
                             if (inputMeterModel != string.Empty)
@@ -74,7 +74,7 @@ namespace Wallbox_Verwaltungs_Tool
                                             inputLocation = "Renewable production";
 
                                         newMeter.SetValues(inputIpAddress, inputPortNumber, inputMeterModel, inputLocation);
-                                        list.Add(newMeter);
+                                        newMeters.Add(newMeter);
                                     }
                                     catch (Exception internalException)
                                     {
@@ -134,16 +134,16 @@ namespace Wallbox_Verwaltungs_Tool
                 // Meters are committed only after the loop ends, so those collected before the
                 // user quits are still added. Meters already on the configuration list are
                 // dropped.
-                foreach (var meter in list)
+                foreach (var meter in newMeters)
                 {
                     if (_actualChargingParkConfiguration.IsMeterOnList(meter) == false)
                     {
-                        noNewEnergyMeterSaved = true;
+                        newEnergyMeterSaved = true;
                         _actualChargingParkConfiguration.AddMeterToList(meter);
                     }
                 }
 
-                if (noNewEnergyMeterSaved == false)
+                if (newEnergyMeterSaved == false)
                 {
                     CustomMessageBox.Show(_translator.Translate("info2MeterManual"), "",
                                 CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Information, MessageBoxPosition(), _translator);
@@ -520,14 +520,14 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 // Meters are offered and removed by their Name. RemoveMeterFromList reports
                 // whether a meter with that name was removed.
-                string[] locationArray = new string[_actualChargingParkConfiguration.Meters.Count];
-                int locationArrayIndex = 0;
+                string[] meterNames = new string[_actualChargingParkConfiguration.Meters.Count];
+                int meterNameIndex = 0;
                 foreach (Meter meter in _actualChargingParkConfiguration.Meters)
                 {
-                    locationArray[locationArrayIndex++] = meter.Name;
+                    meterNames[meterNameIndex++] = meter.Name;
                 }
 
-                var userInput = InputBox.Show(_translator.Translate("info1meterDeleteToolStripMenuItem"), _translator.Translate("info2meterDeleteToolStripMenuItem"), locationArray, MessageBoxPosition());
+                var userInput = InputBox.Show(_translator.Translate("info1meterDeleteToolStripMenuItem"), _translator.Translate("info2meterDeleteToolStripMenuItem"), meterNames, MessageBoxPosition());
                 // A null result skips deletion entirely.
                 if (userInput != null)
                 {
@@ -562,14 +562,14 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 // Wallboxes are offered and removed by their SerialNumber.
-                string[] locationArray = new string[_actualChargingParkConfiguration.Wallboxes.Count];
-                int locationArrayIndex = 0;
+                string[] serialNumbers = new string[_actualChargingParkConfiguration.Wallboxes.Count];
+                int serialNumberIndex = 0;
                 foreach (Wallbox wallbox in _actualChargingParkConfiguration.Wallboxes)
                 {
-                    locationArray[locationArrayIndex++] = wallbox.SerialNumber;
+                    serialNumbers[serialNumberIndex++] = wallbox.SerialNumber;
                 }
 
-                var userInput = InputBox.Show(_translator.Translate("info1wallboxDeleteToolStripMenuItem"), _translator.Translate("info2wallboxDeleteToolStripMenuItem"), locationArray, MessageBoxPosition());
+                var userInput = InputBox.Show(_translator.Translate("info1wallboxDeleteToolStripMenuItem"), _translator.Translate("info2wallboxDeleteToolStripMenuItem"), serialNumbers, MessageBoxPosition());
                 if (userInput != null)
                 {
                     var dialogResult = CustomMessageBox.Show(_translator.Translate("info3wallboxDeleteToolStripMenuItem"), _translator.Translate("info4wallboxDeleteToolStripMenuItem"),
