@@ -42,9 +42,9 @@ namespace Wallbox_Verwaltungs_Tool
             // use.
             cbInput.Visible = false;
 
-            lbPromt.Size = new Size(350, 15);
-            lbPromt.Location = new Point(10, 20);
-            lbPromt.Text = message;
+            lbPrompt.Size = new Size(350, 15);
+            lbPrompt.Location = new Point(10, 20);
+            lbPrompt.Text = message;
 
             tbInput.Size = new Size(200, 23);
             tbInput.Location = new Point(10, 50);
@@ -89,9 +89,9 @@ namespace Wallbox_Verwaltungs_Tool
 
             tbInput.Visible = false;
 
-            lbPromt.Size = new Size(350, 15);
-            lbPromt.Location = new Point(10, 20);
-            lbPromt.Text = message;
+            lbPrompt.Size = new Size(350, 15);
+            lbPrompt.Location = new Point(10, 20);
+            lbPrompt.Text = message;
 
             // The text box is hidden here, so the list takes its place at (10, 50) instead of the
             // designer position (10, 94).
@@ -150,9 +150,9 @@ namespace Wallbox_Verwaltungs_Tool
 
             tbInput.Visible = false;
 
-            lbPromt.Size = new Size(350, 15);
-            lbPromt.Location = new Point(10, 20);
-            lbPromt.Text = message;
+            lbPrompt.Size = new Size(350, 15);
+            lbPrompt.Location = new Point(10, 20);
+            lbPrompt.Text = message;
 
             cbInput.Size = new Size(200, 23);
             cbInput.Location = new Point(10, 50);
@@ -235,7 +235,7 @@ namespace Wallbox_Verwaltungs_Tool
             this.tbInput = new System.Windows.Forms.TextBox();
             this.btnOk = new System.Windows.Forms.Button();
             this.cbInput = new System.Windows.Forms.ComboBox();
-            this.lbPromt = new System.Windows.Forms.Label();
+            this.lbPrompt = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // tbInput
@@ -262,14 +262,14 @@ namespace Wallbox_Verwaltungs_Tool
             this.cbInput.Size = new System.Drawing.Size(200, 23);
             this.cbInput.TabIndex = 2;
             // 
-            // lbPromt
+            // lbPrompt
             // 
-            this.lbPromt.AutoSize = true;
-            this.lbPromt.Location = new System.Drawing.Point(10, 20);
-            this.lbPromt.Name = "lbPromt";
-            this.lbPromt.Size = new System.Drawing.Size(38, 15);
-            this.lbPromt.TabIndex = 3;
-            this.lbPromt.Text = "label1";
+            this.lbPrompt.AutoSize = true;
+            this.lbPrompt.Location = new System.Drawing.Point(10, 20);
+            this.lbPrompt.Name = "lbPromt";
+            this.lbPrompt.Size = new System.Drawing.Size(38, 15);
+            this.lbPrompt.TabIndex = 3;
+            this.lbPrompt.Text = "label1";
             // 
             // InputBox
             // 
@@ -278,7 +278,7 @@ namespace Wallbox_Verwaltungs_Tool
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(384, 211);
             this.ControlBox = false;
-            this.Controls.Add(this.lbPromt);
+            this.Controls.Add(this.lbPrompt);
             this.Controls.Add(this.cbInput);
             this.Controls.Add(this.btnOk);
             this.Controls.Add(this.tbInput);
@@ -297,6 +297,6 @@ namespace Wallbox_Verwaltungs_Tool
         private System.Windows.Forms.Button btnOk;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ComboBox cbInput;
-        private System.Windows.Forms.Label lbPromt;
+        private System.Windows.Forms.Label lbPrompt;
     }
 }
