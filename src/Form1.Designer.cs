@@ -7,15 +7,15 @@ namespace Wallbox_Verwaltungs_Tool
     public partial class Form1 : Form
     {
         // Thread-safe helper delegates (Form1.cs, Form1.SearchInfoAndLogin.cs).
-        delegate void SetTextBoxCallback(TextBox name, string text);
-        delegate void ClearTextBoxCallback(TextBox name);
-        delegate void EnableComboBoxCallback(ComboBox name, bool state);
-        delegate void EnableButtonCallback(Button name, bool state);
-        delegate void EnableGroupBoxCallback(GroupBox name, bool state);
-        delegate void SetButtonTextCallback(Button name, string text);
-        delegate void SetButtonColorCallback(Button name, Color color);
-        delegate void SetTrackbarCallback(TrackBar name, int value);
-        delegate void SetComboBoxSelectedItemCallback(ComboBox name, int itemIndex);
+        delegate void SetTextBoxCallback(TextBox textBox, string text);
+        delegate void ClearTextBoxCallback(TextBox textBox);
+        delegate void EnableComboBoxCallback(ComboBox comboBox, bool state);
+        delegate void EnableButtonCallback(Button button, bool state);
+        delegate void EnableGroupBoxCallback(GroupBox groupBox, bool state);
+        delegate void SetButtonTextCallback(Button button, string text);
+        delegate void SetButtonColorCallback(Button button, Color color);
+        delegate void SetTrackbarCallback(TrackBar trackBar, int value);
+        delegate void SetComboBoxSelectedItemCallback(ComboBox comboBox, int itemIndex);
 
         /// <summary>
         /// The control buttons of the charging data view; each name is also the button's Name and

@@ -39,12 +39,12 @@ namespace Wallbox_Verwaltungs_Tool
         /// Sets a combo box selection from any thread. On a worker thread it calls itself again on
         /// the UI thread through Invoke, so the else branch always runs on the UI thread.
         /// </summary>
-        public void SetComboBoxSelectedItem(ComboBox name, int itemIndex)
+        public void SetComboBoxSelectedItem(ComboBox comboBox, int itemIndex)
         {
-            if (name.InvokeRequired)
+            if (comboBox.InvokeRequired)
             {
                 var d = new SetComboBoxSelectedItemCallback(SetComboBoxSelectedItem);
-                Invoke(d, new object[] { name, itemIndex });
+                Invoke(d, new object[] { comboBox, itemIndex });
             }
             else
             {
@@ -52,7 +52,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // and the previous selection stays in place.
                 try
                 {
-                    name.SelectedIndex = itemIndex;
+                    comboBox.SelectedIndex = itemIndex;
                 }
                 catch (Exception e)
                 {

@@ -552,78 +552,78 @@ namespace Wallbox_Verwaltungs_Tool
 
         // Thread-safe TextBox control update
         // Show data from socket thread to textBox1
-        public void SetTextBox_Append_CRLF(TextBox name, string text)
+        public void SetTextBox_Append_CRLF(TextBox textBox, string text)
         {
             // Pattern shared by every helper in this region. A call from another thread is
             // re-issued on the UI thread through Invoke, which blocks the caller until the UI
             // thread has run it. Only the UI-thread branch touches the control.
-            if (name.InvokeRequired)
+            if (textBox.InvokeRequired)
             {
                 SetTextBoxCallback d = new SetTextBoxCallback(SetTextBox_Append_CRLF);
-                Invoke(d, new object[] { name, text });
+                Invoke(d, new object[] { textBox, text });
             }
             else
             {
                 // "\r\n" is the line break a Windows TextBox displays as a new line.
-                name.AppendText(text + "\r\n");
+                textBox.AppendText(text + "\r\n");
             }
         }
 
         // Thread-safe TextBox control update
         // Show data from socket thread to textBox1
-        public void SetTextBox_Append(TextBox name, string text)
+        public void SetTextBox_Append(TextBox textBox, string text)
         {
-            if (name.InvokeRequired)
+            if (textBox.InvokeRequired)
             {
                 SetTextBoxCallback d = new SetTextBoxCallback(SetTextBox_Append);
-                Invoke(d, new object[] { name, text });
+                Invoke(d, new object[] { textBox, text });
             }
             else
             {
-                name.AppendText(text);
+                textBox.AppendText(text);
             }
         }
 
         // Thread-safe TextBox control update
         // Show data from socket thread to textBox1
-        public void SetTextBox_Replace(TextBox name, string text)
+        public void SetTextBox_Replace(TextBox textBox, string text)
         {
-            if (name.InvokeRequired)
+            if (textBox.InvokeRequired)
             {
                 SetTextBoxCallback d = new SetTextBoxCallback(SetTextBox_Replace);
-                Invoke(d, new object[] { name, text });
+                Invoke(d, new object[] { textBox, text });
             }
             else
             {
-                name.Text = text;
+                textBox.Text = text;
             }
         }
 
         // Thread-safe clear textbox text
-        public void ClearTextBox(TextBox name)
+        public void ClearTextBox(TextBox textBox)
         {
-            if (name.InvokeRequired)
+            if (textBox.InvokeRequired)
             {
                 ClearTextBoxCallback d = new ClearTextBoxCallback(ClearTextBox);
-                Invoke(d, new object[] { name });
+                Invoke(d, new object[] { textBox });
             }
             else
             {
-                name.Clear();
+                textBox.Clear();
             }
         }
 
         // Thread-safe combobox con enable/disable 
-        public void EnableComboBox(System.Windows.Forms.ComboBox name, bool state)
+        public void EnableComboBox(System.Windows.Forms.ComboBox comboBox, bool state)
         {
-            if (name.InvokeRequired)
+            if (comboBox.InvokeRequired)
             {
                 EnableComboBoxCallback d = new EnableComboBoxCallback(EnableComboBox);
-                Invoke(d, new object[] { name, state });
+                Invoke(d, new object[] { comboBox, state });
             }
             else
             {
-                name.Enabled = state;
+                comboBox.Enabled = state;
             }
         }
 
@@ -631,83 +631,83 @@ namespace Wallbox_Verwaltungs_Tool
         /// Same marshalling as the TextBox helpers. The Enabled change is applied on the UI thread
         /// only.
         /// </summary>
-        public void EnableButton(Button name, bool state)
+        public void EnableButton(Button button, bool state)
         {
-            if (name.InvokeRequired)
+            if (button.InvokeRequired)
             {
                 EnableButtonCallback d = new EnableButtonCallback(EnableButton);
-                Invoke(d, new object[] { name, state });
+                Invoke(d, new object[] { button, state });
             }
             else
             {
-                name.Enabled = state;
+                button.Enabled = state;
             }
         }
 
-        public void EnableGroupBox(System.Windows.Forms.GroupBox name, bool state)
+        public void EnableGroupBox(System.Windows.Forms.GroupBox groupBox, bool state)
         {
-            if (name.InvokeRequired)
+            if (groupBox.InvokeRequired)
             {
                 EnableGroupBoxCallback d = new EnableGroupBoxCallback(EnableGroupBox);
-                Invoke(d, new object[] { name, state });
+                Invoke(d, new object[] { groupBox, state });
             }
             else
             {
-                name.Enabled = state;
+                groupBox.Enabled = state;
             }
         }
 
-        public void SetButtonText(Button name, string text)
+        public void SetButtonText(Button button, string text)
         {
-            if (name.InvokeRequired)
+            if (button.InvokeRequired)
             {
                 SetButtonTextCallback d = new SetButtonTextCallback(SetButtonText);
-                Invoke(d, new object[] { name, text });
+                Invoke(d, new object[] { button, text });
             }
             else
             {
-                name.Text = text;
+                button.Text = text;
             }
         }
 
-        public void SetButtonColor(Button name, Color color)
+        public void SetButtonColor(Button button, Color color)
         {
             // Thread safe call
-            if (name.InvokeRequired)
+            if (button.InvokeRequired)
             {
                 SetButtonColorCallback d = new SetButtonColorCallback(SetButtonColor);
-                Invoke(d, new object[] { name, color });
+                Invoke(d, new object[] { button, color });
             }
             else
             {
-                name.BackColor = color;
+                button.BackColor = color;
             }
         }
 
-        public void SetTrackbarValue(TrackBar name, int value)
+        public void SetTrackbarValue(TrackBar trackBar, int value)
         {
             // Thread safe call
-            if (name.InvokeRequired)
+            if (trackBar.InvokeRequired)
             {
                 SetTrackbarCallback d = new SetTrackbarCallback(SetTrackbarValue);
-                Invoke(d, new object[] { name, value });
+                Invoke(d, new object[] { trackBar, value });
             }
             else
             {
                 // TrackBar.Value throws ArgumentOutOfRangeException outside Minimum..Maximum, so
                 // out-of-range input is clamped instead. With range 0..32 a value of 40 becomes 32
                 // and -5 becomes 0.
-                if (value > name.Maximum)
+                if (value > trackBar.Maximum)
                 {
-                    value = name.Maximum;
+                    value = trackBar.Maximum;
                 }
 
-                if (value < name.Minimum)
+                if (value < trackBar.Minimum)
                 {
-                    value = name.Minimum;
+                    value = trackBar.Minimum;
                 }
 
-                name.Value = value;
+                trackBar.Value = value;
             }
         }
 
