@@ -63,17 +63,17 @@ namespace Wallbox_Verwaltungs_Tool
 		{
 			// The loop does not stop at the first match; it only records whether the serial number
 			// already exists.
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Wallbox locWallbox in _wallboxes)
 			{
 				if (locWallbox.SerialNumber == wallbox.SerialNumber)
 				{
-					locFinded = true;
+					locFound = true;
 				}
 			}
 
-			if (locFinded == false)
+			if (locFound == false)
 			{
 				_wallboxes.Add(wallbox);
 			}
@@ -86,12 +86,12 @@ namespace Wallbox_Verwaltungs_Tool
 		public bool AddNewWallboxesToList(List<Wallbox> wallboxes)
 		{
 			
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Wallbox locWallbox in wallboxes)
 			{
 				// Reset for each incoming wallbox, otherwise one match would block all later ones.
-				locFinded = false;
+				locFound = false;
 
 				// Checked against the growing list, so a serial number repeated in the incoming
 				// list is added only once, and the first one wins.
@@ -99,11 +99,11 @@ namespace Wallbox_Verwaltungs_Tool
 				{
 					if (wallbox.SerialNumber == locWallbox.SerialNumber)
 					{
-						locFinded = true;
+						locFound = true;
 					}
 				}
 
-				if (locFinded == false)
+				if (locFound == false)
 				{
 					_wallboxes.Add(locWallbox);
 				}
@@ -115,22 +115,22 @@ namespace Wallbox_Verwaltungs_Tool
 		//--------------------------------------------------------------------------
 		public bool IsWallboxOnList(Wallbox wallbox)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Wallbox locWallbox in _wallboxes)
 			{
 				if (locWallbox.SerialNumber == wallbox.SerialNumber)
 				{
-					locFinded = true;
+					locFound = true;
 				}
 			}
-			return locFinded;
+			return locFound;
 		}
 		
 		//--------------------------------------------------------------------------
 		public bool RemoveWallboxFromList(Wallbox wallbox)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Wallbox locWallbox in _wallboxes)
 			{
@@ -140,37 +140,37 @@ namespace Wallbox_Verwaltungs_Tool
 					// follow at once; otherwise the next step of the loop throws. Only the first
 					// match is removed.
 					_wallboxes.Remove(locWallbox);
-					locFinded = true;
+					locFound = true;
 					break;
 				}
 			}
  
-			return locFinded;
+			return locFound;
 		}
 		/// <summary>
 		/// Same as the overload above, but matched by serial number alone.
 		/// </summary>
 		public bool RemoveWallboxFromList(string wallboxSerialNumber)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Wallbox locWallbox in _wallboxes)
 			{
 				if (locWallbox.SerialNumber == wallboxSerialNumber)
 				{
 					_wallboxes.Remove(locWallbox);
-					locFinded = true;
+					locFound = true;
 					break;
 				}
 			}
 
-			return locFinded;
+			return locFound;
 		}
 		//--------------------------------------------------------------------------
 
 		public bool AddMeterToList(Meter meter)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Meter locMeter in _meters)
 			{
@@ -178,11 +178,11 @@ namespace Wallbox_Verwaltungs_Tool
 				// kept.
 				if (locMeter.Name == meter.Name)
 				{
-					locFinded = true;
+					locFound = true;
 				}
 			}
 
-			if (locFinded == false)
+			if (locFound == false)
 			{
 				_meters.Add(meter);
 			}
@@ -194,22 +194,22 @@ namespace Wallbox_Verwaltungs_Tool
 		public bool AddNewMetersToList(List<Meter> meters)
 		{
 
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Meter locMeter in meters)
 			{
 				// Reset per incoming meter. Names repeated in the incoming list are added once.
-				locFinded = false;
+				locFound = false;
 
 				foreach (Meter meter in _meters)
 				{
 					if (meter.Name == locMeter.Name)
 					{
-						locFinded = true;
+						locFound = true;
 					}
 				}
 
-				if (locFinded == false)
+				if (locFound == false)
 				{
 					_meters.Add(locMeter);
 				}
@@ -220,22 +220,22 @@ namespace Wallbox_Verwaltungs_Tool
 		//--------------------------------------------------------------------------
 		public bool IsMeterOnList(Meter meter)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Meter locMeter in _meters)
 			{
 				if (locMeter.Name == meter.Name)
 				{
-					locFinded = true;
+					locFound = true;
 				}
 			}
-			return locFinded;
+			return locFound;
 		}
 
 		//--------------------------------------------------------------------------
 		public bool RemoveMeterFromList(Meter meter)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Meter locMeter in _meters)
 			{
@@ -244,28 +244,28 @@ namespace Wallbox_Verwaltungs_Tool
 					// The break right after Remove keeps the loop from continuing on a changed
 					// list.
 					_meters.Remove(locMeter);
-					locFinded = true;
+					locFound = true;
 					break;
 				}
 			}
 
-			return locFinded;
+			return locFound;
 		}
 		//--------------------------------------------------------------------------
 		public bool RemoveMeterFromList(string meterName)
 		{
-			bool locFinded = false;
+			bool locFound = false;
 
 			foreach (Meter locMeter in _meters)
 			{
 				if (locMeter.Name == meterName)
 				{
 					_meters.Remove(locMeter);
-					locFinded = true;
+					locFound = true;
 					break;
 				}
 			}
-			return locFinded;
+			return locFound;
 		}
 		//--------------------------------------------------------------------------
 		public bool ClearAll()
