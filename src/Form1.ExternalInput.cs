@@ -14,7 +14,7 @@ namespace Wallbox_Verwaltungs_Tool
                 int y = 5;
                 // The click handler splits the Tag on a space and reads the second part as the
                 // operation, so this prefix must not contain a space.
-                string iden = "xxxxxx-xxx";
+                string tagPrefix = "xxxxxx-xxx";
 
                 ClearAndDisposeControls(flowLayoutPanelMain);
                 flowLayoutPanelMain.AutoScroll = false;
@@ -24,20 +24,20 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // The Name is the key that the lock and unlock methods look up. The Tag carries
                 // the operation that the click handler reads.
-                Button b = new Button() { Text = _translator.Translate("backButtonUpdateExternInputUI"), Name = "Back", Tag = iden + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
-                b.Click += PanelExternInputControlButtons_Click;
+                Button backButton = new Button() { Text = _translator.Translate("backButtonUpdateExternInputUI"), Name = "Back", Tag = tagPrefix + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                backButton.Click += PanelExternInputControlButtons_Click;
 
-                Button b2 = new Button() { Text = _translator.Translate("saveButtonUpdateExternInputUI"), Name = "Save", Tag = iden + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
-                b2.Click += PanelExternInputControlButtons_Click;
+                Button saveButton = new Button() { Text = _translator.Translate("saveButtonUpdateExternInputUI"), Name = "Save", Tag = tagPrefix + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                saveButton.Click += PanelExternInputControlButtons_Click;
 
-                Button b4 = new Button() { Text = _translator.Translate("loadWbValuesButtonUpdateExternInputUI"), Name = "LoadWallboxValues", Tag = iden + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
-                b4.Click += PanelExternInputControlButtons_Click;
+                Button loadWallboxValuesButton = new Button() { Text = _translator.Translate("loadWbValuesButtonUpdateExternInputUI"), Name = "LoadWallboxValues", Tag = tagPrefix + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                loadWallboxValuesButton.Click += PanelExternInputControlButtons_Click;
 
-                Button b5 = new Button() { Text = _translator.Translate("loadPresetValuesButtonUpdateExternInputUI"), Name = "LoadPresetValues", Tag = iden + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
-                b5.Click += PanelExternInputControlButtons_Click;
+                Button loadPresetValuesButton = new Button() { Text = _translator.Translate("loadPresetValuesButtonUpdateExternInputUI"), Name = "LoadPresetValues", Tag = tagPrefix + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                loadPresetValuesButton.Click += PanelExternInputControlButtons_Click;
 
-                Button b6 = new Button() { Text = _translator.Translate("savePresetValuesButtonUpdateExternInputUI"), Name = "SavePresetValues", Tag = iden + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
-                b6.Click += PanelExternInputControlButtons_Click;
+                Button savePresetValuesButton = new Button() { Text = _translator.Translate("savePresetValuesButtonUpdateExternInputUI"), Name = "SavePresetValues", Tag = tagPrefix + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                savePresetValuesButton.Click += PanelExternInputControlButtons_Click;
 
                 TextBox tb = new TextBox();
                 tb.Multiline = true;
@@ -51,11 +51,11 @@ namespace Wallbox_Verwaltungs_Tool
                 tb.Text = "Set all values to configure the external input.";
                 flowLayoutPanelControl.Controls.Add(tb);
 
-                flowLayoutPanelControl2.Controls.Add(b);
-                flowLayoutPanelControl2.Controls.Add(b2);
-                flowLayoutPanelControl2.Controls.Add(b4);
-                flowLayoutPanelControl2.Controls.Add(b5);
-                flowLayoutPanelControl2.Controls.Add(b6);
+                flowLayoutPanelControl2.Controls.Add(backButton);
+                flowLayoutPanelControl2.Controls.Add(saveButton);
+                flowLayoutPanelControl2.Controls.Add(loadWallboxValuesButton);
+                flowLayoutPanelControl2.Controls.Add(loadPresetValuesButton);
+                flowLayoutPanelControl2.Controls.Add(savePresetValuesButton);
 
                 // The Save handler finds this panel by name to check its combo boxes.
                 Panel p = new Panel
@@ -68,177 +68,177 @@ namespace Wallbox_Verwaltungs_Tool
 
                 List<Wallbox> wallboxes = _actualChargingParkConfiguration.Wallboxes;
 
-                Label lab = new Label() { Text = _translator.Translate("lbExternalInputSectionUpdateExternInputUI"), Font = _capt1, AutoSize = true, ForeColor = _col1, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
-                p.Controls.Add(lab);
+                Label sectionLabel = new Label() { Text = _translator.Translate("lbExternalInputSectionUpdateExternInputUI"), Font = _capt1, AutoSize = true, ForeColor = _col1, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
+                p.Controls.Add(sectionLabel);
                 y += 35;
 
-                Label lab1 = new Label() { Text = _translator.Translate("cbWallboxUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelWallboxExternalInput" };
-                p.Controls.Add(lab1);
+                Label wallboxLabel = new Label() { Text = _translator.Translate("cbWallboxUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelWallboxExternalInput" };
+                p.Controls.Add(wallboxLabel);
 
                 // Items are the wallboxes' serial numbers. The selected text is stored as the data
                 // set's wallbox and matched against SerialNumber on save and load.
-                ComboBox cB6 = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxWallboxExternalInput" };
+                ComboBox wallboxComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxWallboxExternalInput" };
                 foreach (Wallbox wallbox in wallboxes)
                 {
-                    cB6.Items.Add(wallbox.SerialNumber);
+                    wallboxComboBox.Items.Add(wallbox.SerialNumber);
                 }
 
                 if (_dataSet_ExternalInput.Wallbox != String.Empty)
                 {
                     try
                     {
-                        cB6.SelectedItem = _dataSet_ExternalInput.Wallbox;
+                        wallboxComboBox.SelectedItem = _dataSet_ExternalInput.Wallbox;
                     }
                     catch
                     {
-                        cB6.SelectedIndex = 0;
+                        wallboxComboBox.SelectedIndex = 0;
                     }
                 }
                 else
                 {
                     // With an empty wallbox list this line throws. The outer catch then logs, and
                     // the panel is never added.
-                    cB6.SelectedIndex = 0;
+                    wallboxComboBox.SelectedIndex = 0;
                 }
 
                 // The selection is copied back so the data set matches what is shown. The handler
                 // is attached only afterwards, so this initial selection raises no event.
-                string? cB6Selected = cB6.SelectedItem?.ToString();
-                if (cB6Selected != null)
+                string? selectedWallbox = wallboxComboBox.SelectedItem?.ToString();
+                if (selectedWallbox != null)
                 {
-                    _dataSet_ExternalInput.Wallbox = cB6Selected;
+                    _dataSet_ExternalInput.Wallbox = selectedWallbox;
                 }
 
-                cB6.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
-                p.Controls.Add(cB6);
+                wallboxComboBox.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
+                p.Controls.Add(wallboxComboBox);
                 y += 35;
 
-                Label lab2 = new Label() { Text = _translator.Translate("cbExternalInputEnableUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1e" };
-                p.Controls.Add(lab2);
+                Label enableLabel = new Label() { Text = _translator.Translate("cbExternalInputEnableUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1e" };
+                p.Controls.Add(enableLabel);
 
-                ComboBox cB1 = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1eExternalInput" };
-                cB1.Items.Add("Off");
-                cB1.Items.Add("On");
+                ComboBox enableComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1eExternalInput" };
+                enableComboBox.Items.Add("Off");
+                enableComboBox.Items.Add("On");
 
                 if (_dataSet_ExternalInput.ExternalInput1Enable)
                 {
-                    cB1.SelectedItem = "On";
+                    enableComboBox.SelectedItem = "On";
                 }
                 else
                 {
-                    cB1.SelectedItem = "Off";
+                    enableComboBox.SelectedItem = "Off";
                 }
 
                 // The handlers are attached after the initial selection, so filling the form from
                 // the data set never writes back into it.
-                cB1.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
+                enableComboBox.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
 
-                p.Controls.Add(cB1);
+                p.Controls.Add(enableComboBox);
 
                 y += 35;
 
-                Label lab3 = new Label() { Text = _translator.Translate("cbExternalInputPolarityUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1p" };
-                p.Controls.Add(lab3);
+                Label polarityLabel = new Label() { Text = _translator.Translate("cbExternalInputPolarityUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1p" };
+                p.Controls.Add(polarityLabel);
 
-                ComboBox cB2 = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1pExternalInput" };
-                cB2.Items.Add("Active high");
-                cB2.Items.Add("Active low");
+                ComboBox polarityComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1pExternalInput" };
+                polarityComboBox.Items.Add("Active high");
+                polarityComboBox.Items.Add("Active low");
 
                 // true stands for "Active low", matching the handler and the value 1 sent on save.
                 if (_dataSet_ExternalInput.ExternalInput1Polarity)
                 {
-                    cB2.SelectedItem = "Active low";
+                    polarityComboBox.SelectedItem = "Active low";
                 }
                 else
                 {
-                    cB2.SelectedItem = "Active high";
+                    polarityComboBox.SelectedItem = "Active high";
                 }
 
-                cB2.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
+                polarityComboBox.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
 
-                p.Controls.Add(cB2);
+                p.Controls.Add(polarityComboBox);
 
                 y += 35;
 
-                Label lab4 = new Label() { Text = _translator.Translate("cbSclUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelSdExternalInput" };
-                p.Controls.Add(lab4);
+                Label subDistributionLimitLabel = new Label() { Text = _translator.Translate("cbSclUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelSdExternalInput" };
+                p.Controls.Add(subDistributionLimitLabel);
 
-                TextBox n3 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxSd1ExternalInput" };
-                TextBox n4 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit2.ToString(), Location = new Point(588, y), Name = "textBoxSd2ExternalInput" };
-                TextBox n5 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit3.ToString(), Location = new Point(671, y), Name = "textBoxSd3ExternalInput" };
+                TextBox subDistributionLimit1TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxSd1ExternalInput" };
+                TextBox subDistributionLimit2TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit2.ToString(), Location = new Point(588, y), Name = "textBoxSd2ExternalInput" };
+                TextBox subDistributionLimit3TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit3.ToString(), Location = new Point(671, y), Name = "textBoxSd3ExternalInput" };
 
-                n3.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
-                n4.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
-                n5.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                subDistributionLimit1TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                subDistributionLimit2TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                subDistributionLimit3TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
 
-                p.Controls.Add(n3);
-                p.Controls.Add(n4);
-                p.Controls.Add(n5);
+                p.Controls.Add(subDistributionLimit1TextBox);
+                p.Controls.Add(subDistributionLimit2TextBox);
+                p.Controls.Add(subDistributionLimit3TextBox);
                 y += 35;
 
-                Label lab5 = new Label() { Text = _translator.Translate("cbClUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsdExternalInput" };
-                p.Controls.Add(lab5);
+                Label operatorSubDistributionLimitLabel = new Label() { Text = _translator.Translate("cbClUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsdExternalInput" };
+                p.Controls.Add(operatorSubDistributionLimitLabel);
 
-                TextBox n0 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxOsd1ExternalInput" };
-                TextBox n1 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit2.ToString(), Location = new Point(588, y), Name = "textBoxOsd2ExternalInput" };
-                TextBox n2 = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit3.ToString(), Location = new Point(671, y), Name = "textBoxOsd3ExternalInput" };
+                TextBox operatorSubDistributionLimit1TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxOsd1ExternalInput" };
+                TextBox operatorSubDistributionLimit2TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit2.ToString(), Location = new Point(588, y), Name = "textBoxOsd2ExternalInput" };
+                TextBox operatorSubDistributionLimit3TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit3.ToString(), Location = new Point(671, y), Name = "textBoxOsd3ExternalInput" };
 
-                n0.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
-                n1.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
-                n2.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                operatorSubDistributionLimit1TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                operatorSubDistributionLimit2TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
+                operatorSubDistributionLimit3TextBox.TextChanged += PanelExternInputTextBoxTriple_TextChanged;
 
-                p.Controls.Add(n0);
-                p.Controls.Add(n1);
-                p.Controls.Add(n2);
+                p.Controls.Add(operatorSubDistributionLimit1TextBox);
+                p.Controls.Add(operatorSubDistributionLimit2TextBox);
+                p.Controls.Add(operatorSubDistributionLimit3TextBox);
                 y += 35;
 
-                Label lab6 = new Label() { Text = _translator.Translate("cbExternalInputOffsetUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsExternalInput" };
-                p.Controls.Add(lab6);
+                Label limitedCurrentLabel = new Label() { Text = _translator.Translate("cbExternalInputOffsetUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsExternalInput" };
+                p.Controls.Add(limitedCurrentLabel);
 
-                ComboBox cB3 = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxOsExternalInput" };
+                ComboBox limitedCurrentComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxOsExternalInput" };
                 // "0" is offered only for the reduced current, next to 6 to 16. The minimum
                 // current list below has no 0.
-                cB3.Items.Add("0");
+                limitedCurrentComboBox.Items.Add("0");
                 for (int i = 6; i <= 16; i++)
                 {
-                    cB3.Items.Add(i.ToString());
+                    limitedCurrentComboBox.Items.Add(i.ToString());
                 }
 
                 try
                 {
-                    cB3.SelectedItem = _dataSet_ExternalInput.LimitedCurrent.ToString();
+                    limitedCurrentComboBox.SelectedItem = _dataSet_ExternalInput.LimitedCurrent.ToString();
                 }
                 catch
                 {
-                    cB3.SelectedIndex = 0;
+                    limitedCurrentComboBox.SelectedIndex = 0;
                 }
 
-                cB3.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
+                limitedCurrentComboBox.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
 
-                p.Controls.Add(cB3);
+                p.Controls.Add(limitedCurrentComboBox);
                 y += 35;
 
-                Label lab7 = new Label() { Text = _translator.Translate("cbMccUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMcExternalInput" };
-                p.Controls.Add(lab7);
+                Label minimumCurrentLabel = new Label() { Text = _translator.Translate("cbMccUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMcExternalInput" };
+                p.Controls.Add(minimumCurrentLabel);
 
-                ComboBox cB4 = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxMcExternalInput" };
+                ComboBox minimumCurrentComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxMcExternalInput" };
                 for (int i = 6; i <= 16; i++)
                 {
-                    cB4.Items.Add(i.ToString());
+                    minimumCurrentComboBox.Items.Add(i.ToString());
                 }
 
                 try
                 {
-                    cB4.SelectedItem = _dataSet_ExternalInput.MinimumCurrent.ToString();
+                    minimumCurrentComboBox.SelectedItem = _dataSet_ExternalInput.MinimumCurrent.ToString();
                 }
                 catch
                 {
-                    cB4.SelectedIndex = 0;
+                    minimumCurrentComboBox.SelectedIndex = 0;
                 }
 
-                cB4.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
+                minimumCurrentComboBox.SelectedIndexChanged += PanelExternInputComboBox_SelectedIndexChanged;
 
-                p.Controls.Add(cB4);
+                p.Controls.Add(minimumCurrentComboBox);
                 y += 35;
 
                 // This replaces the initial height of 740, so the panel fits the rows that were
@@ -261,31 +261,31 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                Button? c = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
-                Button? c1 = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
-                Button? c3 = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
-                Button? c4 = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
-                Button? c5 = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
+                Button? saveButton = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
+                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
+                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
+                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
 
-                if (c != null)
+                if (backButton != null)
                 {
-                    c.Enabled = false;
+                    backButton.Enabled = false;
                 }
-                if (c1 != null)
+                if (saveButton != null)
                 {
-                    c1.Enabled = false;
+                    saveButton.Enabled = false;
                 }
-                if (c3 != null)
+                if (loadWallboxValuesButton != null)
                 {
-                    c3.Enabled = false;
+                    loadWallboxValuesButton.Enabled = false;
                 }
-                if (c4 != null)
+                if (loadPresetValuesButton != null)
                 {
-                    c4.Enabled = false;
+                    loadPresetValuesButton.Enabled = false;
                 }
-                if (c5 != null)
+                if (savePresetValuesButton != null)
                 {
-                    c5.Enabled = false;
+                    savePresetValuesButton.Enabled = false;
                 }
             }
             catch (Exception ex)
@@ -302,31 +302,31 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                Button? c = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
-                Button? c1 = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
-                Button? c3 = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
-                Button? c4 = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
-                Button? c5 = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
+                Button? saveButton = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
+                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
+                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
+                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
 
-                if (c != null)
+                if (backButton != null)
                 {
-                    c.Enabled = true;
+                    backButton.Enabled = true;
                 }
-                if (c1 != null)
+                if (saveButton != null)
                 {
-                    c1.Enabled = true;
+                    saveButton.Enabled = true;
                 }
-                if (c3 != null)
+                if (loadWallboxValuesButton != null)
                 {
-                    c3.Enabled = true;
+                    loadWallboxValuesButton.Enabled = true;
                 }
-                if (c4 != null)
+                if (loadPresetValuesButton != null)
                 {
-                    c4.Enabled = true;
+                    loadPresetValuesButton.Enabled = true;
                 }
-                if (c5 != null)
+                if (savePresetValuesButton != null)
                 {
-                    c5.Enabled = true;
+                    savePresetValuesButton.Enabled = true;
                 }
             }
             catch (Exception ex)
@@ -341,7 +341,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// </summary>
         private bool SaveExternalInputUI()
         {
-            string s = String.Empty;
+            string payload = String.Empty;
             bool operationSuccessful = false;
             Wallbox wallboxEdit = new Wallbox();
             int currentSetting = 0;
@@ -362,7 +362,7 @@ namespace Wallbox_Verwaltungs_Tool
                 }
 
                 // Every save sends DlmMode_dlm as 1, whatever the screen shows.
-                s = s + @"{""key"":""DlmMode_dlm"",""value"":" + "1" + @"},";
+                payload = payload + @"{""key"":""DlmMode_dlm"",""value"":" + "1" + @"},";
 
                 if (_dataSet_ExternalInput.ExternalInput1Enable)
                 {
@@ -375,7 +375,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // The enable flag goes out under DlmInput1CurrOffsetConfig_dlm, with On as 1 and
                 // Off as 0.
-                s = s + @"{""key"":""DlmInput1CurrOffsetConfig_dlm"",""value"":" + currentSetting.ToString() + @"},";
+                payload = payload + @"{""key"":""DlmInput1CurrOffsetConfig_dlm"",""value"":" + currentSetting.ToString() + @"},";
 
                 if (_dataSet_ExternalInput.ExternalInput1Polarity)
                 {
@@ -388,7 +388,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // The polarity flag true means "Active low", the same mapping as the combo box and
                 // its handler. It is sent as 1.
-                s = s + @"{""key"":""DlmInput1Polarity_dlm"",""value"":" + currentSetting.ToString() + @"},";
+                payload = payload + @"{""key"":""DlmInput1Polarity_dlm"",""value"":" + currentSetting.ToString() + @"},";
 
                 // Offset for phase 1 is the sub-distribution limit minus the reduced current. A
                 // negative difference becomes 0 and a positive one is negated, so the value sent
@@ -409,18 +409,18 @@ namespace Wallbox_Verwaltungs_Tool
                 firstValue = firstNumber.ToString();
 
                 // Same rule as phase 1, applied to phase 2's limit.
-                int SecondNumber = _dataSet_ExternalInput.SubDistributionLimit2 - _dataSet_ExternalInput.LimitedCurrent;
-                if (SecondNumber < 0)
+                int secondNumber = _dataSet_ExternalInput.SubDistributionLimit2 - _dataSet_ExternalInput.LimitedCurrent;
+                if (secondNumber < 0)
                 {
-                    SecondNumber = 0;
+                    secondNumber = 0;
                 }
 
-                if (SecondNumber > 0)
+                if (secondNumber > 0)
                 {
-                    SecondNumber = SecondNumber * -1;
+                    secondNumber = secondNumber * -1;
                 }
 
-                secondValue = SecondNumber.ToString();
+                secondValue = secondNumber.ToString();
 
                 // Same rule as phase 1, applied to phase 3's limit.
                 int thirdNumber = _dataSet_ExternalInput.SubDistributionLimit3 - _dataSet_ExternalInput.LimitedCurrent;
@@ -438,30 +438,30 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // The offsets go out as one array in phase order 1, 2, 3. The phase limits and
                 // operator limits below use the same order.
-                s = s + @"{""key"":""DlmInput1OffsetPhase_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
+                payload = payload + @"{""key"":""DlmInput1OffsetPhase_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
 
                 firstValue = _dataSet_ExternalInput.SubDistributionLimit1.ToString();
                 secondValue = _dataSet_ExternalInput.SubDistributionLimit2.ToString();
                 thirdValue = _dataSet_ExternalInput.SubDistributionLimit3.ToString();
 
-                s = s + @"{""key"":""DlmPhaseLimit_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
+                payload = payload + @"{""key"":""DlmPhaseLimit_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
 
                 firstValue = _dataSet_ExternalInput.OperatorSubDistributionLimit1.ToString();
                 secondValue = _dataSet_ExternalInput.OperatorSubDistributionLimit2.ToString();
                 thirdValue = _dataSet_ExternalInput.OperatorSubDistributionLimit3.ToString();
 
-                s = s + @"{""key"":""DlmOperatorLimit_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
+                payload = payload + @"{""key"":""DlmOperatorLimit_dlm"",""value"":[" + firstValue + "," + secondValue + "," + thirdValue + @"]},";
 
                 currentSetting = _dataSet_ExternalInput.MinimumCurrent;
 
                 // This is the only entry without a trailing comma. The payload is a
                 // comma-separated list of key/value objects, so any entry added after this one
                 // needs a comma in front of it.
-                s = s + @"{""key"":""DlmMinCurrentRating_dlm"",""value"":" + currentSetting.ToString() + @"}";
+                payload = payload + @"{""key"":""DlmMinCurrentRating_dlm"",""value"":" + currentSetting.ToString() + @"}";
 
                 // The method returns true only when this call reports success. An exception shows
                 // a message and leaves the result false.
-                if (wallboxEdit.RestSetMultipleParameter(s, MessageBoxPosition(), _translator))
+                if (wallboxEdit.RestSetMultipleParameter(payload, MessageBoxPosition(), _translator))
                 {
                     operationSuccessful = true;
                 }
@@ -611,10 +611,10 @@ namespace Wallbox_Verwaltungs_Tool
                                     // Malformed JSON throws and reaches the catch below. A file
                                     // holding only the JSON literal null makes this return null
                                     // instead.
-                                    DataSet_ExternalInput? newDlm = JsonSerializer.Deserialize<DataSet_ExternalInput>(File.ReadAllText(filePath));
-                                    if (newDlm != null)
+                                    DataSet_ExternalInput? newDataSet = JsonSerializer.Deserialize<DataSet_ExternalInput>(File.ReadAllText(filePath));
+                                    if (newDataSet != null)
                                     {
-                                        _dataSet_ExternalInput = newDlm;
+                                        _dataSet_ExternalInput = newDataSet;
                                     }
                                     else
                                     {
