@@ -261,11 +261,11 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                Button? backButton = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
-                Button? saveButton = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
-                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
-                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
-                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls["Back"] as Button;
+                Button? saveButton = flowLayoutPanelControl2.Controls["Save"] as Button;
+                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues"] as Button;
+                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues"] as Button;
+                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues"] as Button;
 
                 if (backButton != null)
                 {
@@ -302,11 +302,11 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                Button? backButton = flowLayoutPanelControl2.Controls["Back".ToString()] as Button;
-                Button? saveButton = flowLayoutPanelControl2.Controls["Save".ToString()] as Button;
-                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] as Button;
-                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] as Button;
-                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls["Back"] as Button;
+                Button? saveButton = flowLayoutPanelControl2.Controls["Save"] as Button;
+                Button? loadWallboxValuesButton = flowLayoutPanelControl2.Controls["LoadWallboxValues"] as Button;
+                Button? loadPresetValuesButton = flowLayoutPanelControl2.Controls["LoadPresetValues"] as Button;
+                Button? savePresetValuesButton = flowLayoutPanelControl2.Controls["SavePresetValues"] as Button;
 
                 if (backButton != null)
                 {
