@@ -68,7 +68,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 // from either side once it is consistent. If the panel or partner
                                 // box isn't found, no colour check runs but the value is still
                                 // stored.
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput && panelexternalInput.Controls["textBoxOsd1ExternalInput"] is TextBox textBoxOsd1ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput && panelExternalInput.Controls["textBoxOsd1ExternalInput"] is TextBox textBoxOsd1ExternalInput)
                                 {                          
                                     int valueOsd1 = Convert.ToInt32(textBoxOsd1ExternalInput.Text);
                                     if (value < valueOsd1)
@@ -113,7 +113,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     value = 1000;
                                 };
 
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput && panelexternalInput.Controls["textBoxOsd2ExternalInput"] is TextBox textBoxOsd2ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput && panelExternalInput.Controls["textBoxOsd2ExternalInput"] is TextBox textBoxOsd2ExternalInput)
                                 {
                                     int valueOsd2 = Convert.ToInt32(textBoxOsd2ExternalInput.Text);
                                     if (value < valueOsd2)
@@ -150,7 +150,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     value = 1000;
                                 };
 
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput && panelexternalInput.Controls["textBoxOsd3ExternalInput"] is TextBox textBoxOsd3ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput && panelExternalInput.Controls["textBoxOsd3ExternalInput"] is TextBox textBoxOsd3ExternalInput)
                                 {
                                     int valueOsd3 = Convert.ToInt32(textBoxOsd3ExternalInput.Text);
                                     if (value < valueOsd3)
@@ -192,10 +192,10 @@ namespace Wallbox_Verwaltungs_Tool
                                     value = 1000;
                                 };
 
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput  && panelexternalInput.Controls["textBoxSd1ExternalInput"] is TextBox textBoxSd1ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput  && panelExternalInput.Controls["textBoxSd1ExternalInput"] is TextBox textBoxSd1ExternalInput)
                                 {
-                                    int valueOsd1 = Convert.ToInt32(textBoxSd1ExternalInput.Text);
-                                    if (value > valueOsd1)
+                                    int valueSd1 = Convert.ToInt32(textBoxSd1ExternalInput.Text);
+                                    if (value > valueSd1)
                                     {
                                         textBox.ForeColor = Color.Red;
                                     }
@@ -230,7 +230,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     value = 1000;
                                 };
 
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput && panelexternalInput.Controls["textBoxSd2ExternalInput"] is TextBox textBoxSd2ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput && panelExternalInput.Controls["textBoxSd2ExternalInput"] is TextBox textBoxSd2ExternalInput)
                                 {
                                     int valueSd2 = Convert.ToInt32(textBoxSd2ExternalInput.Text);
                                     if (value > valueSd2)
@@ -267,7 +267,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     value = 1000;
                                 };
 
-                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelexternalInput && panelexternalInput.Controls["textBoxSd3ExternalInput"] is TextBox textBoxSd3ExternalInput)
+                                if (flowLayoutPanelMain.Controls["panelExternalInput"] is Panel panelExternalInput && panelExternalInput.Controls["textBoxSd3ExternalInput"] is TextBox textBoxSd3ExternalInput)
                                 {
                                     int valueSd3 = Convert.ToInt32(textBoxSd3ExternalInput.Text);
                                     if (value > valueSd3)
@@ -330,7 +330,7 @@ namespace Wallbox_Verwaltungs_Tool
                 #region Control Elemente
 
                 // control buttons                
-                Button button1 = new Button()
+                Button backButton = new Button()
                 {
                     Text = _translator.Translate("backButtonUpdateChargingDataUI"),
                     Name = ButtonCommandsChargingDataUI.Back.ToString(),
@@ -341,9 +341,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = pictureBoxTimerLocationOffsetY
                 };
-                button1.Click += PanelChargingDataControlButtons_Click;
+                backButton.Click += PanelChargingDataControlButtons_Click;
 
-                Button button2 = new Button()
+                Button loadButton = new Button()
                 {
                     Text = _translator.Translate("loadButtonUpdateChargingDataUI"),
                     Name = ButtonCommandsChargingDataUI.Load.ToString(),
@@ -354,9 +354,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = pictureBoxTimerLocationOffsetY
                 };
-                button2.Click += PanelChargingDataControlButtons_Click;
+                loadButton.Click += PanelChargingDataControlButtons_Click;
 
-                Button button3 = new Button()
+                Button loadAllButton = new Button()
                 {
                     Text = _translator.Translate("loadAllButtonUpdateChargingDataUI"),
                     Name = ButtonCommandsChargingDataUI.LoadAll.ToString(),
@@ -367,9 +367,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = pictureBoxTimerLocationOffsetY
                 };
-                button3.Click += PanelChargingDataControlButtons_Click;
+                loadAllButton.Click += PanelChargingDataControlButtons_Click;
 
-                Button button4 = new Button()
+                Button exportPdfButton = new Button()
                 {
                     Text = _translator.Translate("exportPdfButtonUpdateChargingDataUI"),
                     Name = ButtonCommandsChargingDataUI.ExportPdf.ToString(),
@@ -380,9 +380,9 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = pictureBoxTimerLocationOffsetY
                 };
-                button4.Click += PanelChargingDataControlButtons_Click;
+                exportPdfButton.Click += PanelChargingDataControlButtons_Click;
 
-                Button button5 = new Button()
+                Button exportCsvButton = new Button()
                 {
                     Text = _translator.Translate("exportCsvButtonUpdateChargingDataUI"),
                     Name = ButtonCommandsChargingDataUI.ExportCsv.ToString(),
@@ -393,7 +393,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = pictureBoxTimerLocationOffsetY
                 };
-                button5.Click += PanelChargingDataControlButtons_Click;
+                exportCsvButton.Click += PanelChargingDataControlButtons_Click;
 
                 TextBox textBox = new TextBox()
                 {
@@ -410,15 +410,15 @@ namespace Wallbox_Verwaltungs_Tool
                 flowLayoutPanelControl.Controls.Add(textBox);
 
                 // Add control buttons
-                flowLayoutPanelControl2.Controls.Add(button1);
-                flowLayoutPanelControl2.Controls.Add(button2);
-                flowLayoutPanelControl2.Controls.Add(button3);
-                flowLayoutPanelControl2.Controls.Add(button4);
-                flowLayoutPanelControl2.Controls.Add(button5);
+                flowLayoutPanelControl2.Controls.Add(backButton);
+                flowLayoutPanelControl2.Controls.Add(loadButton);
+                flowLayoutPanelControl2.Controls.Add(loadAllButton);
+                flowLayoutPanelControl2.Controls.Add(exportPdfButton);
+                flowLayoutPanelControl2.Controls.Add(exportCsvButton);
 
                 #endregion
 
-                Panel panelEventData = new Panel() { Width = 840, Height = 740, BorderStyle = BorderStyle.FixedSingle, Name = "panelChargingData" };
+                Panel panelChargingData = new Panel() { Width = 840, Height = 740, BorderStyle = BorderStyle.FixedSingle, Name = "panelChargingData" };
 
                 List<Wallbox> wallboxes = _actualChargingParkConfiguration.Wallboxes;
 
@@ -436,7 +436,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Name = "labelChargingData"
 
                 };
-                panelEventData.Controls.Add(labelChargingData);
+                panelChargingData.Controls.Add(labelChargingData);
 
                 top += 35;
                 Label labelWallboxChargingData = new Label()    
@@ -449,8 +449,8 @@ namespace Wallbox_Verwaltungs_Tool
                     Name = "labelWallboxChargingData"
 
                 };
-                panelEventData.Controls.Add(labelWallboxChargingData);
-                ComboBox controlwallboxChargingData = new ComboBox()
+                panelChargingData.Controls.Add(labelWallboxChargingData);
+                ComboBox comboBoxWallboxChargingData = new ComboBox()
                 {
                     Width = 250,
                     Height = 25,
@@ -462,7 +462,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // _dataSet_ChargingData.Wallbox.
                 foreach (Wallbox wallbox in wallboxes)
                 {
-                    controlwallboxChargingData.Items.Add(wallbox.SerialNumber);
+                    comboBoxWallboxChargingData.Items.Add(wallbox.SerialNumber);
                 }
 
                 // When MasterWallbox is non-empty, the earlier selection is restored; otherwise
@@ -474,28 +474,28 @@ namespace Wallbox_Verwaltungs_Tool
                     try
                     {
 
-                        controlwallboxChargingData.SelectedItem = _dataSet_ChargingData.Wallbox;
+                        comboBoxWallboxChargingData.SelectedItem = _dataSet_ChargingData.Wallbox;
                     }
                     catch
                     {
-                        controlwallboxChargingData.SelectedIndex = 0;
+                        comboBoxWallboxChargingData.SelectedIndex = 0;
                     }
                 }
                 else
                 {
-                    controlwallboxChargingData.SelectedIndex = 0;
+                    comboBoxWallboxChargingData.SelectedIndex = 0;
                 }
 
                 // A null selection keeps the wallbox already stored instead of overwriting it.
-                string? chargingDataControlwallboxSelectedItem = controlwallboxChargingData.SelectedItem?.ToString();
-                if (chargingDataControlwallboxSelectedItem != null)
+                string? selectedWallbox = comboBoxWallboxChargingData.SelectedItem?.ToString();
+                if (selectedWallbox != null)
                 {
-                    _dataSet_ChargingData.Wallbox = chargingDataControlwallboxSelectedItem;
+                    _dataSet_ChargingData.Wallbox = selectedWallbox;
                 }
                 // Subscribing only after the initial selection keeps that programmatic selection
                 // from reaching PanelChargingDataComboBox_SelectedIndexChanged.
-                controlwallboxChargingData.SelectedIndexChanged += PanelChargingDataComboBox_SelectedIndexChanged;
-                panelEventData.Controls.Add(controlwallboxChargingData);
+                comboBoxWallboxChargingData.SelectedIndexChanged += PanelChargingDataComboBox_SelectedIndexChanged;
+                panelChargingData.Controls.Add(comboBoxWallboxChargingData);
 
 
                 top += 35;
@@ -509,7 +509,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Name = "labelStartTime"
 
                 };
-                panelEventData.Controls.Add(labelStartTimeChargingData);
+                panelChargingData.Controls.Add(labelStartTimeChargingData);
                 // Start defaults to one month before today. Only the date is shown, and
                 // LoadChargingData uses only the Date part.
                 DateTimePicker dateTimePickerStartTime = new DateTimePicker()  
@@ -523,7 +523,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Value = DateTime.Today.AddMonths(-1),
                     Name = "dateTimePickerStartTime"
                 };
-                panelEventData.Controls.Add(dateTimePickerStartTime);
+                panelChargingData.Controls.Add(dateTimePickerStartTime);
 
                 top += 35;
                 Label labelStopTimeChargingData = new Label()   
@@ -536,7 +536,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Name = "labelStopTime"
 
                 };
-                panelEventData.Controls.Add(labelStopTimeChargingData);
+                panelChargingData.Controls.Add(labelStopTimeChargingData);
                 DateTimePicker dateTimePickerStopTime = new DateTimePicker()  
                 {
                     Width = 250,
@@ -548,7 +548,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Value = DateTime.Today,
                     Name = "dateTimePickerStopTime"
                 };
-                panelEventData.Controls.Add(dateTimePickerStopTime);
+                panelChargingData.Controls.Add(dateTimePickerStopTime);
 
                 // At this point top is 5 + 4 × 35 = 145, so the grid is 740 − 145 − 20 = 575 px
                 // high and 840 − 10 = 830 px wide.
@@ -560,15 +560,15 @@ namespace Wallbox_Verwaltungs_Tool
                     BackgroundColor = _col4,
                     Location = new Point(5, top),
                     ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize,
-                    Height = panelEventData.Height - top - 20,             
-                    Width = panelEventData.Width - 10,                                     
+                    Height = panelChargingData.Height - top - 20,             
+                    Width = panelChargingData.Width - 10,                                     
                     ReadOnly = true,
                     Name = "dataGridViewChargingData"
                 };
-                panelEventData.Controls.Add(dataGridViewChargingData);
+                panelChargingData.Controls.Add(dataGridViewChargingData);
 
                 // Add all panels to flowLayoutPanelMain
-                flowLayoutPanelMain.Controls.Add(panelEventData);
+                flowLayoutPanelMain.Controls.Add(panelChargingData);
                 #endregion
             }
             catch (Exception ex)
@@ -589,17 +589,17 @@ namespace Wallbox_Verwaltungs_Tool
                 // Buttons are found by the Name set in UpdateChargingDataUI. The key indexer
                 // returns null for a name it doesn't hold, so a missing button is skipped instead
                 // of throwing.
-                Button? button1 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Back.ToString()] as Button;
-                Button? button2 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Load.ToString()] as Button;
-                Button? button3 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.LoadAll.ToString()] as Button;
-                Button? button4 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportPdf.ToString()] as Button;
-                Button? button5 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportCsv.ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Back.ToString()] as Button;
+                Button? loadButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Load.ToString()] as Button;
+                Button? loadAllButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.LoadAll.ToString()] as Button;
+                Button? exportPdfButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportPdf.ToString()] as Button;
+                Button? exportCsvButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportCsv.ToString()] as Button;
 
-                if (button1 != null) { button1.Enabled = false; }      
-                if (button2 != null) { button2.Enabled = false; }
-                if (button3 != null) { button3.Enabled = false; }
-                if (button4 != null) { button4.Enabled = false; }
-                if (button5 != null) { button5.Enabled = false; }
+                if (backButton != null) { backButton.Enabled = false; }      
+                if (loadButton != null) { loadButton.Enabled = false; }
+                if (loadAllButton != null) { loadAllButton.Enabled = false; }
+                if (exportPdfButton != null) { exportPdfButton.Enabled = false; }
+                if (exportCsvButton != null) { exportCsvButton.Enabled = false; }
             }
             catch (Exception ex)
             {
@@ -613,17 +613,17 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 // Same lookup by Name as LockButtonsChargingData, so both must use the same enum
                 // values.
-                Button? button1 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Back.ToString()] as Button;
-                Button? button2 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Load.ToString()] as Button;
-                Button? button3 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.LoadAll.ToString()] as Button;
-                Button? button4 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportPdf.ToString()] as Button;
-                Button? button5 = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportCsv.ToString()] as Button;
+                Button? backButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Back.ToString()] as Button;
+                Button? loadButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.Load.ToString()] as Button;
+                Button? loadAllButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.LoadAll.ToString()] as Button;
+                Button? exportPdfButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportPdf.ToString()] as Button;
+                Button? exportCsvButton = flowLayoutPanelControl2.Controls[ButtonCommandsChargingDataUI.ExportCsv.ToString()] as Button;
 
-                if (button1 != null) { button1.Enabled = true; }
-                if (button2 != null) { button2.Enabled = true; }
-                if (button3 != null) { button3.Enabled = true; }
-                if (button4 != null) { button4.Enabled = true; }
-                if (button5 != null) { button5.Enabled = true; }
+                if (backButton != null) { backButton.Enabled = true; }
+                if (loadButton != null) { loadButton.Enabled = true; }
+                if (loadAllButton != null) { loadAllButton.Enabled = true; }
+                if (exportPdfButton != null) { exportPdfButton.Enabled = true; }
+                if (exportCsvButton != null) { exportCsvButton.Enabled = true; }
             }
             catch (Exception ex)
             {
@@ -641,9 +641,9 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                foreach (Wallbox wallBox in _actualChargingParkConfiguration.Wallboxes)
+                foreach (Wallbox wallbox in _actualChargingParkConfiguration.Wallboxes)
                 {
-                    if (wallBox.SerialNumber == _dataSet_ChargingData.Wallbox)
+                    if (wallbox.SerialNumber == _dataSet_ChargingData.Wallbox)
                     {
                         // The status line is found by name and may be missing, so every write to
                         // it is null-checked.
@@ -662,7 +662,7 @@ namespace Wallbox_Verwaltungs_Tool
                             bool loaded;
                             if (loadAllData)
                             {
-                                loaded = _dataSet_ChargingData.GetChargingData(wallBox, _translator.Language);
+                                loaded = _dataSet_ChargingData.GetChargingData(wallbox, _translator.Language);
                                 if (!loaded && textBox != null)
                                 {
                                     textBox.Text = _translator.Translate("infoMessage2LoadChargingData");
@@ -678,7 +678,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 string startTime = dateTimePickerStartTime.Value.Date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
                                 string stopTime = dateTimePickerStopTime.Value.Date.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fff");
 
-                                loaded = _dataSet_ChargingData.GetChargingData(wallBox, startTime, stopTime, _translator.Language);
+                                loaded = _dataSet_ChargingData.GetChargingData(wallbox, startTime, stopTime, _translator.Language);
                                 if (!loaded && textBox != null)
                                 {
                                     textBox.Text = _translator.Translate("infoMessage2LoadChargingData");
