@@ -634,9 +634,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // task has finished, so this line never blocks longer than the timeout. The probe
                 // is not cancelled. On an unreachable share it keeps running in the background
                 // after false has been returned.
-                bool retVal = task.Wait(timeoutMilliseconds) && task.Result;
-
-                return retVal;
+                return task.Wait(timeoutMilliseconds) && task.Result;
             }
             catch
             {
