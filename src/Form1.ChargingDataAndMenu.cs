@@ -153,9 +153,9 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         // TryParse also accepts a numeric string, so a number that matches no
                         // member still parses and ends up in the default case.
-                        if (Enum.TryParse(enumAsString, out ButtonCommandsChargingDataUI clickedButton))
+                        if (Enum.TryParse(enumAsString, out ButtonCommandsChargingDataUI command))
                         {
-                            switch (clickedButton)
+                            switch (command)
                             {
                                 case ButtonCommandsChargingDataUI.Back:
                                     {
