@@ -38,35 +38,30 @@ namespace Wallbox_Verwaltungs_Tool
                                     wallbox.SynchronizeState = "Not Synchronized";
                                     Color stateColor = Color.Yellow;
 
-                                    // Phase-1
                                     Button? btnChangePw = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " pwButton"));
                                     if (btnChangePw != null)
                                     {
                                         btnChangePw.Visible = true;
                                     }
 
-                                    // Phase-2
                                     Button? btnChangeIPAddress = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " ipButton"));
                                     if (btnChangeIPAddress != null)
                                     {
                                         btnChangeIPAddress.Visible = true;
                                     }
 
-                                    // Phase-3
                                     Button? btRefresh = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " nButton"));
                                     if (btRefresh != null)
                                     {
                                         btRefresh.Visible = false;
                                     }
 
-                                    // Phase-4
                                     Button? btOpenConfig = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " cfButton"));
                                     if (btOpenConfig != null)
                                     {
                                         btOpenConfig.Visible = false;
                                     }
 
-                                    // Phase-5
                                     string state = _translator.Translate("syncStateNoSyncWbOverviewUI");
                                     // The status circle is tagged "<serial> statusRadioButton".
                                     // Its text is built as "<state label>: <sync state>".
@@ -164,31 +159,26 @@ namespace Wallbox_Verwaltungs_Tool
                                     // hidden.
                                     stateColor = Color.Yellow;
 
-                                    // Phase-1
                                     if (btnChangePw != null)
                                     {
                                         btnChangePw.Visible = true;
                                     }
 
-                                    // Phase-2
                                     if (btnChangeIpAddress != null)
                                     {
                                         btnChangeIpAddress.Visible = true;
                                     }
 
-                                    // Phase-3
                                     if (btnRefresh != null)
                                     {
                                         btnRefresh.Visible = false;
                                     }
 
-                                    // Phase-4
                                     if (btnOpenConfig != null)
                                     {
                                         btnOpenConfig.Visible = false;
                                     }
 
-                                    // Phase-5
                                     state = _translator.Translate("syncStateNoSyncWbOverviewUI");
                                     if (circle != null)
                                     {
@@ -203,31 +193,26 @@ namespace Wallbox_Verwaltungs_Tool
                                     // and IP buttons are hidden and refresh is shown.
                                     stateColor = Color.LightGreen;
 
-                                    // Phase-1
                                     if (btnChangePw != null)
                                     {
                                         btnChangePw.Visible = false;
                                     }
 
-                                    // Phase-2
                                     if (btnChangeIpAddress != null)
                                     {
                                         btnChangeIpAddress.Visible = false;
                                     }
 
-                                    // Phase-3
                                     if (btnRefresh != null)
                                     {
                                         btnRefresh.Visible = true;
                                     }
 
-                                    // Phase-4
                                     if (btnOpenConfig != null && _actualUser.Userlevel == User.UserLevel.Admin)
                                     {
                                         btnOpenConfig.Visible = true;
                                     }
 
-                                    // Phase-5
                                     state = _translator.Translate("syncStateSyncWbOverviewUI");
                                     if (circle != null)
                                     {
