@@ -490,8 +490,7 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 if (sender is Button button)
                 {
-                    string wbIp = string.Empty;
-                    wbIp = InputBox.Show(_translator.Translate("infoMessage1IpWbButtonOverviewUI"), _translator.Translate("infoMessage2IpWbButtonOverviewUI"), MessageBoxPosition());
+                    string wbIp = InputBox.Show(_translator.Translate("infoMessage1IpWbButtonOverviewUI"), _translator.Translate("infoMessage2IpWbButtonOverviewUI"), MessageBoxPosition());
                     // The address is validated before the tag is parsed. An invalid entry never
                     // reaches the wallbox list and only shows the error box.
                     if (IsValidIpAddress(wbIp))
@@ -546,8 +545,7 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 if (sender is Button button)
                 {
-                    string wbIp = string.Empty;
-                    wbIp = InputBox.Show(_translator.Translate("infoMessage1IpEmButtonOverviewUI"), _translator.Translate("infoMessage2IpEmButtonOverviewUI"), MessageBoxPosition());
+                    string wbIp = InputBox.Show(_translator.Translate("infoMessage1IpEmButtonOverviewUI"), _translator.Translate("infoMessage2IpEmButtonOverviewUI"), MessageBoxPosition());
                     // Same validation as for wallboxes. Only the error box is shown on failure,
                     // and the meter keeps its old address.
                     if (IsValidIpAddress(wbIp))
