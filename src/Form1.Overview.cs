@@ -50,10 +50,10 @@ namespace Wallbox_Verwaltungs_Tool
                                         btnChangeIPAddress.Visible = true;
                                     }
 
-                                    Button? btRefresh = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " nButton"));
-                                    if (btRefresh != null)
+                                    Button? btnChangeName = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " nButton"));
+                                    if (btnChangeName != null)
                                     {
-                                        btRefresh.Visible = false;
+                                        btnChangeName.Visible = false;
                                     }
 
                                     Button? btOpenConfig = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " cfButton"));
@@ -145,7 +145,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 Button? btnChangePw = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " pwButton"));
                                 Button? btnChangeIpAddress = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " ipButton"));
                                 Button? btnOpenConfig = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " cfButton"));
-                                Button? btnRefresh = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " nButton"));
+                                Button? btnChangeName = pnlWallbox.Controls.OfType<Button>().FirstOrDefault(p => p.Tag != null && p.Tag.Equals(wallbox.SerialNumber + " nButton"));
                                 string state = string.Empty;
 
                                 InfoText? circle = pnlWallbox.Controls.OfType<InfoText>().FirstOrDefault(p => p.Tag != null && p.Tag!.Equals(wallbox.SerialNumber + " statusRadioButton"));
@@ -155,8 +155,8 @@ namespace Wallbox_Verwaltungs_Tool
                                     wallbox.SynchronizeState = "Not Synchronized";
                                     // Yellow marks "not synchronized". In this branch the password
                                     // and IP buttons become visible so the user can correct
-                                    // credentials or the address, while refresh and config are
-                                    // hidden.
+                                    // credentials or the address, while the name and config
+                                    // buttons are hidden.
                                     stateColor = Color.Yellow;
 
                                     if (btnChangePw != null)
@@ -169,9 +169,9 @@ namespace Wallbox_Verwaltungs_Tool
                                         btnChangeIpAddress.Visible = true;
                                     }
 
-                                    if (btnRefresh != null)
+                                    if (btnChangeName != null)
                                     {
-                                        btnRefresh.Visible = false;
+                                        btnChangeName.Visible = false;
                                     }
 
                                     if (btnOpenConfig != null)
@@ -190,7 +190,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     wallbox.SynchronizeState = "Synchronized";
                                     // LightGreen marks "synchronized". In this branch the password
-                                    // and IP buttons are hidden and refresh is shown.
+                                    // and IP buttons are hidden and the name button is shown.
                                     stateColor = Color.LightGreen;
 
                                     if (btnChangePw != null)
@@ -203,9 +203,9 @@ namespace Wallbox_Verwaltungs_Tool
                                         btnChangeIpAddress.Visible = false;
                                     }
 
-                                    if (btnRefresh != null)
+                                    if (btnChangeName != null)
                                     {
-                                        btnRefresh.Visible = true;
+                                        btnChangeName.Visible = true;
                                     }
 
                                     if (btnOpenConfig != null && _actualUser.Userlevel == User.UserLevel.Admin)
@@ -283,7 +283,7 @@ namespace Wallbox_Verwaltungs_Tool
                 if (sender is Button button)
                 {
                     string wbSerialNumber = string.Empty;
-                    string wbSI = string.Empty;
+                    string buttonSuffix = string.Empty;
 
                     string? tag = button?.Tag as string;
                     if (tag != null)
@@ -295,7 +295,7 @@ namespace Wallbox_Verwaltungs_Tool
                         // then match no wallbox.
                         string[] parts = tag.Split(' ');
                         wbSerialNumber = parts[0];
-                        wbSI = parts[1];
+                        buttonSuffix = parts[1];
                     }
 
                     bool keepChangePw = false;
@@ -333,12 +333,12 @@ namespace Wallbox_Verwaltungs_Tool
                         }
                         else
                         {
-                            DialogResult result1 = CustomMessageBox.Show(_translator.Translate("error1ChangePwWallbox"), _translator.Translate("error2ChangePwWallbox"), CustomMessageBox.CustomMessageBoxButtons.YesNo, CustomMessageBox.CustomMessageBoxIcon.Warning, MessageBoxPosition(), _translator);
-                            if (result1 == System.Windows.Forms.DialogResult.No)
+                            DialogResult retryAnswer = CustomMessageBox.Show(_translator.Translate("error1ChangePwWallbox"), _translator.Translate("error2ChangePwWallbox"), CustomMessageBox.CustomMessageBoxButtons.YesNo, CustomMessageBox.CustomMessageBoxIcon.Warning, MessageBoxPosition(), _translator);
+                            if (retryAnswer == System.Windows.Forms.DialogResult.No)
                             {
                                 keepChangePw = false;
                             }
-                            else if (result1 == System.Windows.Forms.DialogResult.Yes)
+                            else if (retryAnswer == System.Windows.Forms.DialogResult.Yes)
                             {
                                 keepChangePw = true;
                             }
@@ -362,7 +362,7 @@ namespace Wallbox_Verwaltungs_Tool
                 if (sender is Button button)
                 {
                     string wbSerialNumber = string.Empty;
-                    string wbSI = string.Empty;
+                    string buttonSuffix = string.Empty;
 
                     // With a null or non-string Tag the serial number stays empty and
                     // UpdateWallboxOfOverviewUI finds no wallbox, so nothing happens.
@@ -371,7 +371,7 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         string[] parts = tag.Split(' ');
                         wbSerialNumber = parts[0];
-                        wbSI = parts[1];
+                        buttonSuffix = parts[1];
                     }
                     // Re-checks the connection for just this wallbox. This is the only way shown
                     // here to move a yellow panel back to green without changing the password.
@@ -394,14 +394,14 @@ namespace Wallbox_Verwaltungs_Tool
                 if (sender is Button button)
                 {
                     string wbSerialNumber = string.Empty;
-                    string wbSI = string.Empty;
+                    string buttonSuffix = string.Empty;
 
                     string? tag = button?.Tag as string;
                     if (tag != null)
                     {
                         string[] parts = tag.Split(' ');
                         wbSerialNumber = parts[0];
-                        wbSI = parts[1];
+                        buttonSuffix = parts[1];
                     }
 
                     // Change
@@ -432,14 +432,14 @@ namespace Wallbox_Verwaltungs_Tool
                 if (sender is Button button)
                 {
                     string wbSerialNumber = string.Empty;
-                    string wbSI = string.Empty;
+                    string buttonSuffix = string.Empty;
 
                     string? tag = button?.Tag as string;
                     if (tag != null)
                     {
                         string[] parts = tag.Split(' ');
                         wbSerialNumber = parts[0];
-                        wbSI = parts[1];
+                        buttonSuffix = parts[1];
                     }
 
                     // Change 
@@ -496,14 +496,14 @@ namespace Wallbox_Verwaltungs_Tool
                     if (IsValidIpAddress(wbIp))
                     {
                         string wbSerialNumber = string.Empty;
-                        string wbSI = string.Empty;
+                        string buttonSuffix = string.Empty;
 
                         string? tag = button?.Tag as string;
                         if (tag != null)
                         {
                             string[] parts = tag.Split(' ');
                             wbSerialNumber = parts[0];
-                            wbSI = parts[1];
+                            buttonSuffix = parts[1];
                         }
 
                         // Change
@@ -545,20 +545,20 @@ namespace Wallbox_Verwaltungs_Tool
             {
                 if (sender is Button button)
                 {
-                    string wbIp = InputBox.Show(_translator.Translate("infoMessage1IpEmButtonOverviewUI"), _translator.Translate("infoMessage2IpEmButtonOverviewUI"), MessageBoxPosition());
+                    string meterIp = InputBox.Show(_translator.Translate("infoMessage1IpEmButtonOverviewUI"), _translator.Translate("infoMessage2IpEmButtonOverviewUI"), MessageBoxPosition());
                     // Same validation as for wallboxes. Only the error box is shown on failure,
                     // and the meter keeps its old address.
-                    if (IsValidIpAddress(wbIp))
+                    if (IsValidIpAddress(meterIp))
                     {
                         string emName = string.Empty;
-                        string emSI = string.Empty;
+                        string buttonSuffix = string.Empty;
 
                         string? tag = button?.Tag as string;
                         if (tag != null)
                         {
                             string[] parts = tag.Split(' ');
                             emName = parts[0];
-                            emSI = parts[1];
+                            buttonSuffix = parts[1];
                         }
 
                         // Change
@@ -569,7 +569,7 @@ namespace Wallbox_Verwaltungs_Tool
                             // the space and matches no meter.
                             if (meter.Name == emName)
                             {
-                                meter.IpAddress = wbIp;
+                                meter.IpAddress = meterIp;
                                 UpdateOverviewUI();
                             }
                         }
