@@ -442,7 +442,7 @@ namespace Wallbox_Verwaltungs_Tool
                 }
                 // Separators and headings are 50 px narrower than the main panel, e.g. 950 px for
                 // a 1000 px panel. The width is taken once, at build time.
-                Panel seperatedPanel = new Panel
+                Panel tileSeparatorPanel = new Panel
                 {
                     Height = 5,
                     Width = flowLayoutPanelMain.Width - 50,
@@ -450,7 +450,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Margin = new Padding(10, 5, 10, 5),
                     Anchor = AnchorStyles.Left | AnchorStyles.Right
                 };
-                flowLayoutPanelMain.Controls.Add(seperatedPanel);
+                flowLayoutPanelMain.Controls.Add(tileSeparatorPanel);
                 flowLayoutPanelMain.Refresh();
                 Panel horizontalLineWallbox = new Panel
                 {
@@ -489,7 +489,7 @@ namespace Wallbox_Verwaltungs_Tool
                     yPosition = 20;
 
                     // Tag and Name both carry the wallbox serial number.
-                    Panel item = new Panel
+                    Panel wallboxCard = new Panel
                     {
                         Width = 260,
                         Height = 260,
@@ -503,7 +503,7 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         // If assigning the name throws, the card keeps its default name and is
                         // still added.
-                        item.Name = wb.SerialNumber;
+                        wallboxCard.Name = wb.SerialNumber;
                     }
                     catch
                     {
@@ -762,8 +762,8 @@ namespace Wallbox_Verwaltungs_Tool
                     yPosition += 30;
                     configButton.Click += PanelOverviewButtonWbOpenConfig_Click;
                     yPosition += 15;
-                    Color status;
-                    string text;
+                    Color stateColor;
+                    string stateText;
                     // The state decides which buttons are visible and the colour of the status
                     // dot. Every state except "Synchronized" shows the password and IP buttons.
                     // "Synchronized" shows the name button instead, and shows the config button
@@ -771,7 +771,7 @@ namespace Wallbox_Verwaltungs_Tool
                     switch (wb.SynchronizeState)
                     {
                         case "Synchronized":
-                            status = Color.LightGreen;
+                            stateColor = Color.LightGreen;
                             changePwButton.Visible = false;
                             changeIpButton.Visible = false;
                             changeNameButton.Visible = true;
@@ -785,76 +785,76 @@ namespace Wallbox_Verwaltungs_Tool
                             {
                                 configButton.Visible = false;
                             }
-                            text = _translator.Translate("syncStateSyncWbOverviewUI");
+                            stateText = _translator.Translate("syncStateSyncWbOverviewUI");
                             break;
                         case "Not Synchronized":
-                            status = Color.Yellow;
+                            stateColor = Color.Yellow;
                             changePwButton.Visible = true;
                             changeIpButton.Visible = true;
                             changeNameButton.Visible = false;
                             configButton.Visible = false;
-                            text = _translator.Translate("syncStateNoSyncWbOverviewUI");
+                            stateText = _translator.Translate("syncStateNoSyncWbOverviewUI");
                             break;
                         case "No Password":
-                            status = Color.Red;
+                            stateColor = Color.Red;
                             changePwButton.Visible = true;
                             changeIpButton.Visible = true;
                             changeNameButton.Visible = false;
                             configButton.Visible = false;
-                            text = _translator.Translate("syncStateNoPwWbOverviewUI");
+                            stateText = _translator.Translate("syncStateNoPwWbOverviewUI");
                             break;
                         default:
                             // Any state not listed above is written back to the wallbox as "No
                             // Password". On the next rebuild it lands in the case above and, like
                             // it, skips the connection test.
                             wb.SynchronizeState = "No Password";
-                            status = Color.Red;
+                            stateColor = Color.Red;
                             changePwButton.Visible = true;
                             changeIpButton.Visible = true;
                             changeNameButton.Visible = false;
                             configButton.Visible = false;
-                            text = _translator.Translate("syncStateNoPwWbOverviewUI");
+                            stateText = _translator.Translate("syncStateNoPwWbOverviewUI");
                             break;
                     }
                     // CircleColor takes the colour chosen above: light green, yellow or red.
-                    InfoText radioButton = new InfoText
+                    InfoText statusCircle = new InfoText
                     {
-                        Text = _translator.Translate("stateWbOverviewUI") + ": " + text,
-                        CircleColor = status,
+                        Text = _translator.Translate("stateWbOverviewUI") + ": " + stateText,
+                        CircleColor = stateColor,
                         AutoSize = true,
                         Location = new Point(20, yPosition),
                         Tag = wb.SerialNumber + " statusRadioButton"
                     };
-                    item.Controls.Add(ip1);
-                    item.Controls.Add(ip2);
-                    item.Controls.Add(serial1);
-                    item.Controls.Add(serial2);
-                    item.Controls.Add(name1);
-                    item.Controls.Add(name2);
-                    item.Controls.Add(power1);
-                    item.Controls.Add(power2);
-                    item.Controls.Add(energy1);
-                    item.Controls.Add(energy2);
-                    item.Controls.Add(duration1);
-                    item.Controls.Add(duration2);
-                    item.Controls.Add(evState1);
-                    item.Controls.Add(evState2);
-                    item.Controls.Add(current);
-                    item.Controls.Add(currentL1);
-                    item.Controls.Add(currentL2);
-                    item.Controls.Add(currentL3);
-                    item.Controls.Add(changePwButton);
-                    item.Controls.Add(changeNameButton);
-                    item.Controls.Add(changeIpButton);
-                    item.Controls.Add(refreshButton);
+                    wallboxCard.Controls.Add(ip1);
+                    wallboxCard.Controls.Add(ip2);
+                    wallboxCard.Controls.Add(serial1);
+                    wallboxCard.Controls.Add(serial2);
+                    wallboxCard.Controls.Add(name1);
+                    wallboxCard.Controls.Add(name2);
+                    wallboxCard.Controls.Add(power1);
+                    wallboxCard.Controls.Add(power2);
+                    wallboxCard.Controls.Add(energy1);
+                    wallboxCard.Controls.Add(energy2);
+                    wallboxCard.Controls.Add(duration1);
+                    wallboxCard.Controls.Add(duration2);
+                    wallboxCard.Controls.Add(evState1);
+                    wallboxCard.Controls.Add(evState2);
+                    wallboxCard.Controls.Add(current);
+                    wallboxCard.Controls.Add(currentL1);
+                    wallboxCard.Controls.Add(currentL2);
+                    wallboxCard.Controls.Add(currentL3);
+                    wallboxCard.Controls.Add(changePwButton);
+                    wallboxCard.Controls.Add(changeNameButton);
+                    wallboxCard.Controls.Add(changeIpButton);
+                    wallboxCard.Controls.Add(refreshButton);
                     // The config button joins the card only in the park-settings view. For other
                     // users it is not part of the card at all, whatever its visibility.
                     if (showChargingParkSetting)
                     {
-                        item.Controls.Add(configButton);
+                        wallboxCard.Controls.Add(configButton);
                     }
-                    item.Controls.Add(radioButton);
-                    flowLayoutPanelMain.Controls.Add(item);
+                    wallboxCard.Controls.Add(statusCircle);
+                    flowLayoutPanelMain.Controls.Add(wallboxCard);
                     // Refresh forces an immediate repaint, so each card appears before the next
                     // wallbox's connection test starts.
                     flowLayoutPanelMain.Refresh();
@@ -902,7 +902,7 @@ namespace Wallbox_Verwaltungs_Tool
                 flowLayoutPanelMain.Controls.Add(separatorPanelMeter);
                 foreach (Meter meter in _actualChargingParkConfiguration.Meters)
                 {
-                    Panel item2 = new Panel
+                    Panel meterCard = new Panel
                     {
                         Width = 260,
                         Height = flowLayoutPanelControl2LocationY,
@@ -914,22 +914,22 @@ namespace Wallbox_Verwaltungs_Tool
                     // IP address instead.
                     try
                     {
-                        item2.Name = meter.Name;
+                        meterCard.Name = meter.Name;
                     }
                     catch
                     {
-                        item2.Name = meter.IpAddress;
+                        meterCard.Name = meter.IpAddress;
                     }
                     // Meter cards restart at y 20: rows at 20, 35, 50 and 65, buttons at 80.
                     yPosition = 20;
-                    Label ip12 = new Label
+                    Label ip1 = new Label
                     {
                         Text = _translator.Translate("ipEmOverviewUI"),
                         AutoSize = true,
                         Location = new Point(20, yPosition),
                         Tag = "ip1Label"
                     };
-                    Label ip22 = new Label
+                    Label ip2 = new Label
                     {
                         Text = meter.IpAddress ?? "",
                         AutoSize = true,
@@ -982,7 +982,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Tag = "location2Label"
                     };
                     yPosition += 15;
-                    Button changeIpButton2 = new Button
+                    Button changeIpButton = new Button
                     {
                         Text = _translator.Translate("setIpEmOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
@@ -992,10 +992,10 @@ namespace Wallbox_Verwaltungs_Tool
                         Location = new Point(20, yPosition),
                         Tag = meter.Name + " ipButton"
                     };
-                    changeIpButton2.Click += PanelOverviewButtonMeterChangeIp_Click;
+                    changeIpButton.Click += PanelOverviewButtonMeterChangeIp_Click;
                     // This button sets the port: its text key, tag and click handler all refer to
                     // the port.
-                    Button changeNameButton2 = new Button
+                    Button changePortButton = new Button
                     {
                         Text = _translator.Translate("setPortEmOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
@@ -1006,18 +1006,18 @@ namespace Wallbox_Verwaltungs_Tool
                         Tag = meter.Name + " portButton"
                     };
                     yPosition += 30;
-                    changeNameButton2.Click += PanelOverviewButtonMeterChangePort_Click;
-                    item2.Controls.Add(ip12);
-                    item2.Controls.Add(ip22);
-                    item2.Controls.Add(port1);
-                    item2.Controls.Add(port2);
-                    item2.Controls.Add(model1);
-                    item2.Controls.Add(model2);
-                    item2.Controls.Add(location1);
-                    item2.Controls.Add(location2);
-                    item2.Controls.Add(changeIpButton2);
-                    item2.Controls.Add(changeNameButton2);
-                    flowLayoutPanelMain.Controls.Add(item2);
+                    changePortButton.Click += PanelOverviewButtonMeterChangePort_Click;
+                    meterCard.Controls.Add(ip1);
+                    meterCard.Controls.Add(ip2);
+                    meterCard.Controls.Add(port1);
+                    meterCard.Controls.Add(port2);
+                    meterCard.Controls.Add(model1);
+                    meterCard.Controls.Add(model2);
+                    meterCard.Controls.Add(location1);
+                    meterCard.Controls.Add(location2);
+                    meterCard.Controls.Add(changeIpButton);
+                    meterCard.Controls.Add(changePortButton);
+                    flowLayoutPanelMain.Controls.Add(meterCard);
                     flowLayoutPanelMain.Refresh();
                 }
                 // Reached only when every step succeeded. On an exception the panel keeps its
