@@ -706,7 +706,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("setPwWbOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(20, yPosition),
                         Tag = wb.SerialNumber + " pwButton"
@@ -717,7 +717,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("setNameWbOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(140, yPosition),
                         Tag = wb.SerialNumber + " nButton"
@@ -731,7 +731,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("setIpWbOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(140, yPosition),
                         Tag = wb.SerialNumber + " ipButton"
@@ -743,7 +743,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("refreshWbOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(20, yPosition),
                         Tag = wb.SerialNumber + " rfButton"
@@ -754,7 +754,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("configWbOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(140, yPosition),
                         Tag = wb.SerialNumber + " cfButton"
@@ -905,7 +905,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Panel meterCard = new Panel
                     {
                         Width = 260,
-                        Height = flowLayoutPanelControl2LocationY,
+                        Height = 130,
                         Margin = new Padding(10, 5, 10, 5),
                         BorderStyle = BorderStyle.FixedSingle,
                         Tag = meter.Name
@@ -987,7 +987,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("setIpEmOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(20, yPosition),
                         Tag = meter.Name + " ipButton"
@@ -1000,7 +1000,7 @@ namespace Wallbox_Verwaltungs_Tool
                         Text = _translator.Translate("setPortEmOverviewUI"),
                         TextAlign = ContentAlignment.MiddleCenter,
                         Enabled = true,
-                        Width = flowLayoutPanelMainHeightOffset,
+                        Width = 100,
                         Height = 25,
                         Location = new Point(140, yPosition),
                         Tag = meter.Name + " portButton"

@@ -136,15 +136,15 @@ namespace Wallbox_Verwaltungs_Tool {
                 // Each button's Name is the key that LockButtonsSolarDlmUI and
                 // UnlockButtonsSolarDlmUI look up, so renaming a button breaks locking. The Tag
                 // keeps the same two-part, space-separated shape as the wallbox panel buttons.
-                Button buttonBack = new() { Text = _translator.Translate("backButtonUpdateSolarDlmUI"), Name = "Back", Tag = tag + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button buttonBack = new() { Text = _translator.Translate("backButtonUpdateSolarDlmUI"), Name = "Back", Tag = tag + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = 70 };
                 buttonBack.Click += new EventHandler(PanelSolarDlmControlButtons_Click);
-                Button buttonSave = new() { Text = _translator.Translate("saveButtonUpdateSolarDlmUI"), Name = "Save", Tag = tag + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button buttonSave = new() { Text = _translator.Translate("saveButtonUpdateSolarDlmUI"), Name = "Save", Tag = tag + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = 70 };
                 buttonSave.Click += new EventHandler(PanelSolarDlmControlButtons_Click);
-                Button buttonLoadWbValues = new() { Text = _translator.Translate("loadWbValuesButtonUpdateSolarDlmUI"), Name = "LoadWallboxValues", Tag = tag + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button buttonLoadWbValues = new() { Text = _translator.Translate("loadWbValuesButtonUpdateSolarDlmUI"), Name = "LoadWallboxValues", Tag = tag + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = 70 };
                 buttonLoadWbValues.Click += new EventHandler(PanelSolarDlmControlButtons_Click);
-                Button buttonLoadPresetValues = new() { Text = _translator.Translate("loadPresetValuesButtonUpdateSolarDlmUI"), Name = "LoadPresetValues", Tag = tag + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button buttonLoadPresetValues = new() { Text = _translator.Translate("loadPresetValuesButtonUpdateSolarDlmUI"), Name = "LoadPresetValues", Tag = tag + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = 70 };
                 buttonLoadPresetValues.Click += new EventHandler(PanelSolarDlmControlButtons_Click);
-                Button buttonSavePresetValues = new() { Text = _translator.Translate("savePresetValuesButtonUpdateSolarDlmUI"), Name = "SavePresetValues", Tag = tag + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button buttonSavePresetValues = new() { Text = _translator.Translate("savePresetValuesButtonUpdateSolarDlmUI"), Name = "SavePresetValues", Tag = tag + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Enabled = true, Width = 200, Height = 70 };
                 buttonSavePresetValues.Click += new EventHandler(PanelSolarDlmControlButtons_Click);
                 TextBox topText = new() { Multiline = true, Height = 90, Width = 340, ReadOnly = true, BackColor = Color.White, Name = "textBoxSolarDlm" };
                 topText.Text = _translator.Translate("controlTextBoxSolarDlmUI");
