@@ -131,7 +131,7 @@ namespace Wallbox_Verwaltungs_Tool
                 _keyValueItemsToSend.Clear();
 
                 // Add back button.
-                Button button1 = new Button()
+                Button backButton = new Button()
                 {
                     Text = _translator.Translate("backButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "Back",
@@ -142,10 +142,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button1.Click += PanelWallboxControlButtons_Click;
+                backButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add save button.
-                Button button2 = new Button()
+                Button saveButton = new Button()
                 {
                     Text = _translator.Translate("saveButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "Save",
@@ -156,10 +156,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button2.Click += PanelWallboxControlButtons_Click;
+                saveButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add reload button.
-                Button button3 = new Button()
+                Button reloadButton = new Button()
                 {
                     Text = _translator.Translate("reloadButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "Reload",
@@ -170,10 +170,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button3.Click += PanelWallboxControlButtons_Click;
+                reloadButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add reboot button.
-                Button button4 = new Button()
+                Button rebootButton = new Button()
                 {
                     Text = _translator.Translate("rebootButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "Reboot",
@@ -184,10 +184,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button4.Click += PanelWallboxControlButtons_Click;
+                rebootButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add soft reboot button.
-                Button button5 = new Button()
+                Button softRebootButton = new Button()
                 {
                     Text = _translator.Translate("softRebootButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "SoftReboot",
@@ -198,10 +198,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button5.Click += PanelWallboxControlButtons_Click;
+                softRebootButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add operator reset button.
-                Button button6 = new Button()
+                Button operatorResetButton = new Button()
                 {
                     Text = _translator.Translate("operatorResetButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "OperatorReset",
@@ -212,10 +212,10 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button6.Click += PanelWallboxControlButtons_Click;
+                operatorResetButton.Click += PanelWallboxControlButtons_Click;
 
                 // Add delete button.
-                Button button7 = new Button()
+                Button deleteDataButton = new Button()
                 {
                     Text = _translator.Translate("deleteButtonUpdateWallboxUI"),
                     Tag = actualWallbox.SerialNumber + " " + "DeleteData",
@@ -226,17 +226,17 @@ namespace Wallbox_Verwaltungs_Tool
                     Width = 200,
                     Height = 70
                 };
-                button7.Click += PanelWallboxControlButtons_Click;
+                deleteDataButton.Click += PanelWallboxControlButtons_Click;
 
                 // The control buttons are added before SynchronizeJsonData, so Back and Reload
                 // stay usable even when the sync fails and the main panel stays empty.
-                this.flowLayoutPanelControl2.Controls.Add(button1);
-                this.flowLayoutPanelControl2.Controls.Add(button2);
-                this.flowLayoutPanelControl2.Controls.Add(button3);
-                this.flowLayoutPanelControl2.Controls.Add(button4);
-                this.flowLayoutPanelControl2.Controls.Add(button5);
-                this.flowLayoutPanelControl2.Controls.Add(button6);
-                this.flowLayoutPanelControl2.Controls.Add(button7);
+                this.flowLayoutPanelControl2.Controls.Add(backButton);
+                this.flowLayoutPanelControl2.Controls.Add(saveButton);
+                this.flowLayoutPanelControl2.Controls.Add(reloadButton);
+                this.flowLayoutPanelControl2.Controls.Add(rebootButton);
+                this.flowLayoutPanelControl2.Controls.Add(softRebootButton);
+                this.flowLayoutPanelControl2.Controls.Add(operatorResetButton);
+                this.flowLayoutPanelControl2.Controls.Add(deleteDataButton);
 
                 // When this returns false, nothing below the buttons is drawn and no message is
                 // shown here.
