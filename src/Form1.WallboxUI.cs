@@ -487,7 +487,7 @@ namespace Wallbox_Verwaltungs_Tool
                                                                 // finds its value in the other. It sits at x 705,
                                                                 // right of the 200-wide box at 505, and has no
                                                                 // handler of its own.
-                                                                ComboBox comboBoxX = new ComboBox()
+                                                                ComboBox hiddenComboBox = new ComboBox()
                                                                 {
                                                                     Width = 66,
                                                                     Height = 25,
@@ -508,17 +508,17 @@ namespace Wallbox_Verwaltungs_Tool
                                                                     int actualOptionValue = 0;
                                                                     string actualOptionLabel = string.Empty;
 
-                                                                    foreach (JsonElement idx in options.EnumerateArray())
+                                                                    foreach (JsonElement option in options.EnumerateArray())
                                                                     {
                                                                         try
                                                                         {
-                                                                            if (idx.TryGetProperty("value", out JsonElement labelComboBoxValue) && idx.TryGetProperty("label", out JsonElement labelComboBoxLabel))
+                                                                            if (option.TryGetProperty("value", out JsonElement optionValueElement) && option.TryGetProperty("label", out JsonElement optionLabelElement))
                                                                             {
-                                                                                actualOptionValue = labelComboBoxValue.GetInt32();
-                                                                                var tmp = labelComboBoxLabel.GetString();
-                                                                                if (tmp != null)
+                                                                                actualOptionValue = optionValueElement.GetInt32();
+                                                                                var optionLabelText = optionLabelElement.GetString();
+                                                                                if (optionLabelText != null)
                                                                                 {
-                                                                                    actualOptionLabel = tmp;
+                                                                                    actualOptionLabel = optionLabelText;
                                                                                 }
                                                                                 // Both items are added before the field value is
                                                                                 // compared. So even when valueField.GetInt32()
@@ -527,7 +527,7 @@ namespace Wallbox_Verwaltungs_Tool
                                                                                 // option value or label read throws before either
                                                                                 // add, which keeps them aligned as well.
                                                                                 comboBox.Items.Add(actualOptionLabel);
-                                                                                comboBoxX.Items.Add(actualOptionValue.ToString());
+                                                                                hiddenComboBox.Items.Add(actualOptionValue.ToString());
                                                                                 if (valueField.GetInt32() == actualOptionValue)
                                                                                 {
                                                                                     selectedIndex = comboBox.Items.Count - 1;
@@ -547,11 +547,11 @@ namespace Wallbox_Verwaltungs_Tool
                                                                 // earlier would fire it for every enum field on each
                                                                 // rebuild.
                                                                 comboBox.SelectedIndex = selectedIndex;
-                                                                comboBoxX.SelectedIndex = selectedIndex;
+                                                                hiddenComboBox.SelectedIndex = selectedIndex;
 
                                                                 comboBox.SelectedIndexChanged += PanelWallboxComboBox_SelectedIndexChanged;
                                                                 panelWallbox.Controls.Add(comboBox);
-                                                                panelWallbox.Controls.Add(comboBoxX);
+                                                                panelWallbox.Controls.Add(hiddenComboBox);
                                                                 nextControlStartHeight = nextControlStartHeight + 35;
                                                                 break;
 
