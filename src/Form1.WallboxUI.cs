@@ -727,15 +727,15 @@ namespace Wallbox_Verwaltungs_Tool
             // {"key":"a","value":5},{"key":"b","value":"x"}.
             var keyString = string.Empty;
             // True only until the first item, so a comma goes before every item but the first.
-            var setKey = true;
+            var isFirstItem = true;
 
             try
             {
                 foreach (var item in _keyValueItemsToSend)
                 {
-                    if (setKey == true)
+                    if (isFirstItem == true)
                     {
-                        setKey = false;
+                        isFirstItem = false;
                     }
                     else
                     {
@@ -905,10 +905,10 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     if (wallbox.SerialNumber == actWallboxSerial)
                                     {
-                                        var boolRes = false;
+                                        var isRebooting = false;
                                         // Reboot and soft reboot are sent without confirmation;
                                         // operator reset and data deletion ask first.
-                                        wallbox.RestPostSpecialCommand("reboot_requested", ref boolRes);
+                                        wallbox.RestPostSpecialCommand("reboot_requested", ref isRebooting);
                                     }
                                 }
                                 break;
@@ -918,8 +918,8 @@ namespace Wallbox_Verwaltungs_Tool
                                 {
                                     if (wallbox.SerialNumber == actWallboxSerial)
                                     {
-                                        var boolRes = false;
-                                        wallbox.RestPostSpecialCommand("soft_reboot_requested", ref boolRes);
+                                        var isRebooting = false;
+                                        wallbox.RestPostSpecialCommand("soft_reboot_requested", ref isRebooting);
                                     }
                                 }
                                 break;
@@ -932,8 +932,8 @@ namespace Wallbox_Verwaltungs_Tool
                                     {
                                         if (wallbox.SerialNumber == actWallboxSerial)
                                         {
-                                            var boolRes = false;
-                                            wallbox.RestPostSpecialCommand("operator_reset_requested", ref boolRes);
+                                            var isRebooting = false;
+                                            wallbox.RestPostSpecialCommand("operator_reset_requested", ref isRebooting);
                                         }
                                     }
                                 }
@@ -947,8 +947,8 @@ namespace Wallbox_Verwaltungs_Tool
                                     {
                                         if (wallbox.SerialNumber == actWallboxSerial)
                                         {
-                                            var boolRes = false;
-                                            wallbox.RestPostSpecialCommand("delete_data_requested", ref boolRes);
+                                            var isRebooting = false;
+                                            wallbox.RestPostSpecialCommand("delete_data_requested", ref isRebooting);
                                         }
                                     }
                                 }
