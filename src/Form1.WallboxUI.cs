@@ -47,24 +47,23 @@ namespace Wallbox_Verwaltungs_Tool
                 Button button = sender as Button;
                 if (button != null)
                 {
-                    string enteredPortString = string.Empty;
-                    enteredPortString = InputBox.Show(_translator.Translate("infoMessage1PortEmButtonOverviewUI"), _translator.Translate("infoMessage2PortEmButtonOverviewUI"), MessageBoxPosition());
+                    string enteredPortString = InputBox.Show(_translator.Translate("infoMessage1PortEmButtonOverviewUI"), _translator.Translate("infoMessage2PortEmButtonOverviewUI"), MessageBoxPosition());
 
                     // An invalid entry shows the error box and leaves every meter unchanged.
                     if (IsValidPortNumber(enteredPortString))
                     {
-                        var port = string.Empty;
+                        var buttonSuffix = string.Empty;
                         var name = string.Empty;
 
                         var actTag = button.Tag as string;
                         if (actTag != null)
                         {
-                            // Tag format is the meter name and its port separated by a space. A
-                            // tag without a space makes spl[1] throw, which the outer catch only
+                            // Tag format is the meter name and a button suffix separated by a space.
+                            // A tag without a space makes spl[1] throw, which the outer catch only
                             // logs. Only the first word is compared as the name.
                             var spl = actTag.Split(' ');
                             name = spl[0];
-                            port = spl[1];
+                            buttonSuffix = spl[1];
                         }
 
                         // Every meter with this name gets the new port, and the overview is
