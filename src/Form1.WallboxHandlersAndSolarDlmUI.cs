@@ -6,20 +6,20 @@ namespace Wallbox_Verwaltungs_Tool {
         private void PanelWallboxButtonAction_Click(object sender, EventArgs e) {
             if (sender is Button button) {
                 try {
-                    string tag = string.Empty;
+                    string command = string.Empty;
                     string serialNumber = string.Empty;
                     // The Tag is expected as "<serial> <command>", split on the first space. A
                     // string Tag without a space makes substrings[1] throw, and the catch below
                     // only logs it.
-                    if (button.Tag as string is string btag) {
-                        string[] substrings = btag.Split(' ');
+                    if (button.Tag as string is string buttonTag) {
+                        string[] substrings = buttonTag.Split(' ');
                         serialNumber = substrings[0];
-                        tag = substrings[1];
+                        command = substrings[1];
                     }
                     // The loop does not stop at the first match, so every wallbox with this serial
                     // number gets the command, and each failure shows its own message box.
                     foreach (Wallbox wallbox in _actualChargingParkConfiguration.Wallboxes) {
-                        if (serialNumber == wallbox.SerialNumber && !wallbox.RestPostButtonCommand(tag)) {
+                        if (serialNumber == wallbox.SerialNumber && !wallbox.RestPostButtonCommand(command)) {
                             CustomMessageBox.Show(_translator.Translate("error1PanelWallboxButtonAction"), string.Empty, CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Error, MessageBoxPosition(), _translator);
                         }
                     }
@@ -34,11 +34,11 @@ namespace Wallbox_Verwaltungs_Tool {
                 if (sender is TextBox textBox) {
                     // Only the part of the name before the first space is the key. The three
                     // related boxes must be named "<key> 1", "<key> 2" and "<key> 3".
-                    string[] name = textBox.Name.ToString().Split(' ');
-                    string key = name[0];
-                    string key1 = name[0] + " 1";
-                    string key2 = name[0] + " 2";
-                    string key3 = name[0] + " 3";
+                    string[] nameParts = textBox.Name.ToString().Split(' ');
+                    string key = nameParts[0];
+                    string key1 = nameParts[0] + " 1";
+                    string key2 = nameParts[0] + " 2";
+                    string key3 = nameParts[0] + " 3";
                     // Controls.Find searches the whole form recursively and FirstOrDefault takes
                     // the first hit. If any of the three boxes is missing, nothing is recorded.
                     if (Controls.Find(key1, true).FirstOrDefault() is TextBox textBox1 && Controls.Find(key2, true).FirstOrDefault() is TextBox textBox2 && Controls.Find(key3, true).FirstOrDefault() is TextBox textBox3) {
@@ -96,15 +96,15 @@ namespace Wallbox_Verwaltungs_Tool {
                 if (sender is ComboBox comboBox) {
                     // Each visible combo box has a hidden twin whose Name is the visible Name plus
                     // " X". Controls.Find searches the whole form for it.
-                    string HiddenComboBoxName = comboBox.Name.ToString() + " X";
-                    if (Controls.Find(HiddenComboBoxName, true).FirstOrDefault() is ComboBox HiddenComboBox) {
-                        SetComboBoxSelectedItem(HiddenComboBox, comboBox.SelectedIndex);
-                        if (HiddenComboBox.SelectedItem?.ToString() is string st) {
+                    string hiddenComboBoxName = comboBox.Name.ToString() + " X";
+                    if (Controls.Find(hiddenComboBoxName, true).FirstOrDefault() is ComboBox hiddenComboBox) {
+                        SetComboBoxSelectedItem(hiddenComboBox, comboBox.SelectedIndex);
+                        if (hiddenComboBox.SelectedItem?.ToString() is string hiddenValue) {
                             // The value recorded is read from the hidden "<name> X" box, not from
                             // the visible one, so the two boxes must list matching entries at the
                             // same index. If the hidden box has no selection, nothing is recorded
                             // and only an error is logged.
-                            AddEntryToKeyValueList(comboBox.Name, st, "enum");
+                            AddEntryToKeyValueList(comboBox.Name, hiddenValue, "enum");
                         }
                         else {
                             LogHelper.Logger.Error("PanelWallboxComboBox_SelectedIndexChanged: SelectedItem == null");
