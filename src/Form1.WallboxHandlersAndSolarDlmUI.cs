@@ -11,7 +11,7 @@ namespace Wallbox_Verwaltungs_Tool {
                     // The Tag is expected as "<serial> <command>", split on the first space. A
                     // string Tag without a space makes substrings[1] throw, and the catch below
                     // only logs it.
-                    if (button.Tag as string is string buttonTag) {
+                    if (button.Tag is string buttonTag) {
                         string[] substrings = buttonTag.Split(' ');
                         serialNumber = substrings[0];
                         command = substrings[1];
@@ -322,19 +322,19 @@ namespace Wallbox_Verwaltungs_Tool {
                 // The string indexer searches only the direct children of flowLayoutPanelControl2
                 // by Name and returns null when nothing matches. A missing button is therefore
                 // skipped rather than throwing an error.
-                if (flowLayoutPanelControl2.Controls["Back".ToString()] is Button buttonBack) {
+                if (flowLayoutPanelControl2.Controls["Back"] is Button buttonBack) {
                     buttonBack.Enabled = false;
                 }
-                if (flowLayoutPanelControl2.Controls["Save".ToString()] is Button buttonSave) {
+                if (flowLayoutPanelControl2.Controls["Save"] is Button buttonSave) {
                     buttonSave.Enabled = false;
                 }
-                if (flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] is Button buttonLoadWbValues) {
+                if (flowLayoutPanelControl2.Controls["LoadWallboxValues"] is Button buttonLoadWbValues) {
                     buttonLoadWbValues.Enabled = false;
                 }
-                if (flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] is Button buttonLoadPresetValues) {
+                if (flowLayoutPanelControl2.Controls["LoadPresetValues"] is Button buttonLoadPresetValues) {
                     buttonLoadPresetValues.Enabled = false;
                 }
-                if (flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] is Button buttonSavePresetValues) {
+                if (flowLayoutPanelControl2.Controls["SavePresetValues"] is Button buttonSavePresetValues) {
                     buttonSavePresetValues.Enabled = false;
                 }
             } catch (System.Exception ex) {
@@ -346,19 +346,19 @@ namespace Wallbox_Verwaltungs_Tool {
             try {
                 // These lookups use the same Names as LockButtonsSolarDlmUI, so the two methods
                 // must stay in step with the buttons created in UpdateSolarDlmUI.
-                if (flowLayoutPanelControl2.Controls["Back".ToString()] is Button buttonBack) {
+                if (flowLayoutPanelControl2.Controls["Back"] is Button buttonBack) {
                     buttonBack.Enabled = true;
                 }
-                if (flowLayoutPanelControl2.Controls["Save".ToString()] is Button buttonSave) {
+                if (flowLayoutPanelControl2.Controls["Save"] is Button buttonSave) {
                     buttonSave.Enabled = true;
                 }
-                if (flowLayoutPanelControl2.Controls["LoadWallboxValues".ToString()] is Button buttonLoadWbValues) {
+                if (flowLayoutPanelControl2.Controls["LoadWallboxValues"] is Button buttonLoadWbValues) {
                     buttonLoadWbValues.Enabled = true;
                 }
-                if (flowLayoutPanelControl2.Controls["LoadPresetValues".ToString()] is Button buttonLoadPresetValues) {
+                if (flowLayoutPanelControl2.Controls["LoadPresetValues"] is Button buttonLoadPresetValues) {
                     buttonLoadPresetValues.Enabled = true;
                 }
-                if (flowLayoutPanelControl2.Controls["SavePresetValues".ToString()] is Button buttonSavePresetValues) {
+                if (flowLayoutPanelControl2.Controls["SavePresetValues"] is Button buttonSavePresetValues) {
                     buttonSavePresetValues.Enabled = true;
                 }
             } catch (System.Exception ex) {
