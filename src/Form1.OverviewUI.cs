@@ -445,7 +445,7 @@ namespace Wallbox_Verwaltungs_Tool
                 Panel tileSeparatorPanel = new Panel
                 {
                     Height = 5,
-                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidhtOffset,
+                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidthOffset,
                     BackColor = Color.Black,
                     Margin = new Padding(10, 5, 10, 5),
                     Anchor = AnchorStyles.Left | AnchorStyles.Right
@@ -454,7 +454,7 @@ namespace Wallbox_Verwaltungs_Tool
                 flowLayoutPanelMain.Refresh();
                 Panel horizontalLineWallbox = new Panel
                 {
-                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainHLWidhtOffset,
+                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainHLWidthOffset,
                     Height = 30,
                     Margin = new Padding(10, 5, 10, 5),
                     BorderStyle = BorderStyle.None
@@ -473,7 +473,7 @@ namespace Wallbox_Verwaltungs_Tool
                 Panel separatorPanel = new Panel
                 {
                     Height = 5,
-                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidhtOffset,
+                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidthOffset,
                     BackColor = Color.Black,
                     Margin = new Padding(10, 5, 10, 5),
                     Anchor = AnchorStyles.Left | AnchorStyles.Right
@@ -866,7 +866,7 @@ namespace Wallbox_Verwaltungs_Tool
                     Panel separatorPanelWb = new Panel
                     {
                         Height = 5,
-                        Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidhtOffset,
+                        Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidthOffset,
                         BackColor = Color.Black,
                         Margin = new Padding(10, 5, 10, 5),
                         Anchor = AnchorStyles.Left | AnchorStyles.Right
@@ -875,7 +875,7 @@ namespace Wallbox_Verwaltungs_Tool
                 }
                 Panel horizontalLineMeter = new Panel
                 {
-                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainHLWidhtOffset,
+                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainHLWidthOffset,
                     Height = 30,
                     Margin = new Padding(10, 5, 10, 5),
                     BorderStyle = BorderStyle.None
@@ -894,7 +894,7 @@ namespace Wallbox_Verwaltungs_Tool
                 Panel separatorPanelMeter = new Panel
                 {
                     Height = 5,
-                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidhtOffset,
+                    Width = flowLayoutPanelMain.Width - flowLayoutPanelMainSeparatorWidthOffset,
                     BackColor = Color.Black,
                     Margin = new Padding(10, 5, 10, 5),
                     Anchor = AnchorStyles.Left | AnchorStyles.Right
