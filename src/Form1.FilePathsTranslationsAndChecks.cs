@@ -72,22 +72,22 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathPdf1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathPdf2");
-                            saveFileDialog.DefaultExt = "pdf";
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathPdf1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathPdf2");
+                            openFileDialog.DefaultExt = "pdf";
                             // The suggested name is a translated prefix, then fileName, then the
                             // extension. An empty fileName leaves only the prefix and the
                             // extension.
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathPdf3") + fileName + ".pdf";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathPdf3") + fileName + ".pdf";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -98,19 +98,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathCsv1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathCsv2");
-                            saveFileDialog.DefaultExt = "csv";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathCsv3") + fileName + ".csv";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathCsv1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathCsv2");
+                            openFileDialog.DefaultExt = "csv";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathCsv3") + fileName + ".csv";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -121,19 +121,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathJson1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathJson2");
-                            saveFileDialog.DefaultExt = "json";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathJson3") + fileName + ".json";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathJson1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathJson2");
+                            openFileDialog.DefaultExt = "json";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathJson3") + fileName + ".json";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -144,19 +144,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathEncJson1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathEncJson2");
-                            saveFileDialog.DefaultExt = "enc";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathEncJson3") + fileName + ".enc";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathEncJson1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathEncJson2");
+                            openFileDialog.DefaultExt = "enc";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathEncJson3") + fileName + ".enc";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -169,19 +169,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathDlm1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathDlm2");
-                            saveFileDialog.DefaultExt = "dlm";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathDlm3") + fileName + ".dlm";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathDlm1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathDlm2");
+                            openFileDialog.DefaultExt = "dlm";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathDlm3") + fileName + ".dlm";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -192,19 +192,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathSDlm1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathSDlm2");
-                            saveFileDialog.DefaultExt = "sdlm";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathSDlm3") + fileName + ".sdlm";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathSDlm1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathSDlm2");
+                            openFileDialog.DefaultExt = "sdlm";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathSDlm3") + fileName + ".sdlm";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -215,19 +215,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathExt1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathExt2");
-                            saveFileDialog.DefaultExt = "ext";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathExt3") + fileName + ".ext";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathExt1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathExt2");
+                            openFileDialog.DefaultExt = "ext";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathExt3") + fileName + ".ext";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
@@ -240,19 +240,19 @@ namespace Wallbox_Verwaltungs_Tool
                         if (!Directory.Exists(initDir))
                             Directory.CreateDirectory(initDir);
 
-                        using (var saveFileDialog = new System.Windows.Forms.OpenFileDialog())
+                        using (var openFileDialog = new System.Windows.Forms.OpenFileDialog())
                         {
                             // Set the dialog title and file filter
-                            saveFileDialog.Title = _translator.Translate("GetLoadFilePathWl1");
-                            saveFileDialog.Filter = _translator.Translate("GetLoadFilePathWl2");
-                            saveFileDialog.DefaultExt = "csv";
-                            saveFileDialog.FileName = _translator.Translate("GetLoadFilePathWl3") + fileName + ".csv";
-                            saveFileDialog.InitialDirectory = initDir;
+                            openFileDialog.Title = _translator.Translate("GetLoadFilePathWl1");
+                            openFileDialog.Filter = _translator.Translate("GetLoadFilePathWl2");
+                            openFileDialog.DefaultExt = "csv";
+                            openFileDialog.FileName = _translator.Translate("GetLoadFilePathWl3") + fileName + ".csv";
+                            openFileDialog.InitialDirectory = initDir;
 
                             // Show the dialog
-                            if (saveFileDialog.ShowDialog() == DialogResult.OK)
+                            if (openFileDialog.ShowDialog() == DialogResult.OK)
                             {
-                                filePath = saveFileDialog.FileName;
+                                filePath = openFileDialog.FileName;
                                 result = true;
                             }
                         }
