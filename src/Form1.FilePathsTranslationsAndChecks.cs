@@ -298,9 +298,9 @@ namespace Wallbox_Verwaltungs_Tool
         {
             try
             {
-                string [] keysOne = { "fileMenu", "newItem", "loadItem", "saveItem", "exportItem", "importItem" };
+                string [] keysFileMenu = { "fileMenu", "newItem", "loadItem", "saveItem", "exportItem", "importItem" };
                 
-                foreach (var key in keysOne)
+                foreach (var key in keysFileMenu)
                 {
                     // FindMenuItems searches nested drop-down items too.
                     // The item's Name has to match its translation key. A key with no matching
@@ -312,9 +312,9 @@ namespace Wallbox_Verwaltungs_Tool
                     }
                 }
 
-                string[] keysTwo = { "devicesMenu", "wallboxItem", "wallboxManualItem", "wallboxAutomaticItem", "wallboxDeleteItem", "meterItem", "meterManualItem", "meterDeleteItem" };
+                string[] keysDevicesMenu = { "devicesMenu", "wallboxItem", "wallboxManualItem", "wallboxAutomaticItem", "wallboxDeleteItem", "meterItem", "meterManualItem", "meterDeleteItem" };
 
-                foreach (var key in keysTwo)
+                foreach (var key in keysDevicesMenu)
                 {
                     var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
@@ -323,9 +323,9 @@ namespace Wallbox_Verwaltungs_Tool
                     }
                 }
 
-                string[] keysThree = { "configMenu", "dlmItem", "solarDlmItem", "externalInputItem", "whiteListItem", "chargingItem" };
+                string[] keysConfigMenu = { "configMenu", "dlmItem", "solarDlmItem", "externalInputItem", "whiteListItem", "chargingItem" };
 
-                foreach (var key in keysThree)
+                foreach (var key in keysConfigMenu)
                 {
                     var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
@@ -334,9 +334,9 @@ namespace Wallbox_Verwaltungs_Tool
                     }
                 }
 
-                string[] keysFour = { "infoMenu", "faqItem", "imprintItem", "agbItem" };
+                string[] keysInfoMenu = { "infoMenu", "faqItem", "imprintItem", "agbItem" };
 
-                foreach (var key in keysFour)
+                foreach (var key in keysInfoMenu)
                 {
                     var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
@@ -345,9 +345,9 @@ namespace Wallbox_Verwaltungs_Tool
                     }
                 }
 
-                string[] keysFive = { "settingsMenu", "userItem", "languageItem", "englishItem", "germanItem", "timerItem", "timerOnItem", "timerOffItem", "folderItem" };
+                string[] keysSettingsMenu = { "settingsMenu", "userItem", "languageItem", "englishItem", "germanItem", "timerItem", "timerOnItem", "timerOffItem", "folderItem" };
 
-                foreach (var key in keysFive)
+                foreach (var key in keysSettingsMenu)
                 {
                     var menuItem = FindMenuItems(key).FirstOrDefault();
                     if (menuItem != null)
@@ -836,14 +836,14 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 List<Wallbox> wallboxList = new List<Wallbox>();  // list of wallboxes
-                bool done = true;  //flag for end of loop
+                bool addMore = true;  //flag for end of loop
                 bool newAdded = false;
                 string ipAddress = string.Empty;
                 string serialNumber = string.Empty;
 
-                // The loop keeps running while "done" is true. It ends only when the user answers
+                // The loop keeps running while "addMore" is true. It ends only when the user answers
                 // No to one of the three questions.
-                while (done)
+                while (addMore)
                 {
                     // get ip address from user
                     ipAddress = InputBox.Show(_translator.Translate("ip1WallboxManual"), _translator.Translate("ip2WallboxManual"), MessageBoxPosition());
@@ -877,7 +877,7 @@ namespace Wallbox_Verwaltungs_Tool
                             if (CustomMessageBox.Show(_translator.Translate("info1WallboxManual"), "", CustomMessageBox.CustomMessageBoxButtons.YesNo,
                                                                 CustomMessageBox.CustomMessageBoxIcon.Question, MessageBoxPosition(), _translator) == DialogResult.No)
                             {
-                                done = false;
+                                addMore = false;
                             }
                         }
                         else
@@ -885,7 +885,7 @@ namespace Wallbox_Verwaltungs_Tool
                             if (CustomMessageBox.Show(_translator.Translate("nameError1WallboxManual"), _translator.Translate("nameError2WallboxManual"), CustomMessageBox.CustomMessageBoxButtons.YesNo,
                                 CustomMessageBox.CustomMessageBoxIcon.Question, MessageBoxPosition(), _translator) == DialogResult.No)
                             {
-                                done = false;
+                                addMore = false;
                             }
                         }
                     }
@@ -894,7 +894,7 @@ namespace Wallbox_Verwaltungs_Tool
                         if (CustomMessageBox.Show(_translator.Translate("ipError1WallboxManual"), _translator.Translate("ipError2WallboxManual"), CustomMessageBox.CustomMessageBoxButtons.YesNo,
                             CustomMessageBox.CustomMessageBoxIcon.Question, MessageBoxPosition(), _translator) == DialogResult.No)
                         {
-                            done = false;
+                            addMore = false;
                         }
                     }
                 }
