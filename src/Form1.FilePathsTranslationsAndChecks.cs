@@ -646,16 +646,16 @@ namespace Wallbox_Verwaltungs_Tool
                     // The timer icon and logo are placed relative to the bottom edge, and the logo
                     // and side panels relative to the right edge. The offsets are subtracted from
                     // the current form size.
-                    pictureBoxTimer.Location = new Point(12, this.Height - pictureBoxTimerLocationOffsetY);
-                    textBoxTimer.Location = new Point(50, this.Height - textBoxTimerLocationOffsetY);
+                    pictureBoxTimer.Location = new Point(pictureBoxTimerLocationX, this.Height - pictureBoxTimerLocationOffsetY);
+                    textBoxTimer.Location = new Point(textBoxTimerLocationX, this.Height - textBoxTimerLocationOffsetY);
 
                     pictureBoxLogo.Location = new Point(this.Width - pictureBoxLogoLocationOffsetX, this.Height - pictureBoxLogoLocationOffsetY);
                     textBoxInfo.Location = new Point(this.Width - textBoxInfoLocationOffsetX, this.Height - textBoxInfoLocationOffsetY);
 
-                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - 382, 27);
-                    flowLayoutPanelControl2.Location = new Point(this.Width - 382, flowLayoutPanelControl2LocationY);
+                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - flowLayoutPanelControlLocationOffsetX, flowLayoutPanelControlLocationY);
+                    flowLayoutPanelControl2.Location = new Point(this.Width - flowLayoutPanelControl2LocationOffsetX, flowLayoutPanelControl2LocationY);
 
-                    flowLayoutPanelMain.Location = new System.Drawing.Point(12, 27);
+                    flowLayoutPanelMain.Location = new System.Drawing.Point(flowLayoutPanelMainLocationX, flowLayoutPanelMainLocationY);
                     flowLayoutPanelMain.Width = this.Width - flowLayoutPanelMainWidthOffset;
                     flowLayoutPanelMain.Height = this.Height - flowLayoutPanelMainHeightOffset;
 
@@ -663,16 +663,16 @@ namespace Wallbox_Verwaltungs_Tool
                 }
                 else if (this.WindowState == FormWindowState.Minimized)
                 {
-                    pictureBoxTimer.Location = new Point(12, this.Height - pictureBoxTimerLocationOffsetY);
-                    textBoxTimer.Location = new Point(50, this.Height - textBoxTimerLocationOffsetY);
+                    pictureBoxTimer.Location = new Point(pictureBoxTimerLocationX, this.Height - pictureBoxTimerLocationOffsetY);
+                    textBoxTimer.Location = new Point(textBoxTimerLocationX, this.Height - textBoxTimerLocationOffsetY);
 
                     pictureBoxLogo.Location = new Point(this.Width - pictureBoxLogoLocationOffsetX, this.Height - pictureBoxLogoLocationOffsetY);
                     textBoxInfo.Location = new Point(this.Width - textBoxInfoLocationOffsetX, this.Height - textBoxInfoLocationOffsetY);
 
-                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - 382, 27);
-                    flowLayoutPanelControl2.Location = new Point(this.Width - 382, flowLayoutPanelControl2LocationY);
+                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - flowLayoutPanelControlLocationOffsetX, flowLayoutPanelControlLocationY);
+                    flowLayoutPanelControl2.Location = new Point(this.Width - flowLayoutPanelControl2LocationOffsetX, flowLayoutPanelControl2LocationY);
 
-                    flowLayoutPanelMain.Location = new System.Drawing.Point(12, 27);
+                    flowLayoutPanelMain.Location = new System.Drawing.Point(flowLayoutPanelMainLocationX, flowLayoutPanelMainLocationY);
                     flowLayoutPanelMain.Width = this.Width - flowLayoutPanelMainWidthOffset;
                     flowLayoutPanelMain.Height = this.Height - flowLayoutPanelMainHeightOffset;
 
@@ -682,16 +682,16 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     this.AutoScroll = false;
 
-                    pictureBoxTimer.Location = new Point(12, this.Height - pictureBoxTimerLocationOffsetY);
-                    textBoxTimer.Location = new Point(50, this.Height - textBoxTimerLocationOffsetY);
+                    pictureBoxTimer.Location = new Point(pictureBoxTimerLocationX, this.Height - pictureBoxTimerLocationOffsetY);
+                    textBoxTimer.Location = new Point(textBoxTimerLocationX, this.Height - textBoxTimerLocationOffsetY);
 
                     pictureBoxLogo.Location = new Point(this.Width - pictureBoxLogoLocationOffsetX, this.Height - pictureBoxLogoLocationOffsetY);
                     textBoxInfo.Location = new Point(this.Width - textBoxInfoLocationOffsetX, this.Height - textBoxInfoLocationOffsetY);
 
-                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - 382, 27);
-                    flowLayoutPanelControl2.Location = new Point(this.Width - 382, flowLayoutPanelControl2LocationY);
+                    flowLayoutPanelControl.Location = new System.Drawing.Point(this.Width - flowLayoutPanelControlLocationOffsetX, flowLayoutPanelControlLocationY);
+                    flowLayoutPanelControl2.Location = new Point(this.Width - flowLayoutPanelControl2LocationOffsetX, flowLayoutPanelControl2LocationY);
 
-                    flowLayoutPanelMain.Location = new System.Drawing.Point(12, 27);
+                    flowLayoutPanelMain.Location = new System.Drawing.Point(flowLayoutPanelMainLocationX, flowLayoutPanelMainLocationY);
                     flowLayoutPanelMain.Width = this.Width - flowLayoutPanelMainWidthOffset;
                     flowLayoutPanelMain.Height = this.Height - flowLayoutPanelMainHeightOffset;
 
