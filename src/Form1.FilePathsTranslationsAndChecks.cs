@@ -815,8 +815,8 @@ namespace Wallbox_Verwaltungs_Tool
             try
             {
                 LogHelper.Logger.Info("Automatic wallbox search started");
-                // The value 5 passed here is smaller than the 6000 ms wait set below.
-                CustomTimerMessageBox.Show(_translator.Translate("messageAutomaticWallboxSearch"), _translator.Translate("titleAutomaticWallboxSearch"), 5, MessageBoxPosition(), _translator.Translate("unitAutomaticWallboxSearch"));
+                // The _scanTime of 5 passed here is smaller than the 6000 ms wait set below.
+                CustomTimerMessageBox.Show(_translator.Translate("messageAutomaticWallboxSearch"), _translator.Translate("titleAutomaticWallboxSearch"), _scanTime, MessageBoxPosition(), _translator.Translate("unitAutomaticWallboxSearch"));
 
                 WallboxSearch();
 
