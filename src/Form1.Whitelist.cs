@@ -107,7 +107,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 newWhitelist.RemoveAt(0);
                             }
 
-                            UI_Whitelist_UpdateDataGidViewWhitelist(newWhitelist);
+                            UI_Whitelist_UpdateDataGridViewWhitelist(newWhitelist);
 
                             UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.targetSelectSourceFile);
                         }
@@ -326,7 +326,7 @@ namespace Wallbox_Verwaltungs_Tool
                     // rows from the previous source remain.
                     List<WhitelistEntry> newWhitelist = new List<WhitelistEntry>();
 
-                    UI_Whitelist_UpdateDataGidViewWhitelist(newWhitelist);
+                    UI_Whitelist_UpdateDataGridViewWhitelist(newWhitelist);
 
                     string radioButton = string.Empty;
 
@@ -401,7 +401,7 @@ namespace Wallbox_Verwaltungs_Tool
                             if (_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist.Count == 0)
                             {
                                 // No whitelist user was found in the wallbox.
-                                UI_Whitelist_UpdateDataGidViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
+                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
 
                                 UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.targetSelectSourceWallbox);
 
@@ -410,7 +410,7 @@ namespace Wallbox_Verwaltungs_Tool
                             else
                             {
                                 // The wallbox has whitelist user stored
-                                UI_Whitelist_UpdateDataGidViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
+                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
 
                                 UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.targetSelectSourceWallbox);
                             }
@@ -582,7 +582,7 @@ namespace Wallbox_Verwaltungs_Tool
         /// from file or wallbox to UI overview.
         /// </summary>
         /// <param name="newWhitelist"></param>
-        private void UI_Whitelist_UpdateDataGidViewWhitelist(List<WhitelistEntry> newWhitelist)
+        private void UI_Whitelist_UpdateDataGridViewWhitelist(List<WhitelistEntry> newWhitelist)
         {
             try
             {
@@ -590,7 +590,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 if (panelWhitelist == null)
                 {
-                    LogHelper.Logger.Error("UI_Whitelist_UpdateDataGidViewWhitelist: RadioButton changed action: Main panel not found.");
+                    LogHelper.Logger.Error("UI_Whitelist_UpdateDataGridViewWhitelist: RadioButton changed action: Main panel not found.");
                     return;
                 }
 
@@ -660,7 +660,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UI_Whitelist_UpdateDataGidViewWhitelist: Error");
+                LogHelper.Logger.Error(ex, "UI_Whitelist_UpdateDataGridViewWhitelist: Error");
             }
         }
 

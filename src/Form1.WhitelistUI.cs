@@ -254,7 +254,7 @@ namespace Wallbox_Verwaltungs_Tool
                 buttonSaveToFile.Click += UI_Whitelist_ButtonWhitelistSaveToFile_Click;
                 panelWhitelist.Controls.Add(buttonSaveToFile);
 
-                // The columns come from the table UI_Whitelist_UpdateDataGidViewWhitelist binds:
+                // The columns come from the table UI_Whitelist_UpdateDataGridViewWhitelist binds:
                 // ID, Number, Name, Tag type. The grid stays editable, since the Save handlers read
                 // the edited cells.
                 y += 40;
@@ -276,7 +276,7 @@ namespace Wallbox_Verwaltungs_Tool
                 // controls up through flowLayoutPanelMain.
                 flowLayoutPanelMain.Controls.Add(panelWhitelist);
 
-                UI_Whitelist_UpdateDataGidViewWhitelist(new List<Wallbox.WhitelistEntry>());
+                UI_Whitelist_UpdateDataGridViewWhitelist(new List<Wallbox.WhitelistEntry>());
 
                 UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.loadWhitelistFromWallbox);
             }
