@@ -205,7 +205,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     try
                     {
-                        string button = string.Empty;
+                        string action = string.Empty;
 
                         string? tag = (selectedButton)?.Tag as string;
 
@@ -214,12 +214,12 @@ namespace Wallbox_Verwaltungs_Tool
                             // The Tag must hold at least two space-separated words, and the second
                             // one picks the action, e.g. a tag "<prefix> Save" gives "Save". A tag
                             // with no space throws here, and the inner catch logs it. A Tag that
-                            // is not a string leaves button empty, which ends in the default
+                            // is not a string leaves action empty, which ends in the default
                             // branch.
-                            button = tag.Split(' ')[1];
+                            action = tag.Split(' ')[1];
                         }
 
-                        switch (button)
+                        switch (action)
                         {
                             case "Back":
                                 // Back returns to the overview without writing anything to the
@@ -328,26 +328,26 @@ namespace Wallbox_Verwaltungs_Tool
 
                     UI_Whitelist_UpdateDataGridViewWhitelist(newWhitelist);
 
-                    string radioButton = string.Empty;
+                    string radioButtonName = string.Empty;
 
                     // The choice is made by the control's Name here, not by its Tag.
-                    string? tag = (selectedButton)?.Name;
+                    string? buttonName = (selectedButton)?.Name;
 
-                    if (tag != null)
+                    if (buttonName != null)
                     {
-                        radioButton = tag;
+                        radioButtonName = buttonName;
                     }
 
                     // Trigger the scene of what should be done after a new selection (UI is locked till selection is made)
-                    if (@"radioButtonSourceWallbox" == radioButton)
+                    if (@"radioButtonSourceWallbox" == radioButtonName)
                     {
                         UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.loadWhitelistFromWallbox);
                     }
-                    else if (@"radioButtonSourceFile" == radioButton)
+                    else if (@"radioButtonSourceFile" == radioButtonName)
                     {
                         UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.loadWhitelistFromFile);
                     }
-                    else if (@"radioButtonDeleteWhitelist" == radioButton)
+                    else if (@"radioButtonDeleteWhitelist" == radioButtonName)
                     {
                         UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.deleteWhitelist);
                     }
@@ -388,29 +388,29 @@ namespace Wallbox_Verwaltungs_Tool
                     if (selectedComboBox.SelectedIndex != 0)
                     {
                         // -1 because first item is "Select systems" because this entry is always shown in the selection combobox.
-                        int selectedWallbox = selectedComboBox.SelectedIndex - 1;
+                        int wallboxIndex = selectedComboBox.SelectedIndex - 1;
 
                         // The list is read only from a synchronized wallbox. Otherwise the load
                         // scene is shown again and the user is told.
-                        if (@"Synchronized" == _actualChargingParkConfiguration.Wallboxes[selectedWallbox].SynchronizeState)
+                        if (@"Synchronized" == _actualChargingParkConfiguration.Wallboxes[wallboxIndex].SynchronizeState)
                         {
-                            _actualChargingParkConfiguration.Wallboxes[selectedWallbox].GetWhitelist();
+                            _actualChargingParkConfiguration.Wallboxes[wallboxIndex].GetWhitelist();
 
                             // Whitelist is checked after GetWhitelist. An empty result still fills
                             // the grid, which then shows one blank row, and also tells the user.
-                            if (_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist.Count == 0)
+                            if (_actualChargingParkConfiguration.Wallboxes[wallboxIndex].Whitelist.Count == 0)
                             {
                                 // No whitelist user was found in the wallbox.
-                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
+                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[wallboxIndex].Whitelist);
 
                                 UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.targetSelectSourceWallbox);
 
-                                UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info1UI_Whitelist_PanelWhitelistControlComboBox") + _actualChargingParkConfiguration.Wallboxes[selectedWallbox].SerialNumber + _translator.Translate("info2UI_Whitelist_PanelWhitelistControlComboBox"), true, true);
+                                UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info1UI_Whitelist_PanelWhitelistControlComboBox") + _actualChargingParkConfiguration.Wallboxes[wallboxIndex].SerialNumber + _translator.Translate("info2UI_Whitelist_PanelWhitelistControlComboBox"), true, true);
                             }
                             else
                             {
                                 // The wallbox has whitelist user stored
-                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[selectedWallbox].Whitelist);
+                                UI_Whitelist_UpdateDataGridViewWhitelist(_actualChargingParkConfiguration.Wallboxes[wallboxIndex].Whitelist);
 
                                 UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.targetSelectSourceWallbox);
                             }
@@ -419,7 +419,7 @@ namespace Wallbox_Verwaltungs_Tool
                         {
                             UI_Whitelist_SceneBuilder(UI_Whitelist_ActiveScene.loadWhitelistFromWallbox);
 
-                            UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info3UI_Whitelist_PanelWhitelistControlComboBox") + _actualChargingParkConfiguration.Wallboxes[selectedWallbox].SerialNumber + _translator.Translate("info4UI_Whitelist_PanelWhitelistControlComboBox"), true, false);
+                            UI_Whitelist_WriteUserInformationToTextBox(_translator.Translate("info3UI_Whitelist_PanelWhitelistControlComboBox") + _actualChargingParkConfiguration.Wallboxes[wallboxIndex].SerialNumber + _translator.Translate("info4UI_Whitelist_PanelWhitelistControlComboBox"), true, false);
                         }
                     }
                     else
@@ -610,16 +610,16 @@ namespace Wallbox_Verwaltungs_Tool
                     // reader expects.
                     if (newWhitelist.Count != 0)
                     {
-                        DataTable wallboxTable = new DataTable();
+                        DataTable whitelistTable = new DataTable();
 
-                        wallboxTable.Columns.Add("ID", typeof(string));
-                        wallboxTable.Columns.Add("Number", typeof(string));
-                        wallboxTable.Columns.Add("Name", typeof(string));
-                        wallboxTable.Columns.Add("Tag type", typeof(string));
+                        whitelistTable.Columns.Add("ID", typeof(string));
+                        whitelistTable.Columns.Add("Number", typeof(string));
+                        whitelistTable.Columns.Add("Name", typeof(string));
+                        whitelistTable.Columns.Add("Tag type", typeof(string));
 
                         foreach (WhitelistEntry entry in newWhitelist)
                         {
-                            wallboxTable.Rows.Add(
+                            whitelistTable.Rows.Add(
                             entry.id,
                             entry.number,
                             entry.name,
@@ -627,31 +627,31 @@ namespace Wallbox_Verwaltungs_Tool
                         }
 
                         // Binding the new table replaces whatever the grid showed before.
-                        dataGridView.DataSource = wallboxTable;
+                        dataGridView.DataSource = whitelistTable;
                         dataGridView.Refresh();
 
                         dataGridView.Enabled = true;
                     }
                     else
                     {
-                        DataTable wallboxTable = new DataTable();
+                        DataTable whitelistTable = new DataTable();
 
-                        wallboxTable.Columns.Add("ID", typeof(string));
-                        wallboxTable.Columns.Add("Number", typeof(string));
-                        wallboxTable.Columns.Add("Name", typeof(string));
-                        wallboxTable.Columns.Add("Tag type", typeof(string));
+                        whitelistTable.Columns.Add("ID", typeof(string));
+                        whitelistTable.Columns.Add("Number", typeof(string));
+                        whitelistTable.Columns.Add("Name", typeof(string));
+                        whitelistTable.Columns.Add("Tag type", typeof(string));
 
                         // An empty list still gets one row of empty strings, so the grid shows its
                         // columns and a row to edit. These cells are empty strings, not null, so
                         // reading the grid back returns this row as an entry with four empty
                         // fields.
-                        wallboxTable.Rows.Add(
+                        whitelistTable.Rows.Add(
                         "",
                         "",
                         "",
                         "");
 
-                        dataGridView.DataSource = wallboxTable;
+                        dataGridView.DataSource = whitelistTable;
                         dataGridView.Refresh();
 
                         dataGridView.Enabled = true;
@@ -693,7 +693,7 @@ namespace Wallbox_Verwaltungs_Tool
                     {
                         WhitelistEntry whitelistEntry = new();
                         int cellNumber = 0;
-                        bool anyReadException = false;
+                        bool anyNullCell = false;
 
                         // Cells are read by position 0 to 3, so the grid column order must stay
                         // ID, Number, Name, Tag type.
@@ -705,7 +705,7 @@ namespace Wallbox_Verwaltungs_Tool
                         }
                         else
                         {
-                            anyReadException = true;
+                            anyNullCell = true;
                         }
 
                         cellNumber++;
@@ -718,7 +718,7 @@ namespace Wallbox_Verwaltungs_Tool
                         }
                         else
                         {
-                            anyReadException = true;
+                            anyNullCell = true;
                         }
 
                         cellNumber++;
@@ -731,7 +731,7 @@ namespace Wallbox_Verwaltungs_Tool
                         }
                         else
                         {
-                            anyReadException = true;
+                            anyNullCell = true;
                         }
 
                         cellNumber++;
@@ -744,14 +744,14 @@ namespace Wallbox_Verwaltungs_Tool
                         }
                         else
                         {
-                            anyReadException = true;
+                            anyNullCell = true;
                         }
 
                         cellNumber++;
 
                         // A row is kept only if all four cells hold a value. A row with any null
                         // cell is dropped whole, never added with partial fields.
-                        if (!anyReadException)
+                        if (!anyNullCell)
                         {
                             newWhitelist.Add(whitelistEntry);
                         }
