@@ -324,9 +324,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     // Changing the source first empties the grid, leaving one blank row, so no
                     // rows from the previous source remain.
-                    List<WhitelistEntry> newWhitelist = new List<WhitelistEntry>();
-
-                    UI_Whitelist_UpdateDataGridViewWhitelist(newWhitelist);
+                    UI_Whitelist_UpdateDataGridViewWhitelist(new List<WhitelistEntry>());
 
                     string radioButtonName = string.Empty;
 
