@@ -339,7 +339,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 backButton.Click += PanelChargingDataControlButtons_Click;
 
@@ -352,7 +352,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 loadButton.Click += PanelChargingDataControlButtons_Click;
 
@@ -365,7 +365,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 loadAllButton.Click += PanelChargingDataControlButtons_Click;
 
@@ -378,7 +378,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 exportPdfButton.Click += PanelChargingDataControlButtons_Click;
 
@@ -391,7 +391,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 exportCsvButton.Click += PanelChargingDataControlButtons_Click;
 
@@ -429,9 +429,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelChargingData = new Label()    // + 35
                 {
                     Text = _translator.Translate("labelChargingData"),
-                    Font = _capt1,
+                    Font = _headingFont,
                     AutoSize = true,
-                    ForeColor = _col1,
+                    ForeColor = _headingColor,
                     Location = new Point(5, top),
                     Name = "labelChargingData"
 
@@ -442,9 +442,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelWallboxChargingData = new Label()    
                 {
                     Text = _translator.Translate("labelWallboxChargingData"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, top),
                     Name = "labelWallboxChargingData"
 
@@ -502,9 +502,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelStartTimeChargingData = new Label()
                 {
                     Text = _translator.Translate("labelStartTimeChargingData"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, top),
                     Name = "labelStartTime"
 
@@ -529,9 +529,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelStopTimeChargingData = new Label()   
                 {
                     Text = _translator.Translate("labelStopTimeChargingData"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, top),
                     Name = "labelStopTime"
 
@@ -555,9 +555,9 @@ namespace Wallbox_Verwaltungs_Tool
                 top = top + 35;
                 DataGridView dataGridViewChargingData = new DataGridView()  
                 {
-                    Font = _capt3,
-                    ForeColor = _col1,
-                    BackgroundColor = _col4,
+                    Font = _gridFont,
+                    ForeColor = _headingColor,
+                    BackgroundColor = _gridBackColor,
                     Location = new Point(5, top),
                     ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize,
                     Height = panelChargingData.Height - top - 20,             
@@ -694,17 +694,17 @@ namespace Wallbox_Verwaltungs_Tool
                             dataGridViewChargingData.Columns["SessionId"].HeaderText = _translator.Translate("transactionIdLoadChargingData");
                             dataGridViewChargingData.Columns["SessionId"].Width = 60;
                             dataGridViewChargingData.Columns["StartDate"].HeaderText = _translator.Translate("startDateTransactionLoadChargingData");
-                            dataGridViewChargingData.Columns["StartDate"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["StartDate"].Width = 100;
                             dataGridViewChargingData.Columns["StartTime"].HeaderText = _translator.Translate("startTimeTransactionLoadChargingData");
-                            dataGridViewChargingData.Columns["StartTime"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["StartTime"].Width = 100;
                             dataGridViewChargingData.Columns["Duration"].HeaderText = _translator.Translate("durationLoadChargingData");
-                            dataGridViewChargingData.Columns["Duration"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["Duration"].Width = 100;
                             dataGridViewChargingData.Columns["Energy"].HeaderText = _translator.Translate("energyLoadChargingData");
-                            dataGridViewChargingData.Columns["Energy"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["Energy"].Width = 100;
                             dataGridViewChargingData.Columns["TagId"].HeaderText = _translator.Translate("tagIdLoadChargingData");
-                            dataGridViewChargingData.Columns["TagId"].Width = flowLayoutPanelMainHeightOffset;
+                            dataGridViewChargingData.Columns["TagId"].Width = 100;
                             dataGridViewChargingData.Columns["TagName"].HeaderText = _translator.Translate("tagNameLoadChargingData");
-                            dataGridViewChargingData.Columns["TagName"].Width = textBoxInfoLocationOffsetY;
+                            dataGridViewChargingData.Columns["TagName"].Width = 150;
 
                             // The success message only follows a fetch that succeeded, so a failure
                             // message written above stays.

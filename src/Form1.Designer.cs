@@ -31,19 +31,19 @@ namespace Wallbox_Verwaltungs_Tool
         }
 
         /// <summary>
-        /// The capt3 font.
+        /// Font of the charging data and whitelist grids (unset: the default font).
         /// </summary>
-        private static Font _capt3;
+        private static Font _gridFont;
 
         /// <summary>
-        /// The capt4 font.
+        /// Font of the overview's tiles and headings (unset: the default font).
         /// </summary>
-        private static Font _capt4;
+        private static Font _overviewFont;
 
         /// <summary>
-        /// The col4 color.
+        /// Background colour of the charging data and whitelist grids.
         /// </summary>
-        private static Color _col4 = Color.White;
+        private static Color _gridBackColor = Color.White;
 
         /// <summary>
         /// Creates the form's fixed controls: the menu strip, the main and the two control panels,

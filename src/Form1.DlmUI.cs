@@ -110,7 +110,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleRight,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 // All five buttons share one click handler, which must tell them apart by Name or
                 // Tag. The Names are also the keys LockButtonsDlmUI and UnlockButtonsDlmUI look
@@ -126,7 +126,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleRight,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 saveButton.Click += PanelDlmControlButtons_Click;
 
@@ -139,7 +139,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleRight,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 loadWbValuesButton.Click += PanelDlmControlButtons_Click;
 
@@ -152,7 +152,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleRight,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 loadPresetValuesButton.Click += PanelDlmControlButtons_Click;
 
@@ -165,7 +165,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleRight,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 savePresetValuesButton.Click += PanelDlmControlButtons_Click;
 
@@ -211,9 +211,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelMasterSection = new()
                 {
                     Text = _translator.Translate("cbMasterSectionUpdateDlmUI"),
-                    Font = _capt1,
+                    Font = _headingFont,
                     AutoSize = true,
-                    ForeColor = _col1,
+                    ForeColor = _headingColor,
                     Location = new(5, posY),
                     Name = "labelMasterSectionDlm"
                 };
@@ -224,9 +224,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelWallboxMaster = new()
                 {
                     Text = _translator.Translate("cbMasterWallboxUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelWallboxMasterDlm"
                 };
@@ -285,9 +285,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelGroupId = new()
                 {
                     Text = _translator.Translate("cbGroupIdUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelGroupIdDlm"
                 };
@@ -311,9 +311,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelCi = new()
                 {
                     Text = _translator.Translate("cbImbalanceProtectionUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelCiDlm"
                 };
@@ -349,9 +349,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelIn = new()
                 {
                     Text = _translator.Translate("cbItNetworkUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelIn"
                 };
@@ -385,9 +385,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelSd = new Label
                 {
                     Text = _translator.Translate("cbSclUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelSdDlm"
                 };
@@ -436,9 +436,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelOsd = new Label
                 {
                     Text = _translator.Translate("cbClUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelOsdDlm"
                 };
@@ -484,9 +484,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelMc = new()
                 {
                     Text = _translator.Translate("cbMccUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelMcDlm"
                 };
@@ -530,9 +530,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelMeter = new()
                 {
                     Text = _translator.Translate("cbMeterUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelMeterDlm"
                 };
@@ -583,9 +583,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelMdl = new()
                 {
                     Text = _translator.Translate("cbMclUpdateDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelMdlDlm"
                 };
@@ -631,9 +631,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelSlaveSection = new()
                 {
                     Text = _translator.Translate("cbSlaveSectionUpdateDlmUI"),
-                    Font = _capt1,
+                    Font = _headingFont,
                     AutoSize = true,
-                    ForeColor = _col1,
+                    ForeColor = _headingColor,
                     Location = new(5, posY),
                     Name = "labelMasterSectionDlm"
                 };
@@ -644,10 +644,10 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelWallboxSlave = new()
                 {
                     Text = _translator.Translate("cbSlaveWallboxSolarDlmUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
                     MaximumSize = new(500, 0),
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new(5, posY),
                     Name = "labelWallboxSlaveDlm"
                 };

@@ -24,19 +24,19 @@ namespace Wallbox_Verwaltungs_Tool
 
                 // The Name is the key that the lock and unlock methods look up. The Tag carries
                 // the operation that the click handler reads.
-                Button backButton = new Button() { Text = _translator.Translate("backButtonUpdateExternInputUI"), Name = "Back", Tag = tagPrefix + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button backButton = new Button() { Text = _translator.Translate("backButtonUpdateExternInputUI"), Name = "Back", Tag = tagPrefix + " Back", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = 70 };
                 backButton.Click += PanelExternInputControlButtons_Click;
 
-                Button saveButton = new Button() { Text = _translator.Translate("saveButtonUpdateExternInputUI"), Name = "Save", Tag = tagPrefix + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button saveButton = new Button() { Text = _translator.Translate("saveButtonUpdateExternInputUI"), Name = "Save", Tag = tagPrefix + " Save", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = 70 };
                 saveButton.Click += PanelExternInputControlButtons_Click;
 
-                Button loadWallboxValuesButton = new Button() { Text = _translator.Translate("loadWbValuesButtonUpdateExternInputUI"), Name = "LoadWallboxValues", Tag = tagPrefix + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button loadWallboxValuesButton = new Button() { Text = _translator.Translate("loadWbValuesButtonUpdateExternInputUI"), Name = "LoadWallboxValues", Tag = tagPrefix + " LoadWallboxValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = 70 };
                 loadWallboxValuesButton.Click += PanelExternInputControlButtons_Click;
 
-                Button loadPresetValuesButton = new Button() { Text = _translator.Translate("loadPresetValuesButtonUpdateExternInputUI"), Name = "LoadPresetValues", Tag = tagPrefix + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button loadPresetValuesButton = new Button() { Text = _translator.Translate("loadPresetValuesButtonUpdateExternInputUI"), Name = "LoadPresetValues", Tag = tagPrefix + " LoadPresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = 70 };
                 loadPresetValuesButton.Click += PanelExternInputControlButtons_Click;
 
-                Button savePresetValuesButton = new Button() { Text = _translator.Translate("savePresetValuesButtonUpdateExternInputUI"), Name = "SavePresetValues", Tag = tagPrefix + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = pictureBoxTimerLocationOffsetY };
+                Button savePresetValuesButton = new Button() { Text = _translator.Translate("savePresetValuesButtonUpdateExternInputUI"), Name = "SavePresetValues", Tag = tagPrefix + " SavePresetValues", BackColor = Color.White, TextAlign = ContentAlignment.MiddleLeft, Enabled = true, Width = 200, Height = 70 };
                 savePresetValuesButton.Click += PanelExternInputControlButtons_Click;
 
                 TextBox tb = new TextBox();
@@ -68,11 +68,11 @@ namespace Wallbox_Verwaltungs_Tool
 
                 List<Wallbox> wallboxes = _actualChargingParkConfiguration.Wallboxes;
 
-                Label sectionLabel = new Label() { Text = _translator.Translate("lbExternalInputSectionUpdateExternInputUI"), Font = _capt1, AutoSize = true, ForeColor = _col1, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
+                Label sectionLabel = new Label() { Text = _translator.Translate("lbExternalInputSectionUpdateExternInputUI"), Font = _headingFont, AutoSize = true, ForeColor = _headingColor, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
                 p.Controls.Add(sectionLabel);
                 y += 35;
 
-                Label wallboxLabel = new Label() { Text = _translator.Translate("cbWallboxUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelWallboxExternalInput" };
+                Label wallboxLabel = new Label() { Text = _translator.Translate("cbWallboxUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelWallboxExternalInput" };
                 p.Controls.Add(wallboxLabel);
 
                 // Items are the wallboxes' serial numbers. The selected text is stored as the data
@@ -113,7 +113,7 @@ namespace Wallbox_Verwaltungs_Tool
                 p.Controls.Add(wallboxComboBox);
                 y += 35;
 
-                Label enableLabel = new Label() { Text = _translator.Translate("cbExternalInputEnableUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1e" };
+                Label enableLabel = new Label() { Text = _translator.Translate("cbExternalInputEnableUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelEi1e" };
                 p.Controls.Add(enableLabel);
 
                 ComboBox enableComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1eExternalInput" };
@@ -137,7 +137,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 y += 35;
 
-                Label polarityLabel = new Label() { Text = _translator.Translate("cbExternalInputPolarityUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelEi1p" };
+                Label polarityLabel = new Label() { Text = _translator.Translate("cbExternalInputPolarityUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelEi1p" };
                 p.Controls.Add(polarityLabel);
 
                 ComboBox polarityComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxEi1pExternalInput" };
@@ -160,7 +160,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 y += 35;
 
-                Label subDistributionLimitLabel = new Label() { Text = _translator.Translate("cbSclUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelSdExternalInput" };
+                Label subDistributionLimitLabel = new Label() { Text = _translator.Translate("cbSclUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelSdExternalInput" };
                 p.Controls.Add(subDistributionLimitLabel);
 
                 TextBox subDistributionLimit1TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.SubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxSd1ExternalInput" };
@@ -176,7 +176,7 @@ namespace Wallbox_Verwaltungs_Tool
                 p.Controls.Add(subDistributionLimit3TextBox);
                 y += 35;
 
-                Label operatorSubDistributionLimitLabel = new Label() { Text = _translator.Translate("cbClUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsdExternalInput" };
+                Label operatorSubDistributionLimitLabel = new Label() { Text = _translator.Translate("cbClUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelOsdExternalInput" };
                 p.Controls.Add(operatorSubDistributionLimitLabel);
 
                 TextBox operatorSubDistributionLimit1TextBox = new TextBox { Width = 83, Height = 25, Text = _dataSet_ExternalInput.OperatorSubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxOsd1ExternalInput" };
@@ -192,7 +192,7 @@ namespace Wallbox_Verwaltungs_Tool
                 p.Controls.Add(operatorSubDistributionLimit3TextBox);
                 y += 35;
 
-                Label limitedCurrentLabel = new Label() { Text = _translator.Translate("cbExternalInputOffsetUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsExternalInput" };
+                Label limitedCurrentLabel = new Label() { Text = _translator.Translate("cbExternalInputOffsetUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelOsExternalInput" };
                 p.Controls.Add(limitedCurrentLabel);
 
                 ComboBox limitedCurrentComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxOsExternalInput" };
@@ -218,7 +218,7 @@ namespace Wallbox_Verwaltungs_Tool
                 p.Controls.Add(limitedCurrentComboBox);
                 y += 35;
 
-                Label minimumCurrentLabel = new Label() { Text = _translator.Translate("cbMccUpdateExternInputUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMcExternalInput" };
+                Label minimumCurrentLabel = new Label() { Text = _translator.Translate("cbMccUpdateExternInputUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelMcExternalInput" };
                 p.Controls.Add(minimumCurrentLabel);
 
                 ComboBox minimumCurrentComboBox = new ComboBox() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxMcExternalInput" };

@@ -98,8 +98,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label dlmItemLabel = new Label
                         {
                             Text = _translator.Translate("dlmItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -123,8 +123,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label solarDlmItemLabel = new Label
                         {
                             Text = _translator.Translate("solarDlmItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -146,8 +146,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label externalInputItemLabel = new Label
                         {
                             Text = _translator.Translate("externalInputItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -169,8 +169,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label whiteListItemLabel = new Label
                         {
                             Text = _translator.Translate("whiteListItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -192,8 +192,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label chargingItemLabel = new Label
                         {
                             Text = _translator.Translate("chargingItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -221,8 +221,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label wallboxAutoItemLabel = new Label
                         {
                             Text = _translator.Translate("wallboxAutomaticBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -244,8 +244,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label wallboxManuItemLabel = new Label
                         {
                             Text = _translator.Translate("wallboxManualBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -267,8 +267,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label meterManuItemLabel = new Label
                         {
                             Text = _translator.Translate("meterManualBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -294,8 +294,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label meterManuItemLabel = new Label
                         {
                             Text = _translator.Translate("meterManualBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -317,8 +317,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label externalInputItemLabel = new Label
                         {
                             Text = _translator.Translate("externalInputItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -340,8 +340,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label whiteListItemLabel = new Label
                         {
                             Text = _translator.Translate("whiteListItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -363,8 +363,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label chargingItemLabel = new Label
                         {
                             Text = _translator.Translate("chargingItem"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -405,8 +405,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label wallboxAutoItemLabel = new Label
                         {
                             Text = _translator.Translate("wallboxAutomaticBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -428,8 +428,8 @@ namespace Wallbox_Verwaltungs_Tool
                         Label wallboxManuItemLabel = new Label
                         {
                             Text = _translator.Translate("wallboxManualBigButton"),
-                            Font = _capt4,
-                            ForeColor = _col3,
+                            Font = _overviewFont,
+                            ForeColor = _labelColor,
                             BackColor = Color.Transparent,
                             Dock = DockStyle.Fill,
                             TextAlign = ContentAlignment.MiddleCenter
@@ -462,8 +462,8 @@ namespace Wallbox_Verwaltungs_Tool
                 Label horizontalLineWallboxLabel = new Label
                 {
                     Text = _translator.Translate("hlWallbox"),
-                    Font = _capt4,
-                    ForeColor = _col3,
+                    Font = _overviewFont,
+                    ForeColor = _labelColor,
                     BackColor = Color.Transparent,
                     Dock = DockStyle.Fill,
                     TextAlign = ContentAlignment.MiddleCenter
@@ -883,8 +883,8 @@ namespace Wallbox_Verwaltungs_Tool
                 Label horizontalLineMeterLabel = new Label
                 {
                     Text = _translator.Translate("hlMeter"),
-                    Font = _capt4,
-                    ForeColor = _col3,
+                    Font = _overviewFont,
+                    ForeColor = _labelColor,
                     BackColor = Color.Transparent,
                     Dock = DockStyle.Fill,
                     TextAlign = ContentAlignment.MiddleCenter

@@ -157,10 +157,10 @@ namespace Wallbox_Verwaltungs_Tool {
                 Panel panelMain = new() { Width = 840, Height = 740, BorderStyle = BorderStyle.FixedSingle, Name = "panelSolarDlm" };
                 List<Wallbox> wbs = _actualChargingParkConfiguration.Wallboxes;
                 List<Meter> meters = _actualChargingParkConfiguration.Meters;
-                Label labelSolarDlmSection = new() { Text = _translator.Translate("lbSolarDlmSectionUpdateSolarDlmUI"), Font = _capt1, AutoSize = true, ForeColor = _col1, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
+                Label labelSolarDlmSection = new() { Text = _translator.Translate("lbSolarDlmSectionUpdateSolarDlmUI"), Font = _headingFont, AutoSize = true, ForeColor = _headingColor, Location = new Point(5, y), Name = "labelExternalInput1SectionExternalInput" };
                 panelMain.Controls.Add(labelSolarDlmSection); y += 35;
 
-                Label labelWallbox = new() { Text = _translator.Translate("cbWallboxUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelWallboxSolarDlm" };
+                Label labelWallbox = new() { Text = _translator.Translate("cbWallboxUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelWallboxSolarDlm" };
                 panelMain.Controls.Add(labelWallbox);
                 ComboBox comboBoxWallbox = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxWallboxSolarDlm" };
                 foreach (Wallbox wb in wbs) {
@@ -182,7 +182,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 comboBoxWallbox.SelectedIndexChanged += new EventHandler(PanelSolarDlmComboBox_SelectedIndexChanged);
                 panelMain.Controls.Add(comboBoxWallbox); y += 35;
 
-                Label labelMeter = new() { Text = _translator.Translate("cbMeterUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMeterSolarDlm" };
+                Label labelMeter = new() { Text = _translator.Translate("cbMeterUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelMeterSolarDlm" };
                 panelMain.Controls.Add(labelMeter);
                 ComboBox comboBoxMeter = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxMeterSolarDlm" };
                 foreach (Meter met in meters) {
@@ -197,7 +197,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 comboBoxMeter.SelectedIndexChanged += new EventHandler(PanelSolarDlmComboBox_SelectedIndexChanged);
                 panelMain.Controls.Add(comboBoxMeter); y += 35;
 
-                Label labelCi = new() { Text = _translator.Translate("cbIpUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelCiSolarDlm" };
+                Label labelCi = new() { Text = _translator.Translate("cbIpUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelCiSolarDlm" };
                 panelMain.Controls.Add(labelCi);
                 ComboBox comboBoxCi = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxCiSolarDlm" };
                 comboBoxCi.Items.Add("Off");
@@ -213,7 +213,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 comboBoxCi.SelectedIndexChanged += new EventHandler(PanelSolarDlmComboBox_SelectedIndexChanged);
                 panelMain.Controls.Add(comboBoxCi); y += 35;
 
-                Label labelIn = new() { Text = _translator.Translate("cbItUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelIn" };
+                Label labelIn = new() { Text = _translator.Translate("cbItUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelIn" };
                 panelMain.Controls.Add(labelIn);
                 ComboBox comboBoxIn = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxInSolarDlm" };
                 comboBoxIn.Items.Add("Off");
@@ -227,7 +227,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 comboBoxIn.SelectedIndexChanged += new EventHandler(PanelSolarDlmComboBox_SelectedIndexChanged);
                 panelMain.Controls.Add(comboBoxIn); y += 35;
 
-                Label labelSd = new() { Text = _translator.Translate("cbSclUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelSdSolarDlm" };
+                Label labelSd = new() { Text = _translator.Translate("cbSclUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelSdSolarDlm" };
                 panelMain.Controls.Add(labelSd);
                 // Three boxes of width 83 sit at x = 505, 588 and 671. Together they span 249
                 // pixels, lining up with the 250-pixel combo boxes in the other rows.
@@ -243,7 +243,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(textBoxSd3);
                 y += 35;
 
-                Label labelOsd = new() { Text = _translator.Translate("cbClUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelOsdSolarDlm" };
+                Label labelOsd = new() { Text = _translator.Translate("cbClUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelOsdSolarDlm" };
                 panelMain.Controls.Add(labelOsd);
                 w = 83;
                 TextBox textBoxOsd1 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.OperatorSubDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxOsd1SolarDlm" }; 
@@ -257,7 +257,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(textBoxOsd3);
                 y += 35;
 
-                Label labelMc = new() { Text = _translator.Translate("cbMccUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMcSolarDlm" };
+                Label labelMc = new() { Text = _translator.Translate("cbMccUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelMcSolarDlm" };
                 panelMain.Controls.Add(labelMc);
                 ComboBox comboBoxMc = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxMcSolarDlm" };
                 // This gives eleven items, "6" to "16". A stored MinimumCurrent is only shown
@@ -270,7 +270,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(comboBoxMc);
                 y += 35;
 
-                Label labelMdl = new() { Text = _translator.Translate("cbMclUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelMdlSolarDlm" };
+                Label labelMdl = new() { Text = _translator.Translate("cbMclUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelMdlSolarDlm" };
                 panelMain.Controls.Add(labelMdl);
                 w = 83;
                 TextBox textBoxMdl1 = new() { Width = w, Height = 25, Text = _dataSet_SolarDlm.MainDistributionLimit1.ToString(), Location = new Point(505, y), Name = "textBoxMdl1SolarDlm" }; 
@@ -284,7 +284,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(textBoxMdl3);
                 y += 35;
 
-                Label labelPs = new() { Text = _translator.Translate("cbPsmUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelPsSolarDlm" };
+                Label labelPs = new() { Text = _translator.Translate("cbPsmUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelPsSolarDlm" };
                 panelMain.Controls.Add(labelPs);
                 ComboBox comboBoxPs = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxPsSolarDlm" };
                 comboBoxPs.Items.Add("No phase switching");
@@ -296,7 +296,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 panelMain.Controls.Add(comboBoxPs);
                 y += 35;
 
-                Label labelScm = new() { Text = _translator.Translate("cbCmUpdateSolarDlmUI"), Font = _capt2, AutoSize = true, ForeColor = _col3, Location = new Point(5, y), Name = "labelScmSolarDlm" };
+                Label labelScm = new() { Text = _translator.Translate("cbCmUpdateSolarDlmUI"), Font = _labelFont, AutoSize = true, ForeColor = _labelColor, Location = new Point(5, y), Name = "labelScmSolarDlm" };
                 panelMain.Controls.Add(labelScm);
                 ComboBox comboBoxScm = new() { Width = 250, Height = 25, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(505, y), Name = "comboBoxScmSolarDlm" };
                 comboBoxScm.Items.Add("DLM standard");

@@ -10,30 +10,30 @@ namespace Wallbox_Verwaltungs_Tool
     {
         // Fonts.
         /// <summary>
-        /// The capt1 font.
+        /// Font of the section and group headings (unset: the default font).
         /// </summary>
-        private static Font _capt1;
+        private static Font _headingFont;
 
         /// <summary>
-        /// The capt2 font.
+        /// Font of the input labels and sub group headings (unset: the default font).
         /// </summary>
-        private static Font _capt2;
+        private static Font _labelFont;
 
         // Colors.
         /// <summary>
-        /// The col1 color.
+        /// Colour of the section and group headings and of the grid text (unset: the default colour).
         /// </summary>
-        private static Color _col1;
+        private static Color _headingColor;
 
         /// <summary>
-        /// The col2 color.
+        /// Colour of the sub group headings of the wallbox view (unset: the default colour).
         /// </summary>
-        private static Color _col2; 
+        private static Color _subHeadingColor; 
 
         /// <summary>
-        /// The col3 color.
+        /// Colour of the input labels (unset: the default colour).
         /// </summary>
-        private static Color _col3;
+        private static Color _labelColor;
         
         /// <summary>
         /// Event handler that is triggered when the PanelOverview Port Button is clicked.
@@ -306,9 +306,9 @@ namespace Wallbox_Verwaltungs_Tool
                                         Label labelGroupLabel = new Label()
                                         {
                                             Text = labelGroup.GetString(),
-                                            Font = _capt1,
+                                            Font = _headingFont,
                                             AutoSize = true,
-                                            ForeColor = _col1,
+                                            ForeColor = _headingColor,
                                             Location = new Point(5, (int)nextControlStartHeight)
                                         };
                                         panelWallbox.Controls.Add(labelGroupLabel);
@@ -351,9 +351,9 @@ namespace Wallbox_Verwaltungs_Tool
                                             Label labelSubGroupLabel = new Label()
                                             {
                                                 Text = labelSubGroup.GetString(),
-                                                Font = _capt2,
+                                                Font = _labelFont,
                                                 AutoSize = true,
-                                                ForeColor = _col2,
+                                                ForeColor = _subHeadingColor,
                                                 Location = new Point(5, (int)nextControlStartHeight)
                                             };
                                             panelWallbox.Controls.Add(labelSubGroupLabel);
@@ -423,7 +423,7 @@ namespace Wallbox_Verwaltungs_Tool
                                                             {
                                                                 Text = labelField.GetString(),
                                                                 AutoSize = true,
-                                                                ForeColor = _col3,
+                                                                ForeColor = _labelColor,
                                                                 Location = new Point(5, (int)nextControlStartHeight),
                                                             };
                                                             panelWallbox.Controls.Add(labelFieldLabel);

@@ -62,7 +62,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = true,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 backButton.Click += UI_Whitelist_PanelWhitelistControlButtons_Click;
 
@@ -75,7 +75,7 @@ namespace Wallbox_Verwaltungs_Tool
                     TextAlign = ContentAlignment.MiddleCenter,
                     Enabled = false,
                     Width = 200,
-                    Height = pictureBoxTimerLocationOffsetY
+                    Height = 70
                 };
                 saveButton.Click += UI_Whitelist_PanelWhitelistControlButtons_Click;
 
@@ -104,9 +104,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelWhitelist = new()
                 {
                     Text = _translator.Translate("whiteListItem"),
-                    Font = _capt1,
+                    Font = _headingFont,
                     AutoSize = true,
-                    ForeColor = _col1,
+                    ForeColor = _headingColor,
                     Location = new Point(5, y),
                     Name = "labelWhitelist"
                 };
@@ -119,9 +119,9 @@ namespace Wallbox_Verwaltungs_Tool
                 RadioButton radioButtonSourceWallbox = new()
                 {
                     Text = _translator.Translate("rbSourceWallboxUI_Whitelist_whitelistModificationUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, y),
                     Checked = true,
                     Name = "radioButtonSourceWallbox"
@@ -152,9 +152,9 @@ namespace Wallbox_Verwaltungs_Tool
                 RadioButton radioButtonSourceFile = new()
                 {
                     Text = _translator.Translate("rbSourceFileUI_Whitelist_whitelistModificationUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, y),
                     Name = "radioButtonSourceFile"
                 };
@@ -177,9 +177,9 @@ namespace Wallbox_Verwaltungs_Tool
                 RadioButton radioButtonDeleteWhitelist = new()
                 {
                     Text = _translator.Translate("rbDeleteWhitelistUI_Whitelist_whitelistModificationUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, y),
                     Name = "radioButtonDeleteWhitelist"
                 };
@@ -203,9 +203,9 @@ namespace Wallbox_Verwaltungs_Tool
                 Label labelTargets = new()
                 {
                     Text = _translator.Translate("lbTargetsUI_Whitelist_whitelistModificationUI"),
-                    Font = _capt2,
+                    Font = _labelFont,
                     AutoSize = true,
-                    ForeColor = _col3,
+                    ForeColor = _labelColor,
                     Location = new Point(5, y),
                     Name = "labelTargetsWhitelist"
                 };
@@ -260,9 +260,9 @@ namespace Wallbox_Verwaltungs_Tool
                 y += 40;
                 DataGridView dgvWallboxWhitelist = new()
                 {
-                    Font = _capt3,
-                    ForeColor = _col1,
-                    BackgroundColor = _col4,
+                    Font = _gridFont,
+                    ForeColor = _headingColor,
+                    BackgroundColor = _gridBackColor,
                     Location = new Point(5, y),
                     ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize,
                     AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
