@@ -55,7 +55,7 @@ namespace Wallbox_Verwaltungs_Tool
             this.components = new System.ComponentModel.Container();
             this.menuStripMainMenu = new MenuStrip();
             this.textBoxInfo = new TextBox();
-            this.timer1 = new System.Windows.Forms.Timer(this.components);
+            this.timerWallboxSearch = new System.Windows.Forms.Timer(this.components);
             this.flowLayoutPanelMain = new FlowLayoutPanel();
             this.flowLayoutPanelControl = new FlowLayoutPanel();
             this.flowLayoutPanelControl2 = new FlowLayoutPanel();
@@ -73,7 +73,7 @@ namespace Wallbox_Verwaltungs_Tool
             this.textBoxInfo.Name = "textBoxInfo";
             this.textBoxInfo.Size = new Size(360, 100);
 
-            this.timer1.Tick += new EventHandler(this.timer1_Tick);
+            this.timerWallboxSearch.Tick += new EventHandler(this.timerWallboxSearch_Tick);
 
             this.flowLayoutPanelMain.Name = "flowLayoutPanelMain";
 

@@ -400,7 +400,7 @@ namespace Wallbox_Verwaltungs_Tool
         #region Password encrypted json serialization and deserialization
 
         // Function to encrypt the passwords in json
-        private string EncryptJsonPassworts(string plainJson)
+        private string EncryptJsonPasswords(string plainJson)
         {
             string result = string.Empty;
 
@@ -424,14 +424,14 @@ namespace Wallbox_Verwaltungs_Tool
                     try
                     {
                         // The view limitation is written as its enum name in encrypted form.
-                        // DecryptJsonPassworts parses that name back with Enum.Parse, so renaming
+                        // DecryptJsonPasswords parses that name back with Enum.Parse, so renaming
                         // an enum member breaks loading of files saved before the rename.
                         string viewLimitationEncrypted = EncryptionService.Encrypt(chargingParkConfig.ViewLimitation.ToString());
                         chargingParkConfig.ViewLimitationString = viewLimitationEncrypted;
                     }
                     catch
                     {
-                        LogHelper.Logger.Error("EncryptJsonPassworts: Error encrypting view limitation");
+                        LogHelper.Logger.Error("EncryptJsonPasswords: Error encrypting view limitation");
                     }
 
 
@@ -454,7 +454,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 // again.
                                 wallbox.Password = String.Empty;
 
-                                LogHelper.Logger.Error("EncryptJsonPassworts: Error encrypting wallbox password");
+                                LogHelper.Logger.Error("EncryptJsonPasswords: Error encrypting wallbox password");
                             }
                         }
                     }
@@ -465,14 +465,14 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "EncryptJsonPassworts: Error");
+                LogHelper.Logger.Error(ex, "EncryptJsonPasswords: Error");
             }
 
             return result;
         }
 
         // Function to decrypt the passwords in json
-        private string DecryptJsonPassworts(string encryptedJson)
+        private string DecryptJsonPasswords(string encryptedJson)
         {
             string result = string.Empty;
 
@@ -509,7 +509,7 @@ namespace Wallbox_Verwaltungs_Tool
                     }
                     catch
                     {
-                        LogHelper.Logger.Error("DecryptJsonPassworts: Error decrypting view limitation");
+                        LogHelper.Logger.Error("DecryptJsonPasswords: Error decrypting view limitation");
                     }
 
                     // Decrypt each password
@@ -528,7 +528,7 @@ namespace Wallbox_Verwaltungs_Tool
                                 // text is never used as the station password.
                                 wallbox.Password = String.Empty;
 
-                                LogHelper.Logger.Error("DecryptJsonPassworts: Error decrypting wallbox password");
+                                LogHelper.Logger.Error("DecryptJsonPasswords: Error decrypting wallbox password");
                             }
                         }
                     }
@@ -539,7 +539,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "DecryptJsonPassworts: Error");
+                LogHelper.Logger.Error(ex, "DecryptJsonPasswords: Error");
             }
 
             return result;
@@ -821,8 +821,8 @@ namespace Wallbox_Verwaltungs_Tool
                 WallboxSearch();
 
                 // wait 6 sec. for asynchronous BackgroundWorker
-                timer1.Interval = 6000;
-                timer1.Start();
+                timerWallboxSearch.Interval = 6000;
+                timerWallboxSearch.Start();
             }
             catch (Exception ex)
             {

@@ -206,9 +206,9 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     // Read the JSON file
                     string jsonString = File.ReadAllText(filePath);
-                    // Must run before deserialization, reversing EncryptJsonPassworts from the
+                    // Must run before deserialization, reversing EncryptJsonPasswords from the
                     // save path.
-                    jsonString = DecryptJsonPassworts(jsonString);
+                    jsonString = DecryptJsonPasswords(jsonString);
 
                     var options = new JsonSerializerOptions
                     {
@@ -264,10 +264,10 @@ namespace Wallbox_Verwaltungs_Tool
                     };
 
                     string jsonString = JsonSerializer.Serialize(_actualChargingParkConfiguration, options);
-                    // Runs after serialization. Load mirrors it by calling DecryptJsonPassworts
+                    // Runs after serialization. Load mirrors it by calling DecryptJsonPasswords
                     // before deserializing, and the two must stay paired or stored passwords will
                     // not round-trip.
-                    jsonString = EncryptJsonPassworts(jsonString);
+                    jsonString = EncryptJsonPasswords(jsonString);
                     File.WriteAllText(filePath, jsonString);
                 }
             }
@@ -333,8 +333,8 @@ namespace Wallbox_Verwaltungs_Tool
                         }
 
                         // The whole JSON text is encrypted with the password, so
-                        // EncryptJsonPassworts is not applied here. Import must mirror this by
-                        // decrypting with DecryptJson and skipping DecryptJsonPassworts.
+                        // EncryptJsonPasswords is not applied here. Import must mirror this by
+                        // decrypting with DecryptJson and skipping DecryptJsonPasswords.
                         string encryptedJsonString = JsonEncryptor.EncryptJson(jsonConfigString, passWord); ;
 
                         File.WriteAllText(filePath, encryptedJsonString);
@@ -873,7 +873,7 @@ namespace Wallbox_Verwaltungs_Tool
                 {
                     // Read the JSON file
                     string jsonString = File.ReadAllText(filePath);
-                    jsonString = DecryptJsonPassworts(jsonString);
+                    jsonString = DecryptJsonPasswords(jsonString);
                     var options = new JsonSerializerOptions
                     {
                         PropertyNameCaseInsensitive = true, // Optional, allows case-insensitive property mapping
@@ -921,7 +921,7 @@ namespace Wallbox_Verwaltungs_Tool
                 };
 
                 string jsonString = JsonSerializer.Serialize(_actualChargingParkConfiguration, options);
-                jsonString = EncryptJsonPassworts(jsonString);
+                jsonString = EncryptJsonPasswords(jsonString);
                 File.WriteAllText(filePath, jsonString);
             }
             catch (Exception exception)

@@ -159,20 +159,20 @@ namespace Wallbox_Verwaltungs_Tool
         /// <summary>
         /// One-shot handler. The timer is stopped before the work starts. The modal dialogs inside
         /// ReturnDiscoveredWallboxes pump messages, so a running Forms timer could tick again and
-        /// re-enter while the user is still answering. Another check needs timer1 started again
+        /// re-enter while the user is still answering. Another check needs timerWallboxSearch started again
         /// elsewhere.
         /// </summary>
-        private void timer1_Tick(object sender, EventArgs e)
+        private void timerWallboxSearch_Tick(object sender, EventArgs e)
         {
             try
             {
-                timer1.Stop();
+                timerWallboxSearch.Stop();
 
                 ReturnDiscoveredWallboxes();
             }
             catch (Exception exception)
             {
-                LogHelper.Logger.Error(exception.ToString(), "timer1_Tick: Error");
+                LogHelper.Logger.Error(exception.ToString(), "timerWallboxSearch_Tick: Error");
             }
         }
 

@@ -46,7 +46,7 @@ namespace Wallbox_Verwaltungs_Tool
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.MenuStrip menuStripMainMenu;
         private System.Windows.Forms.TextBox textBoxInfo;
-        private System.Windows.Forms.Timer timer1;
+        private System.Windows.Forms.Timer timerWallboxSearch;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanelMain;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanelControl;
         private System.Windows.Forms.FlowLayoutPanel flowLayoutPanelControl2;

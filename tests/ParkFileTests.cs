@@ -59,7 +59,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
             {
                 Form1 form = FormWithPark(standIn.Ip, standIn.Serial, standIn.Password);
                 // Save: serialise, then encrypt the passwords before the file is written.
-                string saved = (string)Call(form, "EncryptJsonPassworts", JsonSerializer.Serialize(Park(form), Options));
+                string saved = (string)Call(form, "EncryptJsonPasswords", JsonSerializer.Serialize(Park(form), Options));
                 Assert.DoesNotContain(standIn.Password, saved);
 
                 // New
@@ -68,7 +68,7 @@ namespace Wallbox_Verwaltungs_Tool.Tests
                 Assert.Empty(Park(form).Meters);
 
                 // Load: decrypt the passwords, then deserialise.
-                var loaded = JsonSerializer.Deserialize<ChargingParkConfiguration>((string)Call(form, "DecryptJsonPassworts", saved), Options);
+                var loaded = JsonSerializer.Deserialize<ChargingParkConfiguration>((string)Call(form, "DecryptJsonPasswords", saved), Options);
                 AssertSamePark(loaded, standIn.Serial, standIn.Password);
                 Wallbox wallbox = loaded.Wallboxes[0];
                 // A fresh stand-in's first answer can outlast the program's one-second timeout.
