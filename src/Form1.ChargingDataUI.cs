@@ -27,7 +27,7 @@ namespace Wallbox_Verwaltungs_Tool
 {
     public partial class Form1 : Form
     {
-        #region Panel Textboxtripple Events
+        #region Panel TextBoxTriple Events
         /// <summary>
         /// One handler serves all six limit boxes, and the box's Name decides which
         /// _dataSet_ExternalInput field it writes. Every stored value is clamped to 0..1000, and
@@ -424,7 +424,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 top = 5;    // Reset top for each panel
 
-                #region Panel ChragringData
+                #region Panel ChargingData
                 // Charging parameters
                 Label labelChargingData = new Label()    // + 35
                 {

@@ -551,7 +551,7 @@ namespace Wallbox_Verwaltungs_Tool
         #region Thread-safe Functions
 
         // Thread-safe TextBox control update
-        // Show data from socket thread to textBox1
+        // Shows text from any thread in the given text box
         public void SetTextBox_Append_CRLF(TextBox textBox, string text)
         {
             // Pattern shared by every helper in this region. A call from another thread is
@@ -570,7 +570,7 @@ namespace Wallbox_Verwaltungs_Tool
         }
 
         // Thread-safe TextBox control update
-        // Show data from socket thread to textBox1
+        // Shows text from any thread in the given text box
         public void SetTextBox_Append(TextBox textBox, string text)
         {
             if (textBox.InvokeRequired)
@@ -585,7 +585,7 @@ namespace Wallbox_Verwaltungs_Tool
         }
 
         // Thread-safe TextBox control update
-        // Show data from socket thread to textBox1
+        // Shows text from any thread in the given text box
         public void SetTextBox_Replace(TextBox textBox, string text)
         {
             if (textBox.InvokeRequired)
