@@ -615,7 +615,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "germanToolStripMenuItem_Click: Error");
+                LogHelper.Logger.Error(ex, "UpdateActiveUI: Error");
             }
         }
 

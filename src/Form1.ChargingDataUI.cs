@@ -603,7 +603,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UnlockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "LockButtonsChargingData: Error");
             }
         }
 
@@ -627,7 +627,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UnlockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "UnlockButtonsChargingData: Error");
             }
         }
 

@@ -742,7 +742,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "LockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "LockButtonsDlmUI: Error");
             }
         }
 
@@ -775,7 +775,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UnlockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "UnlockButtonsDlmUI: Error");
             }
         }
     }

@@ -249,7 +249,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UpdateExternInputUI: Error");
+                LogHelper.Logger.Error(ex, "UpdateExternalInputUI: Error");
             }
         }
 

@@ -794,7 +794,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "PanelFaqBackButton_Click: Button error");
+                LogHelper.Logger.Error(ex, "PanelBackButton_Click: Button error");
             }
         }
 

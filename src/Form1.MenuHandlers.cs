@@ -395,7 +395,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception exception)
             {
-                LogHelper.Logger.Error(exception, "loadToolStripMenuItem_Click: Error loading config file");
+                LogHelper.Logger.Error(exception, "importToolStripMenuItem_Click: Error loading config file");
 
                 CustomMessageBox.Show(_translator.Translate("error1ImportToolStripMenuItem"), _translator.Translate("error2ImportToolStripMenuItem"),
                                 CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Error, MessageBoxPosition(), _translator);
@@ -926,7 +926,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception exception)
             {
-                LogHelper.Logger.Error(exception, "saveToolStripMenuItem_Click: Error saving config file");
+                LogHelper.Logger.Error(exception, "hiddenFileSaveToolStripMenuItem_Click: Error saving config file");
 
                 CustomMessageBox.Show(_translator.Translate("error1SaveToolStripMenuItem"), _translator.Translate("error2SaveToolStripMenuItem"),
                                 CustomMessageBox.CustomMessageBoxButtons.Ok, CustomMessageBox.CustomMessageBoxIcon.Error, MessageBoxPosition(), _translator);

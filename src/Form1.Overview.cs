@@ -270,7 +270,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "UpdateWallboxesOfOverviewUI: Error");
+                LogHelper.Logger.Error(ex, "UpdateWallboxOfOverviewUI: Error");
             }
         }
 

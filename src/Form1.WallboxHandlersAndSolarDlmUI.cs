@@ -338,7 +338,7 @@ namespace Wallbox_Verwaltungs_Tool {
                     buttonSavePresetValues.Enabled = false;
                 }
             } catch (System.Exception ex) {
-                LogHelper.Logger.Error(ex, "LockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "LockButtonsSolarDlmUI: Error");
             }
         }
 
@@ -362,7 +362,7 @@ namespace Wallbox_Verwaltungs_Tool {
                     buttonSavePresetValues.Enabled = true;
                 }
             } catch (System.Exception ex) {
-                LogHelper.Logger.Error(ex, "UnlockButtonsExternalInputUI: Error");
+                LogHelper.Logger.Error(ex, "UnlockButtonsSolarDlmUI: Error");
             }
         }
     }

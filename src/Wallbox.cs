@@ -1018,7 +1018,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "SynchronizeStateData: JSON Error while trying to synchronize the state data.");
+                LogHelper.Logger.Error(ex, "SynchronizeKeyValueData: JSON Error while trying to synchronize the name.");
             }
             return returnValue;
         }
@@ -2412,7 +2412,7 @@ namespace Wallbox_Verwaltungs_Tool
             }
             catch (Exception ex)
             {
-                LogHelper.Logger.Error(ex, "RestGetMap: REST Error while trying to get the wallbox name.");
+                LogHelper.Logger.Error(ex, "RestGetWallboxName: REST Error while trying to get the wallbox name.");
             }
             return jsonResponse;
         }
