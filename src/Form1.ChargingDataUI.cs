@@ -77,7 +77,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxOsd1ExternalInput.ForeColor = Color.Black;
                                     }
                                 }
@@ -122,7 +122,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxOsd2ExternalInput.ForeColor = Color.Black;
                                     }
                                 }
@@ -159,7 +159,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxOsd3ExternalInput.ForeColor = Color.Black;
                                     }
                                 }
@@ -201,7 +201,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxSd1ExternalInput.ForeColor = Color.Black;
                                     }
                                 }
@@ -239,7 +239,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxSd2ExternalInput.ForeColor = Color.Black;
                                     }
                                 }
@@ -276,7 +276,7 @@ namespace Wallbox_Verwaltungs_Tool
                                     }
                                     else
                                     {
-                                        textBox.ForeColor = Color.Black; ;
+                                        textBox.ForeColor = Color.Black;
                                         textBoxSd3ExternalInput.ForeColor = Color.Black;
                                     }
                                 }

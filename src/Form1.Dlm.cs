@@ -271,7 +271,7 @@ namespace Wallbox_Verwaltungs_Tool
 
                 if (button != null)
                 {
-                    string tag0 = string.Empty; ;
+                    string tag0 = string.Empty;
                     string tag1 = string.Empty;
 
                     string? tag = button.Tag as string;

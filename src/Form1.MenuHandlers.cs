@@ -335,7 +335,7 @@ namespace Wallbox_Verwaltungs_Tool
                         // The whole JSON text is encrypted with the password, so
                         // EncryptJsonPasswords is not applied here. Import must mirror this by
                         // decrypting with DecryptJson and skipping DecryptJsonPasswords.
-                        string encryptedJsonString = JsonEncryptor.EncryptJson(jsonConfigString, passWord); ;
+                        string encryptedJsonString = JsonEncryptor.EncryptJson(jsonConfigString, passWord);
 
                         File.WriteAllText(filePath, encryptedJsonString);
                     }
