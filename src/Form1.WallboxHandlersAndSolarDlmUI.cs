@@ -34,7 +34,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 if (sender is TextBox textBox) {
                     // Only the part of the name before the first space is the key. The three
                     // related boxes must be named "<key> 1", "<key> 2" and "<key> 3".
-                    string[] nameParts = textBox.Name.ToString().Split(' ');
+                    string[] nameParts = textBox.Name.Split(' ');
                     string key = nameParts[0];
                     string key1 = nameParts[0] + " 1";
                     string key2 = nameParts[0] + " 2";
@@ -96,7 +96,7 @@ namespace Wallbox_Verwaltungs_Tool {
                 if (sender is ComboBox comboBox) {
                     // Each visible combo box has a hidden twin whose Name is the visible Name plus
                     // " X". Controls.Find searches the whole form for it.
-                    string hiddenComboBoxName = comboBox.Name.ToString() + " X";
+                    string hiddenComboBoxName = comboBox.Name + " X";
                     if (Controls.Find(hiddenComboBoxName, true).FirstOrDefault() is ComboBox hiddenComboBox) {
                         SetComboBoxSelectedItem(hiddenComboBox, comboBox.SelectedIndex);
                         if (hiddenComboBox.SelectedItem?.ToString() is string hiddenValue) {
